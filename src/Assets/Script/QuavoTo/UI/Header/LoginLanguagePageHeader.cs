@@ -1,0 +1,11 @@
+using UnityEngine;
+using Stores;
+using Facebook.Unity;
+using UnityEngine.UI;
+
+namespace QuavoTo
+{
+    public class LoginLanguagePageHeader : GNUIHeader
+    {
+    }
+}

@@ -1,0 +1,29 @@
+using System.Collections.Generic;
+using UnityEngine;
+
+namespace QuavoTo
+{
+    public class SettingPageHeader : GNUIHeader
+    {
+        [SerializeField]
+        private Transform  AssetItem;
+
+        [SerializeField]
+        private List<GameObject> ItemList;
+
+        public void OnBack()
+        {
+            UIManager.ChangeScreen("Screens/TopScreen", null);
+        }
+
+        public override void Init()
+        {
+            base.Init();
+            if (AssetItem.childCount == 0) {
+                foreach (var item in ItemList) {
+                    GNUIManager.LoadUIBase(item, AssetItem);
+                }
+            }
+        }
+    }
+}

@@ -1,0 +1,17 @@
+using UnityEngine;
+
+namespace QuavoTo
+{
+    public class ShopPointItem : MonoBehaviour
+    {
+        void Start()
+        {
+
+        }
+
+        void Update()
+        {
+
+        }
+    }
+}

@@ -1,0 +1,11 @@
+using MsgPack;
+
+namespace QuavoTo
+{
+	public class ApiResponse
+	{
+		public ApiResponse ()
+		{
+		}
+	}
+}

@@ -1,0 +1,29 @@
+using System;
+using MsgPack;
+using QuavoTo;
+
+namespace QuavoTo
+{
+	/// <summary>
+	/// ユーザストーリー終了取得
+	/// </summary>
+	public class UserStoryEndResponse : ApiResponse
+	{
+		/// <summary>
+		/// パース
+		/// </summary>
+		/// <param name="obj">MessagePackObject</param>
+		public static void Unpack(MessagePackObject obj)
+		{
+			MessagePackObjectDictionary dic = obj.AsDictionary();
+			foreach (var pair in dic) {
+				var paramName = pair.Key.AsString();
+				var dataObj = pair.Value;
+				if (paramName.Equals("050017")) {
+					SingletonMonoBehaviour<UserDataManager>.Instance.ResponseEpisodeBonus(dataObj);
+					continue;
+				}
+			}
+		}
+	}
+}
