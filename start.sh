@@ -1,0 +1,11 @@
+#!/usr/bin/env bash
+# Starts the game server stand-in, then the player with QUAVOTO_SERVER pointing at it; stops the server when the player ends.
+set -e
+cd "$(dirname "$0")"
+port=${QUAVOTO_PORT:-8086}
+dotnet build QuavoTo.sln -v q -nologo >&2
+dotnet stubs/GameServer/bin/Debug/net10.0/GameServer.dll "$port" >&2 &
+server=$!
+trap 'kill $server 2>/dev/null' EXIT
+export QUAVOTO_SERVER=${QUAVOTO_SERVER:-http://127.0.0.1:$port}
+dotnet player/bin/Debug/net10.0/Player.dll

@@ -1,0 +1,4 @@
+// Stand-in for MsgPack.Cli (placeholder until written).
+namespace MsgPack
+{
+}

@@ -1,0 +1,10 @@
+using Xunit;
+
+namespace QuavoTo.Tests
+{
+    public class BootTests
+    {
+        [Fact]
+        public void Placeholder() { Assert.True(true); }
+    }
+}
