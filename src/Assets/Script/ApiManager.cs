@@ -4,7 +4,6 @@ using System.Linq;
 using MsgPack;
 using System;
 using Facebook.Unity;
-using SimpleSchema;
 
 namespace QuavoTo
 {
@@ -121,7 +120,7 @@ namespace QuavoTo
 
 			SendRequest(request.packed,
                 response => {
-                    var responseData = ArchivedManifestResponse.Unpack(response);
+                    ArchivedManifestResponse.Unpack(response);
 
                     if (cbSuccess != null) cbSuccess();
                 },

@@ -1485,7 +1485,7 @@ namespace QuavoTo
             return SingletonMonoBehaviour<FileIOManager>.Instance.ReadBinary(data);
         }
 
-        public bool ExistsSaveData(int dramaId, int episodeId, int slot)
+        public bool ExistsSaveData(int dramaId, int episodeId, int slot = 1)
         {
             string path = ToSaveDataPath(dramaId, episodeId, slot);
 
@@ -1539,7 +1539,7 @@ namespace QuavoTo
             }
         }
 
-        public UserSaveData LoadSaveData(int dramaId, int episodeId, int slot)
+        public UserSaveData LoadSaveData(int dramaId, int episodeId, int slot = 1)
         {
             string path = ToSaveDataPath(dramaId, episodeId, slot);
 

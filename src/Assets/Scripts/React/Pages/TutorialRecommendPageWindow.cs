@@ -4,7 +4,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using QuavoTo;
-using QuavoTo.Buy;
 
 namespace QuavoTo {
 public class TutorialRecommendPageWindow : GNUIWindow, GlobalSceneManager.IModalInterface {

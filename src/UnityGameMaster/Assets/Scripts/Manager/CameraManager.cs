@@ -24,6 +24,7 @@ namespace QuavoTo {
 		public enum QUAKE_TYPE {
 			PORTRAIT,
 			HORIZONTAL,
+			VERTICAL = PORTRAIT,
 		}
 
 		[SerializeField]

@@ -54,6 +54,7 @@ namespace QuavoTo
 	[Serializable]
 	public class DramaMasterData
 	{
+		public static class ImageType { public const int DramaBanner = 4; }
 		// Version
 		const int V = 0x01;
 

@@ -6,6 +6,7 @@ namespace QuavoTo
 {
 	public class EpisodeMasterData
 	{
+		public enum EPISODE_TYPE { CHARGE = 3 }
 		public EpisodeMasterData()
 		{
 		}

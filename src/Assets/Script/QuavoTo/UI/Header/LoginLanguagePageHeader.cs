@@ -1,5 +1,4 @@
 using UnityEngine;
-using Stores;
 using Facebook.Unity;
 using UnityEngine.UI;
 

@@ -1,7 +1,3 @@
-using GNResource;
-using GNUI;
-using GPCommon.GPCache.Assets;
-using GPCommon.Json;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;

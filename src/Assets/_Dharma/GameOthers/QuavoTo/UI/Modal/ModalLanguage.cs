@@ -1,5 +1,3 @@
-using GNResource;
-using GNUI;
 using System.Collections.Generic;
 using UnityEngine;
 

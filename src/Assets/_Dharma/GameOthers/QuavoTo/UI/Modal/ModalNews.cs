@@ -2,9 +2,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 
-using GNUI;
 using QuavoTo;
-using GNResource;
 
 namespace QuavoTo {
     [ExecuteInEditMode]
