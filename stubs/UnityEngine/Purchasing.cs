@@ -1,0 +1,218 @@
+// Stand-in for Unity IAP (UnityEngine.Purchasing), the app store: products initialize as in Unity's fake store, every purchase fails as unpaid
+// unless a test's own call (StoreTestHooks.ApproveNextPurchase) approves one; ConfirmPendingPurchase records the confirmation.
+using System;
+using System.Collections.Generic;
+using Newtonsoft.Json.Linq;
+
+namespace UnityEngine.Purchasing
+{
+    public enum ProductType { Consumable, NonConsumable, Subscription }
+    public enum PurchaseProcessingResult { Complete, Pending }
+    public enum PurchaseFailureReason { PurchasingUnavailable, ExistingPurchasePending, ProductUnavailable, SignatureInvalid, UserCancelled, PaymentDeclined, DuplicateTransaction, Unknown }
+    public enum InitializationFailureReason { PurchasingUnavailable, NoProductsAvailable, AppNotKnown }
+
+    public interface IPurchasingModule { }
+    public interface IStoreExtension { }
+
+    public interface IAppleExtensions : IStoreExtension
+    {
+        void RestoreTransactions(Action<bool> callback);
+    }
+
+    public interface IExtensionProvider
+    {
+        T GetExtension<T>() where T : IStoreExtension;
+    }
+
+    public interface IStoreController
+    {
+        ProductCollection products { get; }
+        void InitiatePurchase(Product product);
+        void InitiatePurchase(string productId);
+        void ConfirmPendingPurchase(Product product);
+    }
+
+    public interface IStoreListener
+    {
+        void OnInitialized(IStoreController controller, IExtensionProvider extensions);
+        void OnInitializeFailed(InitializationFailureReason error);
+        PurchaseProcessingResult ProcessPurchase(PurchaseEventArgs e);
+        void OnPurchaseFailed(Product i, PurchaseFailureReason p);
+    }
+
+    public sealed class StandardPurchasingModule : IPurchasingModule
+    {
+        public static StandardPurchasingModule Instance() { return new StandardPurchasingModule(); }
+    }
+
+    public sealed class ProductDefinition
+    {
+        public ProductDefinition(string id, ProductType type) { this.id = id; this.type = type; }
+        public string id { get; private set; }
+        public string storeSpecificId { get { return id; } }
+        public ProductType type { get; private set; }
+    }
+
+    public sealed class ProductMetadata
+    {
+        public string localizedPriceString { get; internal set; }
+        public string localizedTitle { get; internal set; }
+        public string localizedDescription { get; internal set; }
+        public string isoCurrencyCode { get; internal set; }
+        public decimal localizedPrice { get; internal set; }
+    }
+
+    public sealed class Product
+    {
+        internal Product(ProductDefinition definition)
+        {
+            this.definition = definition;
+            metadata = new ProductMetadata
+            {
+                localizedPriceString = "$0.01",
+                localizedTitle = "Fake title for " + definition.id,
+                localizedDescription = "Fake description",
+                isoCurrencyCode = "USD",
+                localizedPrice = 0.01m,
+            };
+        }
+
+        public ProductDefinition definition { get; private set; }
+        public ProductMetadata metadata { get; private set; }
+        public bool availableToPurchase { get { return true; } }
+        public string transactionID { get; internal set; }
+        public string receipt { get; internal set; }
+        public bool hasReceipt { get { return !string.IsNullOrEmpty(receipt); } }
+    }
+
+    public sealed class ProductCollection
+    {
+        private readonly List<Product> m_Products;
+        internal ProductCollection(List<Product> products) { m_Products = products; }
+        public Product[] all { get { return m_Products.ToArray(); } }
+        public Product WithID(string id) { return m_Products.Find(p => p.definition.id == id); }
+    }
+
+    public sealed class PurchaseEventArgs
+    {
+        internal PurchaseEventArgs(Product product) { purchasedProduct = product; }
+        public Product purchasedProduct { get; private set; }
+    }
+
+    public sealed class ConfigurationBuilder
+    {
+        internal readonly List<ProductDefinition> m_Products = new List<ProductDefinition>();
+
+        public static ConfigurationBuilder Instance(IPurchasingModule first, params IPurchasingModule[] rest) { return new ConfigurationBuilder(); }
+
+        public HashSet<ProductDefinition> products { get { return new HashSet<ProductDefinition>(m_Products); } }
+
+        public ConfigurationBuilder AddProduct(string id, ProductType type)
+        {
+            if (m_Products.Find(p => p.id == id) == null) m_Products.Add(new ProductDefinition(id, type));
+            return this;
+        }
+    }
+
+    public static class UnityPurchasing
+    {
+        /// <summary>The store answers on the next frame: OnInitialized with the products asked for, or OnInitializeFailed if there are none.</summary>
+        public static void Initialize(IStoreListener listener, ConfigurationBuilder builder)
+        {
+            var store = new Store(listener, builder.m_Products);
+            Host.s_MainThread.Enqueue(() =>
+            {
+                if (builder.m_Products.Count == 0) listener.OnInitializeFailed(InitializationFailureReason.NoProductsAvailable);
+                else listener.OnInitialized(store, store);
+            });
+        }
+    }
+
+    /// <summary>What a test may do that a user does on the phone: pay for one purchase.</summary>
+    public static class StoreTestHooks
+    {
+        /// <summary>The next purchase of that product (any product if null) is paid: ProcessPurchase gets it with a receipt.</summary>
+        public static void ApproveNextPurchase(string productId = null) { Store.s_Approvals.Add(productId); }
+
+        /// <summary>Transaction ids of purchases finished by ConfirmPendingPurchase (or completed by ProcessPurchase).</summary>
+        public static IList<string> ConfirmedTransactions { get { return Store.s_Confirmed.AsReadOnly(); } }
+    }
+
+    internal sealed class Store : IStoreController, IExtensionProvider, IAppleExtensions
+    {
+        internal static readonly List<string> s_Approvals = new List<string>();
+        internal static readonly List<string> s_Confirmed = new List<string>();
+        private static int s_Transactions;
+        private readonly IStoreListener m_Listener;
+        private readonly ProductCollection m_Products;
+        private readonly List<Product> m_Pending = new List<Product>();
+
+        internal static void Reset()
+        {
+            s_Approvals.Clear();
+            s_Confirmed.Clear();
+            s_Transactions = 0;
+        }
+
+        internal Store(IStoreListener listener, List<ProductDefinition> definitions)
+        {
+            m_Listener = listener;
+            m_Products = new ProductCollection(definitions.ConvertAll(d => new Product(d)));
+        }
+
+        public ProductCollection products { get { return m_Products; } }
+
+        public void InitiatePurchase(string productId) { InitiatePurchase(m_Products.WithID(productId)); }
+
+        public void InitiatePurchase(Product product)
+        {
+            PurchaseFailureReason reason = PurchaseFailureReason.PaymentDeclined;
+            int approval = product == null ? -1 : s_Approvals.FindIndex(id => id == null || id == product.definition.id);
+            if (product == null || m_Products.WithID(product.definition.id) != product) reason = PurchaseFailureReason.ProductUnavailable;
+            else if (m_Pending.Contains(product)) reason = PurchaseFailureReason.ExistingPurchasePending;
+            else if (approval >= 0)
+            {
+                s_Approvals.RemoveAt(approval);
+                Pay(product);
+                Host.s_MainThread.Enqueue(() =>
+                {
+                    if (m_Listener.ProcessPurchase(new PurchaseEventArgs(product)) == PurchaseProcessingResult.Complete) s_Confirmed.Add(product.transactionID);
+                    else m_Pending.Add(product);
+                });
+                return;
+            }
+            Host.s_MainThread.Enqueue(() => m_Listener.OnPurchaseFailed(product, reason));
+        }
+
+        /// <summary>Gives the product a new transaction and a receipt in Unity IAP's unified form with a Google Play payload.</summary>
+        private static void Pay(Product product)
+        {
+            product.transactionID = "GPA.0000-0000-0000-" + (++s_Transactions).ToString("D5");
+            var purchase = new JObject
+            {
+                ["orderId"] = product.transactionID,
+                ["packageName"] = Application.identifier,
+                ["productId"] = product.definition.id,
+                ["purchaseTime"] = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds(),
+                ["purchaseState"] = 0,
+                ["purchaseToken"] = "token." + product.transactionID,
+            };
+            var payload = new JObject { ["json"] = purchase.ToString(Newtonsoft.Json.Formatting.None), ["signature"] = "" };
+            product.receipt = new JObject
+            {
+                ["Store"] = "GooglePlay",
+                ["TransactionID"] = product.transactionID,
+                ["Payload"] = payload.ToString(Newtonsoft.Json.Formatting.None),
+            }.ToString(Newtonsoft.Json.Formatting.None);
+        }
+
+        public void ConfirmPendingPurchase(Product product)
+        {
+            if (m_Pending.Remove(product)) s_Confirmed.Add(product.transactionID);
+        }
+
+        public T GetExtension<T>() where T : IStoreExtension { return (T)(object)this; }
+
+        public void RestoreTransactions(Action<bool> callback) { Host.s_MainThread.Enqueue(() => callback(true)); }
+    }
+}

@@ -1,0 +1,261 @@
+// Stand-in for UnityEngine.Resources: prefabs built from the prefab table (Prefabs.txt) as templates, serialized fields filled with blank placeholders.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.IO;
+using System.Reflection;
+
+namespace UnityEngine
+{
+    public static class Resources
+    {
+        /// <summary>"Prefabs/..." gives the prefab template from the table (null if absent); another path gives an image file of that name, else null.</summary>
+        public static Object Load(string path) { return Load(path, typeof(Object)); }
+
+        public static T Load<T>(string path) where T : Object { return Load(path, typeof(T)) as T; }
+
+        public static Object Load(string path, Type systemTypeInstance)
+        {
+            if (path.StartsWith("Prefabs/")) return Tables.Template(path.Substring("Prefabs/".Length));
+            string dir = Path.Combine(Tables.s_Dir, Path.GetDirectoryName(path) ?? "");
+            if (!Directory.Exists(dir)) return null;
+            foreach (string file in Directory.GetFiles(dir, Path.GetFileName(path) + ".*"))
+            {
+                string ext = Path.GetExtension(file).ToLowerInvariant();
+                if (ext != ".png" && ext != ".jpg" && ext != ".jpeg") continue;
+                var tex = new Texture2D(1, 1);
+                tex.LoadImage(File.ReadAllBytes(file));
+                tex.name = Path.GetFileNameWithoutExtension(file);
+                if (systemTypeInstance == typeof(Sprite)) return Sprite.Create(tex, new Rect(0f, 0f, tex.width, tex.height), new Vector2(0.5f, 0.5f));
+                return tex;
+            }
+            return null;
+        }
+
+        public static AsyncOperation UnloadUnusedAssets() { return new AsyncOperation { m_Done = true }; }
+    }
+
+    internal sealed class TableEntry
+    {
+        public string Name;
+        public readonly List<ComponentSpec> Components = new List<ComponentSpec>();
+    }
+
+    internal sealed class ComponentSpec
+    {
+        public string Type;
+        public readonly Dictionary<string, string[]> Prefabs = new Dictionary<string, string[]>();
+        public readonly Dictionary<string, List<string>> Extras = new Dictionary<string, List<string>>();
+    }
+
+    /// <summary>The prefab and scene tables, the prefab templates and the placeholder rules.</summary>
+    internal static class Tables
+    {
+        internal static string s_Dir = "";
+        internal static readonly Dictionary<string, TableEntry> s_Prefabs = new Dictionary<string, TableEntry>();
+        internal static readonly List<TableEntry> s_Scenes = new List<TableEntry>();
+        private static readonly Dictionary<string, GameObject> s_Templates = new Dictionary<string, GameObject>();
+        private static readonly Dictionary<string, Type> s_Types = new Dictionary<string, Type>();
+        private const int MaxDepth = 3;
+
+        internal static void Load(string dir)
+        {
+            s_Dir = dir;
+            s_Prefabs.Clear();
+            s_Scenes.Clear();
+            s_Templates.Clear();
+            s_Types.Clear();
+            foreach (TableEntry e in Parse(Path.Combine(dir, "Prefabs.txt"))) s_Prefabs[e.Name] = e;
+            s_Scenes.AddRange(Parse(Path.Combine(dir, "Scenes.txt")));
+        }
+
+        private static List<TableEntry> Parse(string file)
+        {
+            var result = new List<TableEntry>();
+            if (!File.Exists(file)) return result;
+            foreach (string raw in File.ReadAllLines(file))
+            {
+                string line = raw.Trim();
+                int colon = line.IndexOf(':');
+                if (line.Length == 0 || line.StartsWith("#") || colon < 0) continue;
+                var entry = new TableEntry { Name = line.Substring(0, colon).Trim() };
+                foreach (string token in line.Substring(colon + 1).Split(new[] { ' ', '\t' }, StringSplitOptions.RemoveEmptyEntries))
+                {
+                    int eq = token.IndexOf('='), plus = token.IndexOf('+');
+                    ComponentSpec last = entry.Components.Count > 0 ? entry.Components[entry.Components.Count - 1] : null;
+                    if (eq > 0 && last != null)
+                    {
+                        last.Prefabs[token.Substring(0, eq)] = token.Substring(eq + 1).Split(',');
+                    }
+                    else if (plus > 0 && last != null)
+                    {
+                        string field = token.Substring(0, plus);
+                        if (!last.Extras.ContainsKey(field)) last.Extras[field] = new List<string>();
+                        last.Extras[field].Add(token.Substring(plus + 1));
+                    }
+                    else
+                    {
+                        entry.Components.Add(new ComponentSpec { Type = token });
+                    }
+                }
+                result.Add(entry);
+            }
+            return result;
+        }
+
+        /// <summary>A component type by its simple name: the app's assembly first, then the engine, then other loaded assemblies.</summary>
+        internal static Type FindType(string name)
+        {
+            if (s_Types.Count == 0)
+            {
+                var assemblies = new List<Assembly>();
+                try { assemblies.Add(Assembly.Load("QuavoTo")); } catch (Exception) { }
+                assemblies.Add(typeof(Object).Assembly);
+                assemblies.AddRange(AppDomain.CurrentDomain.GetAssemblies());
+                foreach (Assembly asm in assemblies)
+                {
+                    Type[] types;
+                    try { types = asm.GetTypes(); } catch (ReflectionTypeLoadException e) { types = e.Types; }
+                    foreach (Type t in types)
+                    {
+                        if (t != null && typeof(Component).IsAssignableFrom(t) && !t.IsAbstract && !t.IsGenericTypeDefinition && !s_Types.ContainsKey(t.Name)) s_Types[t.Name] = t;
+                    }
+                }
+            }
+            Type found;
+            if (!s_Types.TryGetValue(name, out found)) Debug.LogError("Component type '" + name + "' named in the tables was not found.");
+            return found;
+        }
+
+        internal static GameObject Template(string path)
+        {
+            GameObject go;
+            if (s_Templates.TryGetValue(path, out go)) return go;
+            TableEntry entry;
+            if (!s_Prefabs.TryGetValue(path, out entry)) return null;
+            bool prev = Lifecycle.s_BuildingTemplate;
+            Lifecycle.s_BuildingTemplate = true;
+            try
+            {
+                go = new GameObject(path.Substring(path.LastIndexOf('/') + 1));
+                s_Templates[path] = go;
+                var made = new List<KeyValuePair<Component, ComponentSpec>>();
+                foreach (ComponentSpec spec in entry.Components)
+                {
+                    Type t = FindType(spec.Type);
+                    if (t != null) made.Add(new KeyValuePair<Component, ComponentSpec>(go.AddComponent(t), spec));
+                }
+                foreach (var p in made) Fill(p.Key, p.Value, 0);
+            }
+            finally
+            {
+                Lifecycle.s_BuildingTemplate = prev;
+            }
+            return go;
+        }
+
+        /// <summary>One root GameObject per component of the scene's line, named after the component; not yet in a scene.</summary>
+        internal static List<GameObject> BuildScene(TableEntry entry)
+        {
+            var roots = new List<GameObject>();
+            bool prev = Lifecycle.s_BuildingTemplate;
+            Lifecycle.s_BuildingTemplate = true;
+            try
+            {
+                foreach (ComponentSpec spec in entry.Components)
+                {
+                    Type t = FindType(spec.Type);
+                    if (t == null) continue;
+                    var go = new GameObject(spec.Type);
+                    Fill(go.AddComponent(t), spec, 0);
+                    roots.Add(go);
+                }
+            }
+            finally
+            {
+                Lifecycle.s_BuildingTemplate = prev;
+            }
+            return roots;
+        }
+
+        /// <summary>As Unity's deserialization leaves a serialized component: prefab references from the table, empty strings and
+        /// collections, and a blank placeholder for each null object reference declared in the app's classes.</summary>
+        private static void Fill(Component c, ComponentSpec spec, int depth)
+        {
+            c.OnCreatedFromTable();
+            for (Type t = c.GetType(); t != null && t.Assembly != typeof(Object).Assembly; t = t.BaseType)
+            {
+                foreach (FieldInfo f in t.GetFields(BindingFlags.DeclaredOnly | BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
+                {
+                    if (!Lifecycle.IsSerialized(f)) continue;
+                    string[] paths;
+                    if (spec != null && spec.Prefabs.TryGetValue(f.Name, out paths)) { f.SetValue(c, PrefabValue(f.FieldType, paths)); continue; }
+                    if (f.GetValue(c) != null) continue;
+                    Type ft = f.FieldType;
+                    List<string> extras = null;
+                    if (spec != null) spec.Extras.TryGetValue(f.Name, out extras);
+                    if (ft == typeof(string)) f.SetValue(c, "");
+                    else if (ft.IsArray) f.SetValue(c, Array.CreateInstance(ft.GetElementType(), 0));
+                    else if (Lifecycle.IsList(ft) || Lifecycle.IsSerializableClass(ft)) f.SetValue(c, Activator.CreateInstance(ft, true));
+                    else if (typeof(Object).IsAssignableFrom(ft) && depth <= MaxDepth) f.SetValue(c, Placeholder(c, f.Name, ft, extras, depth));
+                }
+            }
+        }
+
+        private static object Placeholder(Component owner, string name, Type type, List<string> extras, int depth)
+        {
+            if (type == typeof(Texture2D) || type == typeof(Texture)) return Texture2D.Blank();
+            if (type == typeof(Material)) return new Material(Shader.Find("Sprites/Default"));
+            if (type == typeof(Sprite)) return Sprite.Create(Texture2D.Blank(), new Rect(0f, 0f, 1f, 1f), new Vector2(0.5f, 0.5f));
+            bool isComponent = typeof(Component).IsAssignableFrom(type);
+            if (!isComponent && type != typeof(GameObject))
+            {
+                if (type.IsAbstract || type.GetConstructor(Type.EmptyTypes) == null) return null;
+                return Activator.CreateInstance(type);
+            }
+            if (type.IsAbstract || type == typeof(Component) || type == typeof(Behaviour) || type == typeof(MonoBehaviour)) return null;
+            var child = new GameObject(name);
+            child.m_Transform.SetParent(owner.transform, false);
+            object value = type == typeof(GameObject) ? child : typeof(Transform).IsAssignableFrom(type) ? (object)child.transform : AddFilled(child, type, depth);
+            if (extras != null)
+            {
+                foreach (string extra in extras)
+                {
+                    Type et = FindType(extra);
+                    if (et != null) AddFilled(child, et, depth);
+                }
+            }
+            return value;
+        }
+
+        private static Component AddFilled(GameObject go, Type type, int depth)
+        {
+            Component c = go.AddComponent(type);
+            Fill(c, null, depth + 1);
+            return c;
+        }
+
+        private static object PrefabValue(Type type, string[] paths)
+        {
+            if (type.IsArray || Lifecycle.IsList(type))
+            {
+                Type et = type.IsArray ? type.GetElementType() : type.GetGenericArguments()[0];
+                var items = new ArrayList();
+                foreach (string p in paths) items.Add(PrefabRef(et, p));
+                if (type.IsArray) return items.ToArray(et);
+                var list = (IList)Activator.CreateInstance(type);
+                foreach (object o in items) list.Add(o);
+                return list;
+            }
+            return PrefabRef(type, paths[0]);
+        }
+
+        private static object PrefabRef(Type type, string path)
+        {
+            GameObject t = Template(path);
+            if (t == null) { Debug.LogError("Prefab '" + path + "' named in the tables is not in Prefabs.txt."); return null; }
+            if (type.IsAssignableFrom(typeof(GameObject))) return t;
+            return typeof(Component).IsAssignableFrom(type) ? t.GetComponent(type) : null;
+        }
+    }
+}
