@@ -16,7 +16,7 @@ namespace UnityEngine
         internal static readonly List<WWW> s_InFlight = new List<WWW>();
         internal static readonly Queue<Action> s_MainThread = new Queue<Action>();
         internal static string s_Server;
-        private static double s_LastRequestEnd;
+        private static double s_LastActivity;
 
         /// <summary>What Debug.isDebugBuild answers: QUAVOTO_DEBUG=1 at Boot.</summary>
         public static bool DebugBuild { get; set; }
@@ -42,7 +42,7 @@ namespace UnityEngine
             GUIUtility.systemCopyBuffer = "";
             Purchasing.Store.Reset();
             Tables.Load(resourcesDir ?? Path.Combine(AppContext.BaseDirectory, "Resources"));
-            s_LastRequestEnd = Time.s_Realtime;
+            s_LastActivity = Time.s_Realtime;
             if (Tables.s_Scenes.Count > 0) SceneManager.Load(0, LoadSceneMode.Single);
         }
 
@@ -86,16 +86,20 @@ namespace UnityEngine
 
         internal static void Untrack(WWW w)
         {
-            lock (s_InFlight) { if (s_InFlight.Remove(w)) s_LastRequestEnd = Time.s_Realtime; }
+            lock (s_InFlight) { if (s_InFlight.Remove(w)) NoteActivity(); }
         }
 
-        /// <summary>No web request in flight, none ended in the last 3 virtual seconds, and no scene load pending.</summary>
+        /// <summary>A web request ended or a scene was loaded or unloaded: the app is busy for the next 3 virtual seconds.</summary>
+        internal static void NoteActivity() { s_LastActivity = Time.s_Realtime; }
+
+        /// <summary>No web request in flight and no scene load pending, and 3 virtual seconds passed since the last request ended
+        /// (or, since Boot, the last scene load or unload).</summary>
         public static bool IsIdle
         {
             get
             {
                 lock (s_InFlight) if (s_InFlight.Count > 0) return false;
-                return Time.s_Realtime - s_LastRequestEnd >= IdleSeconds - 1e-6 && !SceneManager.HasPending;
+                return Time.s_Realtime - s_LastActivity >= IdleSeconds - 1e-6 && !SceneManager.HasPending;
             }
         }
 

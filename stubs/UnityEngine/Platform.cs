@@ -1,4 +1,4 @@
-// Stand-in for the phone the player runs on: Time (virtual clock), Application, Screen (portrait 1080x1920), Input (the host's touches), clipboard, Android Java bridge.
+// Stand-in for the phone the player runs on: Time (virtual clock), Application, SystemInfo, Screen (portrait 1080x1920), Input (the host's touches), clipboard, Android Java bridge.
 using System;
 using System.Reflection;
 using System.Security.Cryptography;
@@ -59,6 +59,19 @@ namespace UnityEngine
             string id = new Guid(hash).ToString();
             Host.s_MainThread.Enqueue(() => delegateMethod(id, true, ""));
             return true;
+        }
+    }
+
+    public static class SystemInfo
+    {
+        public static string deviceModel { get { return "Google Pixel 7"; } }
+        public static string deviceName { get { return "Pixel 7"; } }
+        public static string operatingSystem { get { return "Android OS 13 / API-33"; } }
+
+        /// <summary>Stable for this data folder, like the phone's own id.</summary>
+        public static string deviceUniqueIdentifier
+        {
+            get { return Convert.ToHexString(MD5.HashData(Encoding.UTF8.GetBytes("device:" + Application.s_PersistentDataPath))).ToLowerInvariant(); }
         }
     }
 

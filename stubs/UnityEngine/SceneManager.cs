@@ -148,6 +148,7 @@ namespace UnityEngine.SceneManagement
             s_Loaded.Add(data);
             if (s_Active == null || mode == LoadSceneMode.Single) s_Active = data;
             foreach (GameObject root in roots) Lifecycle.Activate(root);
+            Host.NoteActivity();
             sceneLoaded?.Invoke(new Scene(data), mode);
         }
 
@@ -158,6 +159,7 @@ namespace UnityEngine.SceneManagement
             s.m_Loaded = false;
             s_Loaded.Remove(s);
             if (s_Active == s) s_Active = s_Loaded.Count > 0 ? s_Loaded[0] : null;
+            Host.NoteActivity();
             sceneUnloaded?.Invoke(new Scene(s));
         }
     }
