@@ -64,7 +64,7 @@ namespace UnityEngine
             Time.Advance(FrameTime);
         }
 
-        private static void Run(Action a)
+        internal static void Run(Action a)
         {
             try { a(); } catch (Exception e) { Debug.LogException(e); }
         }

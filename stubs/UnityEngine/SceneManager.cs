@@ -149,7 +149,7 @@ namespace UnityEngine.SceneManagement
             if (s_Active == null || mode == LoadSceneMode.Single) s_Active = data;
             foreach (GameObject root in roots) Lifecycle.Activate(root);
             Host.NoteActivity();
-            sceneLoaded?.Invoke(new Scene(data), mode);
+            if (sceneLoaded != null) Host.Run(() => sceneLoaded(new Scene(data), mode));
         }
 
         internal static void UnloadNow(SceneData s)
@@ -160,7 +160,7 @@ namespace UnityEngine.SceneManagement
             s_Loaded.Remove(s);
             if (s_Active == s) s_Active = s_Loaded.Count > 0 ? s_Loaded[0] : null;
             Host.NoteActivity();
-            sceneUnloaded?.Invoke(new Scene(s));
+            if (sceneUnloaded != null) Host.Run(() => sceneUnloaded(new Scene(s)));
         }
     }
 }

@@ -31,7 +31,7 @@ namespace UnityEngine
 
     public sealed class WWW : CustomYieldInstruction, IDisposable
     {
-        private static readonly HttpClient s_Client = new HttpClient { Timeout = TimeSpan.FromSeconds(30) };
+        private static readonly HttpClient s_Client = new HttpClient(new HttpClientHandler { UseProxy = false }) { Timeout = TimeSpan.FromSeconds(30) };
         private readonly CancellationTokenSource m_Cancel = new CancellationTokenSource();
         private readonly Task m_Task;
         private byte[] m_Bytes = new byte[0];
