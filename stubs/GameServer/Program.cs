@@ -1,8 +1,19 @@
-// Stand-in for the game server (placeholder until the server is written).
+// Game server stand-in: the console start; the port is the first argument (default 8086).
+using System;
+using System.Threading;
+
 namespace GameServer
 {
     public static class Program
     {
-        public static int Main(string[] args) { return 0; }
+        public static int Main(string[] args)
+        {
+            var port = args.Length > 0 ? int.Parse(args[0]) : 8086;
+            var server = new Server(port);
+            server.Start();
+            Console.Error.WriteLine("game server stand-in on http://127.0.0.1:" + port + "/");
+            Thread.Sleep(Timeout.Infinite);
+            return 0;
+        }
     }
 }

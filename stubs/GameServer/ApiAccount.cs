@@ -1,0 +1,200 @@
+// Game server stand-in: API ids of the account and the master data (login, status, languages, top page, search, favorites...).
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace GameServer
+{
+    public partial class Api
+    {
+        // 050001
+        object Status()
+        {
+            var u = m_User;
+            return new
+            {
+                point = u.Point, ticket = u.Ticket, ruby = u.Ruby, lang = u.Lang,
+                free_ticket_time_stamp = u.FreeTicketTimeStamp, email = u.Email, identifier = u.Identifier,
+            };
+        }
+
+        object DramaMap(Drama d)
+        {
+            return new
+            {
+                drama_id = d.DramaId, version = d.Version, serial = d.Serial, title = d.Title, package_name = d.PackageName,
+                comment = d.Comment, desc = d.Desc, drama_type_id = d.DramaTypeId,
+                episode_list = d.Episodes.Select(e => new
+                {
+                    drama_id = d.DramaId, episode_id = e.EpisodeId, key = e.Key, title = e.Title, desc = e.Desc,
+                    story_id = e.StoryId, episode_type = e.EpisodeType, chapter_num = e.Chapters.Count,
+                }).ToList(),
+                manifest_list = d.Manifests.Where(m => m.Serial == d.Serial).Select(m => ManifestMap(d, m)).ToList(),
+            };
+        }
+
+        object ManifestMap(Drama d, Manifest m)
+        {
+            return new
+            {
+                drama_id = d.DramaId, serial = m.Serial, version = m.Version, hash = m.Hash, key = m.Key,
+                url = m_Base + "/manifests/" + d.PackageName + "/" + m.Serial,
+            };
+        }
+
+        // 010001: the daily login bonus, and recommendations only before any story progress (they open the tutorial)
+        Func<object> Login()
+        {
+            int ticket = 0, ruby = 0;
+            var today = DateTimeOffset.FromUnixTimeSeconds(m_Now).ToString("yyyy-MM-dd");
+            if (m_User.LastBonusDay != today)
+            {
+                m_User.LastBonusDay = today;
+                ticket = m_Data.Rules.LoginBonusTicket;
+                ruby = m_Data.Rules.LoginBonusRuby;
+                m_User.Ticket += ticket;
+                m_User.Ruby += ruby;
+            }
+            var recommend = m_User.Saves.Count == 0 && m_User.Completed.Count == 0 ? m_Data.Top.Recommend : new List<Recommend>();
+            return () => new
+            {
+                drama_list = recommend.Select(x => new { title = x.Title, dmd = DramaMap(FindDrama(x.DramaId)) }).ToList(),
+                bonus = new { ticket, ruby },
+            };
+        }
+
+        // 020004
+        Func<object> TopList()
+        {
+            return () => new
+            {
+                drama_group = m_Data.Top.Groups.Select(g => new
+                {
+                    name = g.Name, type = g.Type,
+                    banner_list = g.Banners.Select(b => new { dr = b.Dr, ep = b.Ep, thumb = b.Thumb }).ToList(),
+                }).ToList(),
+                dmd_list = m_Data.Dramas.Select(DramaMap).ToList(),
+            };
+        }
+
+        // 070001
+        object Languages()
+        {
+            return m_Data.Languages.Select(l => new { id = l.Id, title = l.Title, version = l.Version }).ToList();
+        }
+
+        Language FindLanguage(Dictionary<object, object> r)
+        {
+            var id = Int(r, "language_id");
+            return m_Data.Languages.Find(l => l.Id == id) ?? throw Refuse("no language " + id);
+        }
+
+        // 070002
+        Func<object> I18n(Dictionary<object, object> r)
+        {
+            var l = FindLanguage(r);
+            return () => new { language_id = l.Id, version = l.Version, i18n = l.I18n.Select(p => new[] { p.Key, p.Value }).ToList() };
+        }
+
+        // 050007
+        Func<object> SelectLanguage(Dictionary<object, object> r)
+        {
+            m_User.Lang = FindLanguage(r).Id;
+            return Ack;
+        }
+
+        // 020001
+        Func<object> ProductPage(Dictionary<object, object> r)
+        {
+            var d = FindDrama(Int(r, "drama_id"));
+            return () => DramaMap(d);
+        }
+
+        // 020005: dramas whose title holds every word of the keyword, ignoring case; the list sits in a one-element array
+        Func<object> Search(Dictionary<object, object> r)
+        {
+            var words = Str(r, "keyword").Split((char[])null, StringSplitOptions.RemoveEmptyEntries);
+            var found = m_Data.Dramas.Where(d => words.Length > 0 && words.All(w => d.Title.Contains(w, StringComparison.OrdinalIgnoreCase)));
+            return () => new object[]
+            {
+                found.Select(d => new { drama_id = d.DramaId, title = d.Title, comment = d.Comment, new_flg = d.NewFlg, package_name = d.PackageName }).ToList(),
+            };
+        }
+
+        // 020006
+        Func<object> SetFavorite(Dictionary<object, object> r)
+        {
+            var d = FindDrama(Int(r, "drama_id"));
+            switch (Int(r, "favorite_flg"))
+            {
+                case 0: m_User.Favorites.Remove(d.DramaId); break;
+                case 1: m_User.Favorites.Add(d.DramaId); break;
+                default: throw Refuse("favorite_flg must be 0 or 1");
+            }
+            return Ack;
+        }
+
+        // 050003
+        object Favorites()
+        {
+            return m_User.Favorites.ToList();
+        }
+
+        // 050011
+        Func<object> Refill()
+        {
+            var refilled = m_User.ClaimRefill(m_Data.Rules, m_Now);
+            return () => refilled;
+        }
+
+        // 050010
+        Func<object> TimeStamps(Dictionary<object, object> r)
+        {
+            foreach (var name in new[] { "last_login", "last_ticket_consumed", "last_local_purchase", "last_remote_purchase" })
+            {
+                if (Bool(r, name))
+                {
+                    m_User.TimeStamps[name] = m_Now;
+                }
+            }
+            return Ack;
+        }
+
+        // 050012: [ok, message]; a bad or taken address is answered, not refused
+        Func<object> UpdateEmail(Dictionary<object, object> r)
+        {
+            var email = Str(r, "email").Trim();
+            var at = email.IndexOf('@');
+            var message = "";
+            if (at < 1 || at == email.Length - 1 || email.Contains(' '))
+            {
+                message = "This is not an e-mail address.";
+            }
+            else if (m_Users.Values.Any(u => u.Username != m_User.Username && string.Equals(u.Email, email, StringComparison.OrdinalIgnoreCase)))
+            {
+                message = "This address is already in use.";
+            }
+            else
+            {
+                m_User.Email = email;
+            }
+            return () => new object[] { message == "", message };
+        }
+
+        // 090001
+        Func<object> Subscribe(Dictionary<object, object> r)
+        {
+            var key = Str(r, "key");
+            Str(r, "token");
+            if (Bool(r, "regist"))
+            {
+                m_User.Topics.Add(key);
+            }
+            else
+            {
+                m_User.Topics.Remove(key);
+            }
+            return Ack;
+        }
+    }
+}

@@ -1,0 +1,89 @@
+// Game server stand-in: API ids of the shop (products, exchange, store receipts, local products).
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Newtonsoft.Json.Linq;
+
+namespace GameServer
+{
+    public partial class Api
+    {
+        // 060001, always with the exchange products (060002), which the app reads next to it
+        Func<object> ShopProducts()
+        {
+            m_Out["060002"] = () => m_Data.Shop.Exchange.Select(x => new
+            {
+                asset_id = x.AssetId, asset_group_id = x.AssetGroupId, asset_num = x.AssetNum,
+                ex_asset_group_id = x.ExAssetGroupId, ex_asset_num = x.ExAssetNum, title = x.Title, desc = x.Desc,
+            }).ToList();
+            return () => m_Data.Shop.Products
+                .Select(p => new object[] { p.ShopProductId, p.AssetGroupId, p.Title, p.Desc, p.Sku, p.Price, p.Num, p.Bonus, p.DealFlg }).ToList();
+        }
+
+        // 060004: pay the product's price (points) for its goods
+        Func<object> Exchange(Dictionary<object, object> r)
+        {
+            int group = Int(r, "exchange_asset_group_id"), price = Int(r, "exchange_asset_num");
+            int assetId = Int(r, "asset_id"), num = Int(r, "asset_num");
+            var product = m_Data.Shop.Exchange.Find(x => x.ExAssetGroupId == group && x.ExAssetNum == price && x.AssetId == assetId && x.AssetNum == num)
+                ?? throw Refuse("no such exchange product");
+            m_User.Pay(group, price);
+            m_User.Balance(product.AssetGroupId) += num;
+            return Ack;
+        }
+
+        // 060006 (and the iOS 060005): the accepted receipt is the app-store stand-in's test one, a JSON object
+        // {"Store": ..., "TransactionID": "<unique>", "ProductID": "<sku>", "Payload": "test-paid"};
+        // it grants the product's num + bonus once and answers [TransactionID].
+        Func<object> Purchase(Dictionary<object, object> r)
+        {
+            var receipt = JObject.Parse(Str(r, "receipt"));
+            Func<string, string> field = name => (string)receipt.GetValue(name, StringComparison.OrdinalIgnoreCase);
+            var transactionId = field("TransactionID");
+            if (field("Payload") != "test-paid" || string.IsNullOrEmpty(transactionId)
+                || m_Transactions.Contains(transactionId) || m_NewTransactions.Contains(transactionId))
+            {
+                throw Refuse("receipt not accepted");
+            }
+            var product = m_Data.Shop.Products.Find(p => p.Sku == field("ProductID")) ?? throw Refuse("no product " + field("ProductID"));
+            m_User.Balance(product.AssetGroupId) += product.Num + product.Bonus;
+            m_NewTransactions.Add(transactionId);
+            return () => new[] { transactionId };
+        }
+
+        object LocalMap(LocalProduct p)
+        {
+            int owned;
+            m_User.LocalProducts.TryGetValue(p.Id, out owned);
+            return new object[] { p.Id, p.Key, p.TypeId, p.DramaId, p.EpisodeId, p.ChapterId, p.Rubies, p.Tickets, owned };
+        }
+
+        // 080001: the drama's local products, narrowed by any non-zero episode, type or chapter given
+        Func<object> LocalProducts(Dictionary<object, object> r)
+        {
+            var dramaId = FindDrama(Int(r, "drama_id")).DramaId;
+            int episodeId = IntOr(r, "episode_id", 0), typeId = IntOr(r, "type_id", 0), chapterId = IntOr(r, "chapter_id", 0);
+            return () => m_Data.Shop.Local
+                .Where(p => p.DramaId == dramaId && (episodeId == 0 || p.EpisodeId == episodeId)
+                    && (typeId == 0 || p.TypeId == typeId) && (chapterId == 0 || p.ChapterId == chapterId))
+                .Select(LocalMap).ToList();
+        }
+
+        // 080002: buy product_num of a local product for its rubies and tickets
+        Func<object> LocalPurchase(Dictionary<object, object> r)
+        {
+            var key = Str(r, "product_key");
+            int dramaId = Int(r, "drama_id"), episodeId = Int(r, "episode_id"), chapterId = Int(r, "chapter_id"), num = Int(r, "product_num");
+            var product = m_Data.Shop.Local.Find(p => p.Key == key && p.DramaId == dramaId && p.EpisodeId == episodeId && p.ChapterId == chapterId)
+                ?? throw Refuse("no local product " + key);
+            if (num < 1)
+            {
+                throw Refuse("product_num must be positive");
+            }
+            m_User.Pay(2, product.Rubies * num);
+            m_User.Pay(3, product.Tickets * num);
+            m_User.LocalProducts[product.Id] = m_User.LocalProducts.GetValueOrDefault(product.Id) + num;
+            return Ack;
+        }
+    }
+}
