@@ -32,20 +32,28 @@ namespace GameServer
             return Ack;
         }
 
-        // 060006 (and the iOS 060005): the accepted receipt is the app-store stand-in's test one, a JSON object
-        // {"Store": ..., "TransactionID": "<unique>", "ProductID": "<sku>", "Payload": "test-paid"};
-        // it grants the product's num + bonus once and answers [TransactionID].
+        // 060006 (and the iOS 060005): a receipt in Unity IAP's form {"Store", "TransactionID", "Payload"} from the
+        // app-store stand-in, either the test one {"TransactionID": "<unique>", "ProductID": "<sku>", "Payload": "test-paid"}
+        // or a Google Play one whose Payload {"json": "{orderId = TransactionID, productId, purchaseState 0...}"} says paid.
+        // A new transaction grants the product's num + bonus once and is answered [TransactionID]; anything else is refused.
         Func<object> Purchase(Dictionary<object, object> r)
         {
             var receipt = JObject.Parse(Str(r, "receipt"));
-            Func<string, string> field = name => (string)receipt.GetValue(name, StringComparison.OrdinalIgnoreCase);
-            var transactionId = field("TransactionID");
-            if (field("Payload") != "test-paid" || string.IsNullOrEmpty(transactionId)
-                || m_Transactions.Contains(transactionId) || m_NewTransactions.Contains(transactionId))
+            string transactionId = (string)receipt["TransactionID"], payload = (string)receipt["Payload"], sku = (string)receipt["ProductID"];
+            if (payload != "test-paid")
             {
-                throw Refuse("receipt not accepted");
+                var purchase = JObject.Parse((string)JObject.Parse(payload)["json"]);
+                if ((string)purchase["orderId"] != transactionId || (int?)purchase["purchaseState"] != 0)
+                {
+                    throw Refuse("receipt not paid");
+                }
+                sku = (string)purchase["productId"];
             }
-            var product = m_Data.Shop.Products.Find(p => p.Sku == field("ProductID")) ?? throw Refuse("no product " + field("ProductID"));
+            if (string.IsNullOrEmpty(transactionId) || m_Transactions.Contains(transactionId) || m_NewTransactions.Contains(transactionId))
+            {
+                throw Refuse("transaction " + transactionId + " not accepted");
+            }
+            var product = m_Data.Shop.Products.Find(p => p.Sku == sku) ?? throw Refuse("no product " + sku);
             m_User.Balance(product.AssetGroupId) += product.Num + product.Bonus;
             m_NewTransactions.Add(transactionId);
             return () => new[] { transactionId };
