@@ -142,7 +142,6 @@ namespace UnityEngine.Purchasing
     {
         internal static readonly List<string> s_Approvals = new List<string>();
         internal static readonly List<string> s_Confirmed = new List<string>();
-        private static int s_Transactions;
         private readonly IStoreListener m_Listener;
         private readonly ProductCollection m_Products;
         private readonly List<Product> m_Pending = new List<Product>();
@@ -151,7 +150,6 @@ namespace UnityEngine.Purchasing
         {
             s_Approvals.Clear();
             s_Confirmed.Clear();
-            s_Transactions = 0;
         }
 
         internal Store(IStoreListener listener, List<ProductDefinition> definitions)
@@ -184,10 +182,10 @@ namespace UnityEngine.Purchasing
             Host.s_MainThread.Enqueue(() => m_Listener.OnPurchaseFailed(product, reason));
         }
 
-        /// <summary>Gives the product a new transaction and a receipt in Unity IAP's unified form with a Google Play payload.</summary>
+        /// <summary>Gives the product a new (unique) transaction and a receipt in Unity IAP's unified form with a Google Play payload.</summary>
         private static void Pay(Product product)
         {
-            product.transactionID = "GPA.0000-0000-0000-" + (++s_Transactions).ToString("D5");
+            product.transactionID = "GPA." + Guid.NewGuid().ToString("D").ToUpperInvariant();
             var purchase = new JObject
             {
                 ["orderId"] = product.transactionID,

@@ -196,7 +196,7 @@ namespace UnityEngine
                     if (spec != null) spec.Extras.TryGetValue(f.Name, out extras);
                     if (ft == typeof(string)) f.SetValue(c, "");
                     else if (ft.IsArray) f.SetValue(c, Array.CreateInstance(ft.GetElementType(), 0));
-                    else if (Lifecycle.IsList(ft) || Lifecycle.IsSerializableClass(ft)) f.SetValue(c, Activator.CreateInstance(ft, true));
+                    else if (Lifecycle.IsList(ft) || (Lifecycle.IsSerializableClass(ft) && ft.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null)) f.SetValue(c, Activator.CreateInstance(ft, true));
                     else if (typeof(Object).IsAssignableFrom(ft) && depth <= MaxDepth) f.SetValue(c, Placeholder(c, f.Name, ft, extras, depth));
                 }
             }
