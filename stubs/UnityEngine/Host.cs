@@ -44,6 +44,7 @@ namespace UnityEngine
             Tables.Load(resourcesDir ?? Path.Combine(AppContext.BaseDirectory, "Resources"));
             s_LastActivity = Time.s_Realtime;
             if (Tables.s_Scenes.Count > 0) SceneManager.Load(0, LoadSceneMode.Single);
+            Lifecycle.ProcessDestroys();
         }
 
         /// <summary>One frame: queued loads, Start for new scripts, Update, coroutines, LateUpdate, end-of-frame coroutines, destroys;
@@ -52,7 +53,7 @@ namespace UnityEngine
         {
             Time.s_FrameCount++;
             Input.BeginFrame();
-            while (s_MainThread.Count > 0) Run(s_MainThread.Dequeue());
+            for (int n = s_MainThread.Count; n > 0; n--) Run(s_MainThread.Dequeue());
             SceneManager.ProcessPending();
             Lifecycle.RunStarts();
             Lifecycle.RunUpdates("Update");
