@@ -103,17 +103,24 @@ namespace UnityEngine
             return result;
         }
 
-        /// <summary>A component type by its simple name: the app's assembly first, then the engine, then other loaded assemblies.</summary>
+        /// <summary>A component type by its simple name: the app's assembly first, then the engine, then other loaded assemblies (the app's references loaded).</summary>
         internal static Type FindType(string name)
         {
             if (s_Types.Count == 0)
             {
                 var assemblies = new List<Assembly>();
-                try { assemblies.Add(Assembly.Load("QuavoTo")); } catch (Exception) { }
+                try
+                {
+                    Assembly app = Assembly.Load("QuavoTo");
+                    assemblies.Add(app);
+                    foreach (AssemblyName n in app.GetReferencedAssemblies()) Assembly.Load(n);
+                }
+                catch (Exception) { }
                 assemblies.Add(typeof(Object).Assembly);
                 assemblies.AddRange(AppDomain.CurrentDomain.GetAssemblies());
                 foreach (Assembly asm in assemblies)
                 {
+                    if (asm != typeof(Object).Assembly && Array.Find(asm.GetReferencedAssemblies(), n => n.Name == "UnityEngine") == null) continue;
                     Type[] types;
                     try { types = asm.GetTypes(); } catch (ReflectionTypeLoadException e) { types = e.Types; }
                     foreach (Type t in types)
