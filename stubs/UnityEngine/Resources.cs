@@ -190,11 +190,14 @@ namespace UnityEngine
         private static void Fill(Component c, ComponentSpec spec, int depth)
         {
             c.OnCreatedFromTable();
+            var named = new HashSet<string>();
+            if (spec != null) { named.UnionWith(spec.Prefabs.Keys); named.UnionWith(spec.Extras.Keys); }
             for (Type t = c.GetType(); t != null && t.Assembly != typeof(Object).Assembly; t = t.BaseType)
             {
                 foreach (FieldInfo f in t.GetFields(BindingFlags.DeclaredOnly | BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
                 {
                     if (!Lifecycle.IsSerialized(f)) continue;
+                    named.Remove(f.Name);
                     string[] paths;
                     if (spec != null && spec.Prefabs.TryGetValue(f.Name, out paths)) { f.SetValue(c, PrefabValue(f.FieldType, paths)); continue; }
                     if (f.GetValue(c) != null) continue;
@@ -207,6 +210,7 @@ namespace UnityEngine
                     else if (typeof(Object).IsAssignableFrom(ft) && depth <= MaxDepth) f.SetValue(c, Placeholder(c, f.Name, ft, extras, depth));
                 }
             }
+            foreach (string n in named) Debug.LogError("The tables name a field '" + n + "' that " + c.GetType().Name + " does not serialize.");
         }
 
         private static object Placeholder(Component owner, string name, Type type, List<string> extras, int depth)
