@@ -1,4 +1,0 @@
-// Stand-in for MsgPack.Cli (placeholder until written).
-namespace MsgPack
-{
-}
