@@ -1,0 +1,7 @@
+namespace QuavoTo
+{
+    public class GNUIModal : GNUIBase
+    {
+        public bool HideOtherModals = false;
+    }
+}
