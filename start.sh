@@ -4,7 +4,7 @@ set -e
 cd "$(dirname "$0")"
 port=${QUAVOTO_PORT:-8086}
 dotnet build QuavoTo.sln -v q -nologo >&2
-dotnet stubs/GameServer/bin/Debug/net10.0/GameServer.dll "$port" >&2 &
+mkdir -p "${QUAVOTO_DATA:-$HOME/.quavoto}"; dotnet stubs/GameServer/bin/Debug/net10.0/GameServer.dll "$port" "${QUAVOTO_DATA:-$HOME/.quavoto}/server-state.json" >&2 &
 server=$!
 trap 'kill $server 2>/dev/null' EXIT
 export QUAVOTO_SERVER=${QUAVOTO_SERVER:-http://127.0.0.1:$port}

@@ -15,7 +15,7 @@ namespace GameServer
 
         readonly GameData m_Data;
         readonly Dictionary<string, User> m_Users;      // by username
-        readonly HashSet<string> m_Transactions = new HashSet<string>();
+        readonly HashSet<string> m_Transactions;        // store transaction ids already granted
 
         // the batch being run: a working copy of the user, committed only if every sub-request succeeds
         User m_User;
@@ -24,10 +24,11 @@ namespace GameServer
         Dictionary<string, Func<object>> m_Out;
         List<string> m_NewTransactions;
 
-        public Api(GameData data, Dictionary<string, User> users)
+        public Api(GameData data, Dictionary<string, User> users, HashSet<string> transactions)
         {
             m_Data = data;
             m_Users = users;
+            m_Transactions = transactions;
         }
 
         // Returns the answer (a map keyed by id), or null when the batch is refused; then nothing changes.

@@ -42,7 +42,8 @@ namespace GameServer
             };
         }
 
-        // 010001: the daily login bonus, and recommendations only before any story progress (they open the tutorial)
+        // 010001: the daily login bonus; recommendations (they open the tutorial) only when the rules say so, and
+        // then only before any story progress
         Func<object> Login()
         {
             int ticket = 0, ruby = 0;
@@ -55,7 +56,7 @@ namespace GameServer
                 m_User.Ticket += ticket;
                 m_User.Ruby += ruby;
             }
-            var recommend = m_User.Saves.Count == 0 && m_User.Completed.Count == 0 ? m_Data.Top.Recommend : new List<Recommend>();
+            var recommend = m_Data.Rules.Recommend && m_User.Saves.Count == 0 && m_User.Completed.Count == 0 ? m_Data.Top.Recommend : new List<Recommend>();
             return () => new
             {
                 drama_list = recommend.Select(x => new { title = x.Title, dmd = DramaMap(FindDrama(x.DramaId)) }).ToList(),

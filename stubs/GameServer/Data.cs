@@ -104,6 +104,7 @@ namespace GameServer
         public int FreeTicketMax, FreeTicketInterval;   // free tickets refill one per interval (s) up to max
         public int LoginBonusTicket, LoginBonusRuby;    // once per UTC day
         public int ChapterPoint;                        // points for the first completion of a chapter
+        public bool Recommend;                          // 010001 sends recommendations (the tutorial); QUAVOTO_RECOMMEND=1 turns it on
     }
 
     public class GameData
@@ -135,6 +136,7 @@ namespace GameServer
         {
             Dir = dir;
             Rules = Read<Rules>("rules.json");
+            Rules.Recommend |= Environment.GetEnvironmentVariable("QUAVOTO_RECOMMEND") == "1";
             Languages = Read<List<Language>>("languages.json");
             Dramas = Read<List<Drama>>("dramas.json");
             Top = Read<Top>("top.json");

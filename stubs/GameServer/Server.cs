@@ -1,7 +1,8 @@
 // Game server stand-in: the HTTP host (HttpListener): POST /oauth/token, POST /api, and GET of the files the app downloads.
 //
 // Data folder (dataDir, by default <output>/data):
-//   rules.json      starting balances, free-ticket refill (cap, interval), daily login bonus, points per finished chapter
+//   rules.json      starting balances, free-ticket refill (cap, interval), daily login bonus, points per finished chapter,
+//                   whether 010001 recommends (QUAVOTO_RECOMMEND=1 turns it on for a run)
 //   languages.json  languages and their i18n strings (070001, 070002)
 //   dramas.json     dramas > episodes > chapters (unlock_at, read-ahead ruby, bonus_ruby); an episode's story_id is its position
 //   top.json        top-page drama groups (020004) and the tutorial recommendations (010001)
@@ -12,6 +13,8 @@
 //   assets/<package>/<path>           the asset that the manifest lists under that path, served at /assets/<package>/<hash>;
 //                                     its hash is the MD5 of the file, written into the served manifest
 // Every file served carries x-amz-meta-customhash, the lowercase hex MD5 of the body.
+// The users and store transactions live in memory; with a statePath they are read from that JSON file at Start
+// and written back to it after every change (access tokens are not kept: the app signs in again).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -30,19 +33,27 @@ namespace GameServer
         readonly HttpListener m_Listener = new HttpListener();
         readonly GameData m_Data;
         readonly Api m_Api;
-        readonly Dictionary<string, User> m_Users = new Dictionary<string, User>();    // by username
+        readonly State m_State = new State();
+        readonly string m_StatePath;
+        string m_Saved;     // the state as the file last held it
         readonly Dictionary<string, string> m_Tokens = new Dictionary<string, string>();  // access token -> username
         readonly object m_Lock = new object();
 
-        public Server(int port, string dataDir = null)
+        public Server(int port, string dataDir = null, string statePath = null)
         {
             m_Data = new GameData(dataDir ?? Path.Combine(AppContext.BaseDirectory, "data"));
-            m_Api = new Api(m_Data, m_Users);
+            m_Api = new Api(m_Data, m_State.Users, m_State.Transactions);
+            m_StatePath = statePath;
             m_Listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
         }
 
         public void Start()
         {
+            if (m_StatePath != null && File.Exists(m_StatePath))
+            {
+                m_Saved = File.ReadAllText(m_StatePath);
+                JsonConvert.PopulateObject(m_Saved, m_State);
+            }
             m_Listener.Start();
             Task.Run(Listen);
         }
@@ -120,6 +131,18 @@ namespace GameServer
             Send(request, response, Encoding.UTF8.GetBytes(JsonConvert.SerializeObject(value)), "application/json");
         }
 
+        // when the state changed: written to a temporary file, then moved over the state file
+        void SaveState()
+        {
+            var json = m_StatePath == null ? null : JsonConvert.SerializeObject(m_State);
+            if (json != m_Saved)
+            {
+                File.WriteAllText(m_StatePath + ".tmp", json);
+                File.Move(m_StatePath + ".tmp", m_StatePath, true);
+                m_Saved = json;
+            }
+        }
+
         static string NewToken()
         {
             return Convert.ToHexString(RandomNumberGenerator.GetBytes(20)).ToLowerInvariant();
@@ -149,16 +172,17 @@ namespace GameServer
             lock (m_Lock)
             {
                 User user;
-                if (!m_Users.TryGetValue(username, out user))
+                if (!m_State.Users.TryGetValue(username, out user))
                 {
                     var rules = m_Data.Rules;
                     user = new User
                     {
-                        Identifier = "U" + (m_Users.Count + 1).ToString("D6"), Username = username, Password = password,
+                        Identifier = "U" + (m_State.Users.Count + 1).ToString("D6"), Username = username, Password = password,
                         Ticket = rules.StartTicket, Ruby = rules.StartRuby, Point = rules.StartPoint, Lang = m_Data.Languages[0].Id,
                     };
                     user.SettleRefill(rules, DateTimeOffset.UtcNow.ToUnixTimeSeconds());
-                    m_Users[username] = user;
+                    m_State.Users[username] = user;
+                    SaveState();
                 }
                 else if (user.Password != password)
                 {
@@ -183,8 +207,9 @@ namespace GameServer
                 string username;
                 if (authorization.StartsWith("Bearer ") && m_Tokens.TryGetValue(authorization.Substring(7), out username))
                 {
-                    answer = m_Api.Run(m_Users[username], body.ToArray(), request.Url.GetLeftPart(UriPartial.Authority));
+                    answer = m_Api.Run(m_State.Users[username], body.ToArray(), request.Url.GetLeftPart(UriPartial.Authority));
                     status = answer == null ? 2 : 1;
+                    SaveState();
                 }
             }
             response.AddHeader("X-Status", status.ToString());

@@ -1,4 +1,4 @@
-// Game server stand-in: one user's state (balances, language, saves, nicknames, favorites...), kept in memory.
+// Game server stand-in: one user's state (balances, language, saves, nicknames, favorites...), and the whole server state.
 using System;
 using System.Collections.Generic;
 using Newtonsoft.Json;
@@ -11,6 +11,13 @@ namespace GameServer
         public int Finished;            // highest chapter of this save whose end was reported
         public bool Restart;            // the next 050005 answers command_id 0 once (restart from the chapter start)
         public string Version = "", LastPlayedAt = "", Data = "";
+    }
+
+    // what the state file holds
+    public class State
+    {
+        public Dictionary<string, User> Users = new Dictionary<string, User>();    // by username
+        public HashSet<string> Transactions = new HashSet<string>();             // store transaction ids already granted
     }
 
     public class User
