@@ -148,7 +148,8 @@ namespace UnityEngine.SceneManagement
             s_Loaded.Add(data);
             if (s_Active == null || mode == LoadSceneMode.Single) s_Active = data;
             foreach (GameObject root in roots) Lifecycle.Activate(root);
-            sceneLoaded?.Invoke(new Scene(data), mode);
+            Host.NoteActivity();
+            if (sceneLoaded != null) Host.Run(() => sceneLoaded(new Scene(data), mode));
         }
 
         internal static void UnloadNow(SceneData s)
@@ -158,7 +159,8 @@ namespace UnityEngine.SceneManagement
             s.m_Loaded = false;
             s_Loaded.Remove(s);
             if (s_Active == s) s_Active = s_Loaded.Count > 0 ? s_Loaded[0] : null;
-            sceneUnloaded?.Invoke(new Scene(s));
+            Host.NoteActivity();
+            if (sceneUnloaded != null) Host.Run(() => sceneUnloaded(new Scene(s)));
         }
     }
 }
