@@ -111,12 +111,6 @@ namespace MsgPack
                 }
                 return m_value.Equals(other.m_value);
             }
-            if (m_value is byte[] a && other.m_value is byte[] b) return a.SequenceEqual(b);
-            if (m_value is IList<MessagePackObject> la && other.m_value is IList<MessagePackObject> lb) return la.SequenceEqual(lb);
-            if (m_value is MessagePackObjectDictionary da && other.m_value is MessagePackObjectDictionary db)
-            {
-                return da.Count == db.Count && da.All(kv => db.TryGetValue(kv.Key, out MessagePackObject v) && v.Equals(kv.Value));
-            }
             return m_value.Equals(other.m_value);
         }
 
@@ -129,8 +123,6 @@ namespace MsgPack
         {
             if (m_value == null) return 0;
             if (IsNumber(m_value)) return Convert.ToDouble(m_value).GetHashCode();
-            if (m_value is byte[] bytes) return bytes.Length;
-            if (m_value is IList<MessagePackObject> || m_value is MessagePackObjectDictionary) return m_value.GetType().GetHashCode();
             return m_value.GetHashCode();
         }
 
@@ -142,54 +134,21 @@ namespace MsgPack
         // As MsgPack.Cli: nil is empty, a string is itself, containers are written like JSON.
         public override string ToString()
         {
-            var sb = new StringBuilder();
-            Write(sb, false);
-            return sb.ToString();
+            switch (m_value)
+            {
+                case null: return string.Empty;
+                case bool b: return b ? "true" : "false";
+                case byte[] bytes: return Encoding.UTF8.GetString(bytes);
+                case MessagePackObjectDictionary dict: return "{" + string.Join(", ", dict.Select(kv => Quoted(kv.Key) + " : " + Quoted(kv.Value))) + "}";
+                case IList<MessagePackObject> list: return "[" + string.Join(", ", list.Select(Quoted)) + "]";
+                default: return Convert.ToString(m_value, CultureInfo.InvariantCulture);
+            }
         }
 
-        private void Write(StringBuilder sb, bool quote)
+        private static string Quoted(MessagePackObject obj)
         {
-            if (m_value == null)
-            {
-                sb.Append(quote ? "null" : string.Empty);
-            }
-            else if (m_value is bool b)
-            {
-                sb.Append(b ? "true" : "false");
-            }
-            else if (m_value is string || m_value is byte[])
-            {
-                string s = m_value as string ?? Encoding.UTF8.GetString((byte[])m_value);
-                sb.Append(quote ? "\"" + s.Replace("\\", "\\\\").Replace("\"", "\\\"") + "\"" : s);
-            }
-            else if (m_value is IList<MessagePackObject> list)
-            {
-                sb.Append('[');
-                for (int i = 0; i < list.Count; i++)
-                {
-                    if (i > 0) sb.Append(", ");
-                    list[i].Write(sb, true);
-                }
-                sb.Append(']');
-            }
-            else if (m_value is MessagePackObjectDictionary dict)
-            {
-                sb.Append('{');
-                bool first = true;
-                foreach (var kv in dict)
-                {
-                    sb.Append(first ? " " : ", ");
-                    first = false;
-                    kv.Key.Write(sb, true);
-                    sb.Append(" : ");
-                    kv.Value.Write(sb, true);
-                }
-                sb.Append(first ? "}" : " }");
-            }
-            else
-            {
-                sb.Append(Convert.ToString(m_value, CultureInfo.InvariantCulture));
-            }
+            if (obj.m_value == null) return "null";
+            return obj.m_value is string || obj.m_value is byte[] ? "\"" + obj + "\"" : obj.ToString();
         }
     }
 }
