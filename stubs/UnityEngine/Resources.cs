@@ -103,17 +103,24 @@ namespace UnityEngine
             return result;
         }
 
-        /// <summary>A component type by its simple name: the app's assembly first, then the engine, then other loaded assemblies.</summary>
+        /// <summary>A component type by its simple name: the app's assembly first, then the engine, then other loaded assemblies (the app's references loaded).</summary>
         internal static Type FindType(string name)
         {
             if (s_Types.Count == 0)
             {
                 var assemblies = new List<Assembly>();
-                try { assemblies.Add(Assembly.Load("QuavoTo")); } catch (Exception) { }
+                try
+                {
+                    Assembly app = Assembly.Load("QuavoTo");
+                    assemblies.Add(app);
+                    foreach (AssemblyName n in app.GetReferencedAssemblies()) Assembly.Load(n);
+                }
+                catch (Exception) { }
                 assemblies.Add(typeof(Object).Assembly);
                 assemblies.AddRange(AppDomain.CurrentDomain.GetAssemblies());
                 foreach (Assembly asm in assemblies)
                 {
+                    if (asm != typeof(Object).Assembly && Array.Find(asm.GetReferencedAssemblies(), n => n.Name == "UnityEngine") == null) continue;
                     Type[] types;
                     try { types = asm.GetTypes(); } catch (ReflectionTypeLoadException e) { types = e.Types; }
                     foreach (Type t in types)
@@ -183,11 +190,14 @@ namespace UnityEngine
         private static void Fill(Component c, ComponentSpec spec, int depth)
         {
             c.OnCreatedFromTable();
+            var named = new HashSet<string>();
+            if (spec != null) { named.UnionWith(spec.Prefabs.Keys); named.UnionWith(spec.Extras.Keys); }
             for (Type t = c.GetType(); t != null && t.Assembly != typeof(Object).Assembly; t = t.BaseType)
             {
                 foreach (FieldInfo f in t.GetFields(BindingFlags.DeclaredOnly | BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
                 {
                     if (!Lifecycle.IsSerialized(f)) continue;
+                    named.Remove(f.Name);
                     string[] paths;
                     if (spec != null && spec.Prefabs.TryGetValue(f.Name, out paths)) { f.SetValue(c, PrefabValue(f.FieldType, paths)); continue; }
                     if (f.GetValue(c) != null) continue;
@@ -196,10 +206,11 @@ namespace UnityEngine
                     if (spec != null) spec.Extras.TryGetValue(f.Name, out extras);
                     if (ft == typeof(string)) f.SetValue(c, "");
                     else if (ft.IsArray) f.SetValue(c, Array.CreateInstance(ft.GetElementType(), 0));
-                    else if (Lifecycle.IsList(ft) || Lifecycle.IsSerializableClass(ft)) f.SetValue(c, Activator.CreateInstance(ft, true));
+                    else if (Lifecycle.IsList(ft) || (Lifecycle.IsSerializableClass(ft) && ft.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null)) f.SetValue(c, Activator.CreateInstance(ft, true));
                     else if (typeof(Object).IsAssignableFrom(ft) && depth <= MaxDepth) f.SetValue(c, Placeholder(c, f.Name, ft, extras, depth));
                 }
             }
+            foreach (string n in named) Debug.LogError("The tables name a field '" + n + "' that " + c.GetType().Name + " does not serialize.");
         }
 
         private static object Placeholder(Component owner, string name, Type type, List<string> extras, int depth)
