@@ -203,8 +203,9 @@ namespace UnityEngine
                 if (IsLiveActive(go)) Deactivate(go);
                 SendDestroy(go);
                 Transform t = go.m_Transform;
-                if (t.m_Parent != null) t.m_Parent.m_Children.Remove(t);
-                else if (go.m_Scene != null) go.m_Scene.m_Roots.Remove(go);
+                // by reference: a destroyed object no longer equals itself
+                if (t.m_Parent != null) t.m_Parent.m_Children.RemoveAll(c => ReferenceEquals(c, t));
+                else if (go.m_Scene != null) go.m_Scene.m_Roots.RemoveAll(r => ReferenceEquals(r, go));
             }
             else if (obj is Transform)
             {
