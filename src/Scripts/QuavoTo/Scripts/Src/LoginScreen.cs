@@ -132,7 +132,7 @@ namespace QuavoTo {
         {
             if (m_languageWindow == null)
             {
-                m_languageWindow = GNUIManager.LoadUIBase(WindowName.LOGIN_LANGUAGE_PAGE, m_WindowWrapObj, null);
+                m_languageWindow = GNUIManager.LoadUIBase(WindowName.LOGIN_LANGUAGE_PAGE, m_WindowWrapObj, null, false);
             }
             GNUIManager.InitialiseUI(m_languageWindow, null, null);
         }

@@ -187,7 +187,7 @@ namespace QuavoTo
             CloseAllWindows();
             if (!SingletonMonoBehaviour<UIManager>.Instance.m_screens.ContainsKey(name))
             {
-                SingletonMonoBehaviour<UIManager>.Instance.m_screens.Add(name, GNUIManager.LoadUIBase(name, SingletonMonoBehaviour<UIManager>.Instance.m_ScreenObj));
+                SingletonMonoBehaviour<UIManager>.Instance.m_screens.Add(name, GNUIManager.LoadUIBase(name, SingletonMonoBehaviour<UIManager>.Instance.m_ScreenObj, null, false));
             }
 
             foreach (var pair in SingletonMonoBehaviour<UIManager>.Instance.m_screens)
@@ -212,7 +212,7 @@ namespace QuavoTo
             EnableScreen(false);
             if (!SingletonMonoBehaviour<UIManager>.Instance.m_windows.ContainsKey(name))
             {
-                SingletonMonoBehaviour<UIManager>.Instance.m_windows.Add(name, GNUIManager.LoadUIBase(name, SingletonMonoBehaviour<UIManager>.Instance.m_windowObj));
+                SingletonMonoBehaviour<UIManager>.Instance.m_windows.Add(name, GNUIManager.LoadUIBase(name, SingletonMonoBehaviour<UIManager>.Instance.m_windowObj, null, false));
             }
             foreach (var pair in SingletonMonoBehaviour<UIManager>.Instance.m_windows)
             {
@@ -239,7 +239,7 @@ namespace QuavoTo
 
         public static GNUIBase ShowModal(string name, IDictionary<string, object> param = null, Action<IDictionary<string, object>> callback = null)
         {
-            GNUIModal modal = (GNUIModal)GNUIManager.LoadUIBase(name, SingletonMonoBehaviour<UIManager>.Instance.m_ModalObj);
+            GNUIModal modal = (GNUIModal)GNUIManager.LoadUIBase(name, SingletonMonoBehaviour<UIManager>.Instance.m_ModalObj, null, false);
             var maxOrder = 0;
 
             foreach (var pair in SingletonMonoBehaviour<UIManager>.Instance.m_modals)
