@@ -245,12 +245,12 @@ namespace UnityEngine.UI
             }
         }
 
-        /// <summary>As made in the editor: a "Placeholder" and a "Text" child, each with a Text.</summary>
+        /// <summary>As made in the editor: a "Placeholder" and a "Text" child, each with a Text; a Text already on its own object shows the text.</summary>
         internal override void OnCreatedFromTable()
         {
             base.OnCreatedFromTable();
             if (m_Placeholder == null) m_Placeholder = NewChild("Placeholder");
-            if (m_TextComponent == null) m_TextComponent = NewChild("Text");
+            if (m_TextComponent == null) m_TextComponent = GetComponent<Text>() ?? NewChild("Text");
         }
 
         private Text NewChild(string childName)
