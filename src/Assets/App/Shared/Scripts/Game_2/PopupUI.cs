@@ -1,0 +1,9 @@
+namespace QuavoTo
+{
+    /// <summary>
+    /// The in-game popup panel slot of GameUIManager.
+    /// </summary>
+    public class PopupUI : GNUIGameComponent
+    {
+    }
+}
