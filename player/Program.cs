@@ -1,7 +1,167 @@
+// The start: plays the Unity player and the phone's screen and touch on the engine stand-in.
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+
 namespace Player
 {
     public static class Program
     {
-        public static int Main(string[] args) { return 0; }
+        public static int Main(string[] args)
+        {
+            Start();
+            string line;
+            while ((line = Console.ReadLine()) != null)
+            {
+                line = line.Trim();
+                if (line.Length == 0 || line.StartsWith("#")) continue;
+                if (line == "quit") break;
+                Console.WriteLine(Run(line));
+                Host.RunUntilIdle();
+            }
+            Host.Quit();
+            return 0;
+        }
+
+        // The phone starts the app: the boot scene loads and runs until the app is idle.
+        public static void Start()
+        {
+            Host.Boot();
+            Host.RunUntilIdle();
+        }
+
+        // Runs one input line and returns what the phone shows or says.
+        public static string Run(string line)
+        {
+            var parts = line.Split(new[] { ' ' }, 2);
+            var rest = parts.Length > 1 ? parts[1].Trim() : "";
+            try
+            {
+                switch (parts[0])
+                {
+                    case "screen": return Screen();
+                    case "tap": return rest.Contains("/") || FindObject(rest) != null ? TapPath(rest) : TapHandler(rest);
+                    case "type": return Type(rest);
+                    case "touch": Host.Touch(); return "touched";
+                    case "pause": Host.Pause(true); return "paused";
+                    case "resume": Host.Pause(false); return "resumed";
+                    case "wait": Host.Wait(float.Parse(rest, CultureInfo.InvariantCulture)); return "waited " + rest;
+                    case "push": return Push(rest);
+                    default: return "unknown command: " + parts[0];
+                }
+            }
+            catch (Exception e)
+            {
+                return "error: " + (e.InnerException ?? e).Message;
+            }
+        }
+
+        // Every active object that shows a Text, Image, Button, Toggle or InputField, with its path and text.
+        public static string Screen()
+        {
+            var lines = new List<string>();
+            foreach (var go in ActiveObjects())
+            {
+                var shown = new List<string>();
+                var text = go.GetComponent<Text>();
+                if (text != null && text.enabled) shown.Add("\"" + text.text + "\"");
+                var input = go.GetComponent<InputField>();
+                if (input != null) shown.Add("input \"" + input.text + "\"");
+                var toggle = go.GetComponent<Toggle>();
+                if (toggle != null) shown.Add(toggle.isOn ? "toggle on" : "toggle off");
+                var button = go.GetComponent<Button>();
+                if (button != null && button.interactable) shown.Add("button");
+                if (shown.Count == 0 && (go.GetComponent<Image>() != null || go.GetComponent<RawImage>() != null)) shown.Add("image");
+                if (shown.Count > 0) lines.Add(PathOf(go.transform) + ": " + string.Join(", ", shown));
+            }
+            return lines.Count == 0 ? "(nothing on screen)" : string.Join("\n", lines);
+        }
+
+        static string TapPath(string path)
+        {
+            var go = FindObject(path) ?? throw new Exception("no active object at " + path);
+            var button = go.GetComponent<Button>() ?? throw new Exception("no button at " + path);
+            button.onClick.Invoke();
+            return "tapped " + path;
+        }
+
+        // "Component.Method [args]": calls that public handler on the topmost active component of that type.
+        static string TapHandler(string call)
+        {
+            var words = call.Split(' ');
+            var dot = words[0].LastIndexOf('.');
+            if (dot < 0) throw new Exception("no active object at " + call);
+            var typeName = words[0].Substring(0, dot);
+            var methodName = words[0].Substring(dot + 1);
+            var args = words.Skip(1).ToArray();
+            var target = ActiveObjects().SelectMany(go => go.GetComponents<MonoBehaviour>())
+                .LastOrDefault(c => c != null && c.enabled && c.GetType().Name == typeName)
+                ?? throw new Exception("no active " + typeName);
+            var method = target.GetType().GetMethods(BindingFlags.Public | BindingFlags.Instance)
+                .FirstOrDefault(m => m.Name == methodName && m.GetParameters().Length == args.Length)
+                ?? throw new Exception(typeName + " has no handler " + methodName + " with " + args.Length + " arguments");
+            var values = method.GetParameters().Select((p, i) => Convert.ChangeType(args[i], p.ParameterType, CultureInfo.InvariantCulture)).ToArray();
+            method.Invoke(target, values);
+            return "tapped " + call;
+        }
+
+        static string Type(string rest)
+        {
+            var parts = rest.Split(new[] { ' ' }, 2);
+            var go = FindObject(parts[0]) ?? throw new Exception("no active object at " + parts[0]);
+            var input = go.GetComponent<InputField>() ?? throw new Exception("no input field at " + parts[0]);
+            input.text = parts.Length > 1 ? parts[1] : "";
+            input.onEndEdit.Invoke(input.text);
+            return "typed " + input.text;
+        }
+
+        // The phone's part of a push message: KEY=VALUE pairs handed to the messaging stand-in.
+        static string Push(string rest)
+        {
+            var data = rest.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries)
+                .Select(p => p.Split(new[] { '=' }, 2))
+                .ToDictionary(p => p[0], p => p.Length > 1 ? p[1] : "");
+            Firebase.Messaging.FirebaseMessaging.Deliver(data);
+            return "pushed " + rest;
+        }
+
+        static IEnumerable<GameObject> ActiveObjects()
+        {
+            for (int i = 0; i < SceneManager.sceneCount; i++)
+            {
+                var scene = SceneManager.GetSceneAt(i);
+                if (!scene.isLoaded) continue;
+                foreach (var root in scene.GetRootGameObjects())
+                {
+                    foreach (var go in Walk(root.transform)) yield return go;
+                }
+            }
+        }
+
+        static IEnumerable<GameObject> Walk(Transform t)
+        {
+            if (!t.gameObject.activeSelf) yield break;
+            yield return t.gameObject;
+            for (int i = 0; i < t.childCount; i++)
+            {
+                foreach (var go in Walk(t.GetChild(i))) yield return go;
+            }
+        }
+
+        static GameObject FindObject(string path)
+        {
+            return ActiveObjects().LastOrDefault(go => PathOf(go.transform) == path);
+        }
+
+        static string PathOf(Transform t)
+        {
+            return t.parent == null ? t.name : PathOf(t.parent) + "/" + t.name;
+        }
     }
 }

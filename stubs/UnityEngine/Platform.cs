@@ -1,6 +1,7 @@
 // Stand-in for the phone the player runs on: Time (virtual clock), Application, SystemInfo, Screen (portrait 1080x1920), Input (the host's touches), clipboard, Android Java bridge.
 using System;
 using System.Reflection;
+using System.Runtime.Loader;
 using System.Security.Cryptography;
 using System.Text;
 
@@ -169,7 +170,7 @@ namespace UnityEngine
 
         public AndroidJavaClass(string className)
         {
-            foreach (Assembly asm in AppDomain.CurrentDomain.GetAssemblies())
+            foreach (Assembly asm in AssemblyLoadContext.GetLoadContext(typeof(Object).Assembly).Assemblies)
             {
                 m_Type = asm.GetType(className);
                 if (m_Type != null) return;

@@ -4,6 +4,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
+using System.Runtime.Loader;
 
 namespace UnityEngine
 {
@@ -117,7 +118,7 @@ namespace UnityEngine
                 }
                 catch (Exception) { }
                 assemblies.Add(typeof(Object).Assembly);
-                assemblies.AddRange(AppDomain.CurrentDomain.GetAssemblies());
+                assemblies.AddRange(AssemblyLoadContext.GetLoadContext(typeof(Object).Assembly).Assemblies);
                 foreach (Assembly asm in assemblies)
                 {
                     if (asm != typeof(Object).Assembly && Array.Find(asm.GetReferencedAssemblies(), n => n.Name == "UnityEngine") == null) continue;
