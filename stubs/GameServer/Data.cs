@@ -105,6 +105,8 @@ namespace GameServer
         public int LoginBonusTicket, LoginBonusRuby;    // once per UTC day
         public int ChapterPoint;                        // points for the first completion of a chapter
         public bool Recommend;                          // 010001 sends recommendations (the tutorial); QUAVOTO_RECOMMEND=1 turns it on
+        public bool Maintenance;                        // every API batch answers X-Status 100
+        public string MinAppVersion = "";               // a batch with X-versionCheck: 1 from an older X-appVersion answers X-Status 3
     }
 
     public class GameData

@@ -2,7 +2,7 @@
 //
 // Data folder (dataDir, by default <output>/data):
 //   rules.json      starting balances, free-ticket refill (cap, interval), daily login bonus, points per finished chapter,
-//                   whether 010001 recommends (QUAVOTO_RECOMMEND=1 turns it on for a run)
+//                   whether 010001 recommends (QUAVOTO_RECOMMEND=1 turns it on for a run), maintenance, the oldest app version served
 //   languages.json  languages and their i18n strings (070001, 070002)
 //   dramas.json     dramas > episodes > chapters (unlock_at, read-ahead ruby, bonus_ruby); an episode's story_id is its position
 //   top.json        top-page drama groups (020004) and the tutorial recommendations (010001)
@@ -38,6 +38,8 @@ namespace GameServer
         string m_Saved;     // the state as the file last held it
         readonly Dictionary<string, string> m_Tokens = new Dictionary<string, string>();  // access token -> username
         readonly object m_Lock = new object();
+
+        public Rules Rules => m_Data.Rules;
 
         public Server(int port, string dataDir = null, string statePath = null)
         {
@@ -194,7 +196,8 @@ namespace GameServer
             Json(request, response, 200, new { token_type = "Bearer", expires_in = 31536000, access_token = token, refresh_token = NewToken() });
         }
 
-        // X-Status: 1 with the answer, 2 when the batch is refused, 4 for an unknown token
+        // X-Status: 1 with the answer, 2 when the batch is refused, 3 for an app older than the rules serve, 4 for an unknown token,
+        // 100 in maintenance
         void ApiBatch(HttpListenerRequest request, HttpListenerResponse response)
         {
             var body = new MemoryStream();
@@ -202,10 +205,20 @@ namespace GameServer
             var authorization = request.Headers["Authorization"] ?? "";
             byte[] answer = null;
             var status = 4;
+            Version app, min;
             lock (m_Lock)
             {
                 string username;
-                if (authorization.StartsWith("Bearer ") && m_Tokens.TryGetValue(authorization.Substring(7), out username))
+                if (Rules.Maintenance)
+                {
+                    status = 100;
+                }
+                else if (request.Headers["X-versionCheck"] == "1" && Version.TryParse(Rules.MinAppVersion, out min)
+                    && (!Version.TryParse(request.Headers["X-appVersion"], out app) || app < min))
+                {
+                    status = 3;
+                }
+                else if (authorization.StartsWith("Bearer ") && m_Tokens.TryGetValue(authorization.Substring(7), out username))
                 {
                     answer = m_Api.Run(m_State.Users[username], body.ToArray(), request.Url.GetLeftPart(UriPartial.Authority));
                     status = answer == null ? 2 : 1;

@@ -264,6 +264,7 @@ namespace UnityEngine
 
         private static object PrefabRef(Type type, string path)
         {
+            if (path.Length == 0) return null;  // "field=": a reference left at None in the editor
             GameObject t = Template(path);
             if (t == null) { Debug.LogError("Prefab '" + path + "' named in the tables is not in Prefabs.txt."); return null; }
             if (type.IsAssignableFrom(typeof(GameObject))) return t;
