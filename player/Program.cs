@@ -41,6 +41,7 @@ namespace Player
         {
             var parts = line.Split(new[] { ' ' }, 2);
             var rest = parts.Length > 1 ? parts[1].Trim() : "";
+            if (parts[0] != "screen") Host.NoteActivity();
             try
             {
                 switch (parts[0])
@@ -77,7 +78,7 @@ namespace Player
                 if (toggle != null) shown.Add(toggle.isOn ? "toggle on" : "toggle off");
                 var button = go.GetComponent<Button>();
                 if (button != null && button.interactable) shown.Add("button");
-                if (shown.Count == 0 && (go.GetComponent<Image>() != null || go.GetComponent<RawImage>() != null)) shown.Add("image");
+                if (shown.Count == 0 && ((go.GetComponent<Image>()?.enabled ?? false) || go.GetComponent<RawImage>() != null)) shown.Add("image");
                 if (shown.Count > 0) lines.Add(PathOf(go.transform) + ": " + string.Join(", ", shown));
             }
             return lines.Count == 0 ? "(nothing on screen)" : string.Join("\n", lines);

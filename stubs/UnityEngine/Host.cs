@@ -90,8 +90,8 @@ namespace UnityEngine
             lock (s_InFlight) { if (s_InFlight.Remove(w)) NoteActivity(); }
         }
 
-        /// <summary>A web request ended or a scene was loaded or unloaded: the app is busy for the next 3 virtual seconds.</summary>
-        internal static void NoteActivity() { s_LastActivity = Time.s_Realtime; }
+        /// <summary>A web request ended, a scene was loaded or unloaded, or the phone had input: the app is busy for the next 3 virtual seconds.</summary>
+        public static void NoteActivity() { s_LastActivity = Time.s_Realtime; }
 
         /// <summary>No web request in flight and no scene load pending, and 3 virtual seconds passed since the last request ended
         /// (or, since Boot, the last scene load or unload).</summary>
