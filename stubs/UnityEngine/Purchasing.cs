@@ -1,7 +1,9 @@
 // Stand-in for Unity IAP (UnityEngine.Purchasing), the app store: products initialize as in Unity's fake store, every purchase fails as unpaid
-// unless a test's own call (StoreTestHooks.ApproveNextPurchase) approves one; ConfirmPendingPurchase records the confirmation.
+// unless a test's own call (StoreTestHooks.ApproveNextPurchase) approves one; a paid purchase stays pending (kept across runs in the
+// data folder, and processed again when the store next initializes) until ConfirmPendingPurchase records the confirmation.
 using System;
 using System.Collections.Generic;
+using System.IO;
 using Newtonsoft.Json.Linq;
 
 namespace UnityEngine.Purchasing
@@ -116,14 +118,19 @@ namespace UnityEngine.Purchasing
 
     public static class UnityPurchasing
     {
-        /// <summary>The store answers on the next frame: OnInitialized with the products asked for, or OnInitializeFailed if there are none.</summary>
+        /// <summary>The store answers on the next frame: OnInitialized with the products asked for, then ProcessPurchase for each purchase
+        /// left pending in an earlier run; or OnInitializeFailed if there are none.</summary>
         public static void Initialize(IStoreListener listener, ConfigurationBuilder builder)
         {
             var store = new Store(listener, builder.m_Products);
             Host.s_MainThread.Enqueue(() =>
             {
                 if (builder.m_Products.Count == 0) listener.OnInitializeFailed(InitializationFailureReason.NoProductsAvailable);
-                else listener.OnInitialized(store, store);
+                else
+                {
+                    listener.OnInitialized(store, store);
+                    foreach (Product product in store.m_Pending.ToArray()) store.Process(product);
+                }
             });
         }
     }
@@ -144,7 +151,11 @@ namespace UnityEngine.Purchasing
         internal static readonly List<string> s_Confirmed = new List<string>();
         private readonly IStoreListener m_Listener;
         private readonly ProductCollection m_Products;
-        private readonly List<Product> m_Pending = new List<Product>();
+        internal readonly List<Product> m_Pending = new List<Product>();
+        private readonly JArray m_Others = new JArray();    // pending purchases of products this app did not ask for
+
+        /// <summary>The phone's store account: the purchases paid and not yet confirmed.</summary>
+        private static string PendingPath { get { return Path.Combine(Application.persistentDataPath, "store-pending.json"); } }
 
         internal static void Reset()
         {
@@ -156,6 +167,15 @@ namespace UnityEngine.Purchasing
         {
             m_Listener = listener;
             m_Products = new ProductCollection(definitions.ConvertAll(d => new Product(d)));
+            if (!File.Exists(PendingPath)) return;
+            foreach (JObject p in JArray.Parse(File.ReadAllText(PendingPath)))
+            {
+                Product product = m_Products.WithID((string)p["productId"]);
+                if (product == null) { m_Others.Add(p); continue; }
+                product.transactionID = (string)p["transactionID"];
+                product.receipt = (string)p["receipt"];
+                m_Pending.Add(product);
+            }
         }
 
         public ProductCollection products { get { return m_Products; } }
@@ -172,11 +192,9 @@ namespace UnityEngine.Purchasing
             {
                 s_Approvals.RemoveAt(approval);
                 Pay(product);
-                Host.s_MainThread.Enqueue(() =>
-                {
-                    if (m_Listener.ProcessPurchase(new PurchaseEventArgs(product)) == PurchaseProcessingResult.Complete) s_Confirmed.Add(product.transactionID);
-                    else m_Pending.Add(product);
-                });
+                m_Pending.Add(product);
+                SavePending();
+                Host.s_MainThread.Enqueue(() => Process(product));
                 return;
             }
             Host.s_MainThread.Enqueue(() => m_Listener.OnPurchaseFailed(product, reason));
@@ -204,9 +222,26 @@ namespace UnityEngine.Purchasing
             }.ToString(Newtonsoft.Json.Formatting.None);
         }
 
+        internal void Process(Product product)
+        {
+            if (m_Listener.ProcessPurchase(new PurchaseEventArgs(product)) == PurchaseProcessingResult.Complete) ConfirmPendingPurchase(product);
+        }
+
         public void ConfirmPendingPurchase(Product product)
         {
-            if (m_Pending.Remove(product)) s_Confirmed.Add(product.transactionID);
+            if (!m_Pending.Remove(product)) return;
+            s_Confirmed.Add(product.transactionID);
+            SavePending();
+        }
+
+        private void SavePending()
+        {
+            var pending = new JArray(m_Others);
+            foreach (Product p in m_Pending)
+            {
+                pending.Add(new JObject { ["productId"] = p.definition.id, ["transactionID"] = p.transactionID, ["receipt"] = p.receipt });
+            }
+            File.WriteAllText(PendingPath, pending.ToString(Newtonsoft.Json.Formatting.None));
         }
 
         public T GetExtension<T>() where T : IStoreExtension { return (T)(object)this; }
