@@ -33,25 +33,22 @@ namespace GameServer
         }
 
         // 060006 (and the iOS 060005): a receipt in Unity IAP's form {"Store", "TransactionID", "Payload"} from the
-        // app-store stand-in, either the test one {"TransactionID": "<unique>", "ProductID": "<sku>", "Payload": "test-paid"}
-        // or a Google Play one whose Payload {"json": "{orderId = TransactionID, productId, purchaseState 0...}"} says paid.
-        // A new transaction grants the product's num + bonus once and is answered [TransactionID]; anything else is refused.
+        // app-store stand-in, a Google Play one whose Payload {"json": "{orderId = TransactionID, productId, purchaseState 0...}"} says paid.
+        // A new transaction grants the product's num + bonus once and is answered [TransactionID]; one granted before is answered
+        // [TransactionID] again without a grant (so the app can finish it); anything else is refused.
         Func<object> Purchase(Dictionary<object, object> r)
         {
             var receipt = JObject.Parse(Str(r, "receipt"));
-            string transactionId = (string)receipt["TransactionID"], payload = (string)receipt["Payload"], sku = (string)receipt["ProductID"];
-            if (payload != "test-paid")
+            string transactionId = (string)receipt["TransactionID"], payload = (string)receipt["Payload"];
+            var purchase = JObject.Parse((string)JObject.Parse(payload)["json"]);
+            if (string.IsNullOrEmpty(transactionId) || (string)purchase["orderId"] != transactionId || (int?)purchase["purchaseState"] != 0)
             {
-                var purchase = JObject.Parse((string)JObject.Parse(payload)["json"]);
-                if ((string)purchase["orderId"] != transactionId || (int?)purchase["purchaseState"] != 0)
-                {
-                    throw Refuse("receipt not paid");
-                }
-                sku = (string)purchase["productId"];
+                throw Refuse("receipt not paid");
             }
-            if (string.IsNullOrEmpty(transactionId) || m_Transactions.Contains(transactionId) || m_NewTransactions.Contains(transactionId))
+            var sku = (string)purchase["productId"];
+            if (m_Transactions.Contains(transactionId) || m_NewTransactions.Contains(transactionId))
             {
-                throw Refuse("transaction " + transactionId + " not accepted");
+                return () => new[] { transactionId };
             }
             var product = m_Data.Shop.Products.Find(p => p.Sku == sku) ?? throw Refuse("no product " + sku);
             m_User.Balance(product.AssetGroupId) += product.Num + product.Bonus;
