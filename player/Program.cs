@@ -84,11 +84,19 @@ namespace Player
             return lines.Count == 0 ? "(nothing on screen)" : string.Join("\n", lines);
         }
 
+        // The Button at that path; on a list item without one, the item's own click handler, as its root button would call it.
         static string TapPath(string path)
         {
             var go = FindObject(path) ?? throw new Exception("no active object at " + path);
-            var button = go.GetComponent<Button>() ?? throw new Exception("no button at " + path);
-            button.onClick.Invoke();
+            var button = go.GetComponent<Button>();
+            if (button != null)
+            {
+                button.onClick.Invoke();
+                return "tapped " + path;
+            }
+            var handler = go.GetComponents<MonoBehaviour>().Select(c => c.GetType().GetMethod("OnClick", BindingFlags.Public | BindingFlags.Instance | BindingFlags.IgnoreCase, null, System.Type.EmptyTypes, null))
+                .FirstOrDefault(m => m != null) ?? throw new Exception("no button at " + path);
+            handler.Invoke(go.GetComponents<MonoBehaviour>().First(c => handler.DeclaringType.IsInstanceOfType(c)), null);
             return "tapped " + path;
         }
 
@@ -160,9 +168,20 @@ namespace Player
             return ActiveObjects().LastOrDefault(go => PathOf(go.transform) == path);
         }
 
+        // Names joined by '/'; among siblings of the same name, the second and later get [2], [3]...
         static string PathOf(Transform t)
         {
-            return t.parent == null ? t.name : PathOf(t.parent) + "/" + t.name;
+            var name = t.name;
+            if (t.parent != null)
+            {
+                int same = 0;
+                for (int i = 0; i < t.GetSiblingIndex(); i++)
+                {
+                    if (t.parent.GetChild(i).name == t.name) same++;
+                }
+                if (same > 0) name += "[" + (same + 1) + "]";
+            }
+            return t.parent == null ? name : PathOf(t.parent) + "/" + name;
         }
     }
 }
