@@ -94,7 +94,7 @@ namespace QuavoTo.Tests
             {
                 var asm = LoadFromAssemblyName(new AssemblyName(type.StartsWith("Player") ? "Player" : type.StartsWith("UnityEngine") ? "UnityEngine" : "QuavoTo"));
                 var t = asm.GetType(type, true);
-                var m = t.GetMethods(BindingFlags.Public | BindingFlags.Static).First(x => x.Name == method && x.GetParameters().Length == args.Length);
+                var m = t.GetMethods(BindingFlags.Public | BindingFlags.Static | BindingFlags.FlattenHierarchy).First(x => x.Name == method && x.GetParameters().Length == args.Length);
                 try
                 {
                     return m.Invoke(null, args);
