@@ -86,6 +86,8 @@ namespace Player
         static string TapPath(string path)
         {
             var go = FindObject(path) ?? throw new Exception("no active object at " + path);
+            var toggle = go.GetComponent<Toggle>();
+            if (toggle != null) { toggle.isOn = !toggle.isOn; return "tapped " + path; }
             var button = go.GetComponent<Button>() ?? throw new Exception("no button at " + path);
             button.onClick.Invoke();
             return "tapped " + path;
@@ -106,7 +108,10 @@ namespace Player
             var method = target.GetType().GetMethods(BindingFlags.Public | BindingFlags.Instance)
                 .FirstOrDefault(m => m.Name == methodName && m.GetParameters().Length == args.Length)
                 ?? throw new Exception(typeName + " has no handler " + methodName + " with " + args.Length + " arguments");
-            var values = method.GetParameters().Select((p, i) => Convert.ChangeType(args[i], p.ParameterType, CultureInfo.InvariantCulture)).ToArray();
+            // a pointer event (the drag handlers) is given as the pointer's move along x
+            var values = method.GetParameters().Select((p, i) => p.ParameterType == typeof(UnityEngine.EventSystems.PointerEventData)
+                ? new UnityEngine.EventSystems.PointerEventData(null) { delta = new Vector2(float.Parse(args[i], CultureInfo.InvariantCulture), 0f) }
+                : Convert.ChangeType(args[i], p.ParameterType, CultureInfo.InvariantCulture)).ToArray();
             method.Invoke(target, values);
             return "tapped " + call;
         }
@@ -146,7 +151,8 @@ namespace Player
 
         static IEnumerable<GameObject> Walk(Transform t)
         {
-            if (!t.gameObject.activeSelf) yield break;
+            var group = t.GetComponent<CanvasGroup>();
+            if (!t.gameObject.activeSelf || (group != null && group.alpha == 0f)) yield break;
             yield return t.gameObject;
             for (int i = 0; i < t.childCount; i++)
             {

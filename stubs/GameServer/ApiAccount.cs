@@ -64,7 +64,7 @@ namespace GameServer
             };
         }
 
-        // 020004
+        // 020004: the groups and the dramas their banners show; the app asks for any other drama with 020001
         Func<object> TopList()
         {
             return () => new
@@ -74,7 +74,7 @@ namespace GameServer
                     name = g.Name, type = g.Type,
                     banner_list = g.Banners.Select(b => new { dr = b.Dr, ep = b.Ep, thumb = b.Thumb }).ToList(),
                 }).ToList(),
-                dmd_list = m_Data.Dramas.Select(DramaMap).ToList(),
+                dmd_list = m_Data.Dramas.Where(d => m_Data.Top.Groups.Any(g => g.Banners.Any(b => b.Dr == d.DramaId))).Select(DramaMap).ToList(),
             };
         }
 
