@@ -47,6 +47,9 @@ namespace GameServer
             m_Listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
         }
 
+        // the rules in force (rules.json); a test may set other ones before the user it concerns is made
+        public Rules Rules { get { return m_Data.Rules; } }
+
         public void Start()
         {
             if (m_StatePath != null && File.Exists(m_StatePath))

@@ -1,0 +1,205 @@
+using System;
+using System.IO;
+using System.Text.RegularExpressions;
+using System.Threading;
+using Xunit;
+
+namespace QuavoTo.Tests
+{
+    public class BrowseTests
+    {
+        const string Detail = "ProductPageWindow(Clone)/m_Content/ProductDetailItem(Clone)/";
+        const string Episode = "EpisodePageWindow(Clone)/m_Content/EpisodeDetailItem(Clone)/";
+        const string Search = "UIManager/m_HeaderObj/SearchPageHeader(Clone)/InputText";
+
+        // a new user picks Japanese on the first run and lands on the top page
+        static App Top(App app)
+        {
+            app.Boot().Do("tap SettingItem.onClick");
+            return app;
+        }
+
+        static int Count(string screen, string text)
+        {
+            return Regex.Matches(screen, Regex.Escape(text)).Count;
+        }
+
+        [Fact]
+        public void TopPageListsTheGroupsAndTheSliderAndAnnouncesTheLoginBonus()
+        {
+            var log = new StringWriter();
+            var err = Console.Error;
+            Console.SetError(log);
+            try
+            {
+                using (var app = Top(new App()))
+                {
+                    var screen = app.Screen();
+                    Assert.Contains("TopScreen(Clone)/slider/DramaGroup(Clone)/m_Title: \"特集\"", screen);
+                    Assert.Contains("TopScreen(Clone)/Content/DramaGroup(Clone)/m_Title: \"人気\"", screen);
+                    Assert.Equal(3, Count(screen, "Content/DramaGroupItem(Clone)/MaskImage"));
+                    Assert.Contains("ModalRubyPrize(Clone)/m_Message: \"ログインボーナスでルビーを1個獲得しました！\"", screen);
+                    app.Do("tap ModalRubyPrize.OnOK");
+                    Assert.DoesNotContain("ModalRubyPrize", app.Screen());
+                }
+            }
+            finally
+            {
+                Console.SetError(err);
+            }
+            // every thumbnail reached its image
+            Assert.DoesNotContain("Exception", log.ToString());
+        }
+
+        [Fact]
+        public void DramaOpensItsPageWithItsEpisodes()
+        {
+            using (var app = Top(new App()))
+            {
+                app.Do("tap DramaGroupItem.onClick");
+                var screen = app.Screen();
+                Assert.Contains(Detail + "m_Title: \"The Midnight Detective\"", screen);
+                Assert.Contains(Detail + "StartButton: \"プロローグ\", button", screen);
+                Assert.Contains("EpisodeItem(Clone)/m_Title: \"Case 1: The Clockmaker\"", screen);
+                Assert.DoesNotContain("TopScreen", screen);
+            }
+        }
+
+        [Fact]
+        public void EpisodeOpensItsPage()
+        {
+            using (var app = Top(new App()))
+            {
+                app.Do("tap DramaGroupItem.onClick");
+                app.Do("tap EpisodeItem.OnClick");
+                var screen = app.Screen();
+                Assert.Contains(Episode + "m_Title: \"Case 1: The Clockmaker\"", screen);
+                Assert.Contains(Episode + "m_Progress: \"チャプター 1/3\"", screen);
+                Assert.Contains(Episode + "StartButton: \"はじめる\", button", screen);
+            }
+        }
+
+        static void Swipe(App app, int dx)
+        {
+            app.Do("tap EpisodePageWindow.OnBeginDrag 0");
+            app.Do("tap EpisodePageWindow.OnDrag " + dx);
+            app.Do("tap EpisodePageWindow.OnEndDrag 0");
+        }
+
+        [Fact]
+        public void BackAndASwipeToTheRightReturn()
+        {
+            using (var app = Top(new App()))
+            {
+                app.Do("tap DramaGroupItem.onClick");
+                app.Do("tap EpisodeItem.OnClick");
+                // a swipe must move the finger more than 200 to the right
+                Swipe(app, 150);
+                Assert.Contains(Episode, app.Screen());
+                Swipe(app, 250);
+                var screen = app.Screen();
+                Assert.Contains(Detail + "m_Title", screen);
+                Assert.DoesNotContain(Episode, screen);
+                app.Do("tap ProductPageHeader.OnBack");
+                screen = app.Screen();
+                Assert.Contains("TopScreen(Clone)/Content/DramaGroup(Clone)", screen);
+                Assert.DoesNotContain(Detail, screen);
+            }
+        }
+
+        [Fact]
+        public void SearchShowsTheMatchesOrTheEmptyResult()
+        {
+            using (var app = Top(new App()))
+            {
+                app.Do("tap TopPageHeader.OnSearch");
+                Assert.Contains("SearchEmptyResultItem", app.Screen());
+                app.Do("type " + Search + " love");
+                var screen = app.Screen();
+                Assert.Equal(2, Count(screen, "SearchProductItem(Clone)/m_Title"));
+                Assert.Contains("SearchProductItem(Clone)/m_Title: \"Love Letters from Tomorrow\"", screen);
+                app.Do("type " + Search + " zzz");
+                screen = app.Screen();
+                Assert.Contains("SearchEmptyResultItem", screen);
+                Assert.DoesNotContain("SearchProductItem", screen);
+            }
+        }
+
+        [Fact]
+        public void SearchResultNotOnTheTopPageIsFetchedWhenOpened()
+        {
+            using (var app = Top(new App()))
+            {
+                app.Do("tap TopPageHeader.OnSearch");
+                app.Do("type " + Search + " winter");
+                app.Do("tap SearchProductItem.OnClick");
+                var screen = app.Screen();
+                Assert.Contains(Detail + "m_Title: \"The Winter Station\"", screen);
+                Assert.Contains("EpisodeItem(Clone)/m_Title: \"Night 1: The Waiting Room\"", screen);
+            }
+        }
+
+        [Fact]
+        public void TutorialPickStartsThePrologue()
+        {
+            using (var app = Top(new App(recommend: true)))
+            {
+                Assert.Contains("TutorialThumbnail(Clone)/m_Title: \"Start with a love story\"", app.Screen());
+                app.Do("tap TutorialThumbnailItem.OnClick");
+                // the server opened the prologue and sent its save; the game began with it
+                Assert.True(File.Exists(Path.Combine(app.Data, "app", "data", "ep", "101", "1011", "1")));
+                Assert.Contains("\"InGame\":true,\"LastPlayedDramaId\":101,\"LastPlayedEpisodeId\":1011", File.ReadAllText(Path.Combine(app.Data, "app", "usr", "user_local")));
+            }
+        }
+
+        [Fact]
+        public void FreeTicketRefillsWhenTheHeaderTimerRunsOut()
+        {
+            using (var app = new App())
+            {
+                // one ticket short of the cap: a free one is due after the interval
+                app.Server.Rules.StartTicket = 2;
+                app.Server.Rules.FreeTicketInterval = 6;
+                var screen = Top(app).Screen();
+                Assert.Contains("HeaderTicketItem(Clone)/m_TicketNumText: \"2\"", screen);
+                Assert.Contains("HeaderRubyItem(Clone)/m_RubyNumText: \"6\"", screen);
+                var left = TimeSpan.Parse(Regex.Match(screen, "m_CoolDownObj/m_CoolDownTime: \"([0-9:]+)\"").Groups[1].Value);
+                Thread.Sleep(left + TimeSpan.FromSeconds(1));
+                app.Do("wait 1");
+                screen = app.Screen();
+                Assert.Contains("HeaderTicketItem(Clone)/m_TicketNumText: \"3\"", screen);
+                Assert.DoesNotContain("m_CoolDownTime", screen);
+            }
+        }
+
+        [Fact]
+        public void DramaSettingSetsDownloadAllFirst()
+        {
+            using (var app = Top(new App()))
+            {
+                app.Do("tap DramaGroupItem.onClick");
+                app.Do("tap ProductPageWindow.OnSetting");
+                var item = "UIManager/m_ModalObj/ModalProductSetting(Clone)/m_Content/DownloadAllItem(Clone)";
+                Assert.Contains(item + ": toggle off", app.Screen());
+                Assert.DoesNotContain("ResetItem", app.Screen());
+                app.Do("tap " + item);
+                Assert.Contains("\"DownloadFirstList\":[103]", File.ReadAllText(Path.Combine(app.Data, "app", "usr", "user_local")));
+            }
+        }
+
+        [Fact]
+        public void EpisodeSettingSetsDownloadAllFirst()
+        {
+            using (var app = Top(new App()))
+            {
+                app.Do("tap DramaGroupItem.onClick");
+                app.Do("tap EpisodeItem.OnClick");
+                app.Do("tap EpisodePageWindow.OnSetting");
+                app.Do("tap UIManager/m_ModalObj/ModalEpisodeSetting(Clone)/m_Content/DownloadAllItem(Clone)");
+                app.Do("tap ModalEpisodeSetting.Hide");
+                app.Do("tap EpisodePageWindow.OnSetting");
+                Assert.Contains("ModalEpisodeSetting(Clone)/m_Content/DownloadAllItem(Clone): toggle on", app.Screen());
+            }
+        }
+    }
+}
