@@ -11,6 +11,8 @@ namespace QuavoTo.Tests
         const string Detail = "ProductPageWindow(Clone)/m_Content/ProductDetailItem(Clone)/";
         const string Episode = "EpisodePageWindow(Clone)/m_Content/EpisodeDetailItem(Clone)/";
         const string Search = "UIManager/m_HeaderObj/SearchPageHeader(Clone)/InputText";
+        const string Groups = "UIManager/m_ScreenObj/TopScreen(Clone)/Content/";
+        const string Episodes = "UIManager/m_windowObj/ProductPageWindow(Clone)/m_Content/EpisodeItem(Clone)";
 
         // a new user picks Japanese on the first run and lands on the top page
         static App Top(App app)
@@ -36,8 +38,8 @@ namespace QuavoTo.Tests
                 {
                     var screen = app.Screen();
                     Assert.Contains("TopScreen(Clone)/slider/DramaGroup(Clone)/m_Title: \"特集\"", screen);
-                    Assert.Contains("TopScreen(Clone)/Content/DramaGroup(Clone)/m_Title: \"人気\"", screen);
-                    Assert.Equal(3, Count(screen, "Content/DramaGroupItem(Clone)/MaskImage"));
+                    Assert.Contains(Groups + "DramaGroup(Clone)[3]/m_Title: \"人気\"", screen);
+                    Assert.Equal(3, Count(screen, "/DramaGroupItem(Clone)"));
                     Assert.Contains("ModalRubyPrize(Clone)/m_Message: \"ログインボーナスでルビーを1個獲得しました！\"", screen);
                     app.Do("tap ModalRubyPrize.OnOK");
                     Assert.DoesNotContain("ModalRubyPrize", app.Screen());
@@ -56,11 +58,11 @@ namespace QuavoTo.Tests
         {
             using (var app = Top(new App()))
             {
-                app.Do("tap DramaGroupItem.onClick");
+                app.Do("tap " + Groups + "DramaGroup(Clone)/Content/DramaGroupItem(Clone)");
                 var screen = app.Screen();
-                Assert.Contains(Detail + "m_Title: \"The Midnight Detective\"", screen);
+                Assert.Contains(Detail + "m_Title: \"Love in the Library\"", screen);
                 Assert.Contains(Detail + "StartButton: \"プロローグ\", button", screen);
-                Assert.Contains("EpisodeItem(Clone)/m_Title: \"Case 1: The Clockmaker\"", screen);
+                Assert.Contains(Episodes + "[2]/m_Title: \"Episode 1: The Last Page\"", screen);
                 Assert.DoesNotContain("TopScreen", screen);
             }
         }
@@ -70,10 +72,10 @@ namespace QuavoTo.Tests
         {
             using (var app = Top(new App()))
             {
-                app.Do("tap DramaGroupItem.onClick");
-                app.Do("tap EpisodeItem.OnClick");
+                app.Do("tap " + Groups + "DramaGroup(Clone)/Content/DramaGroupItem(Clone)");
+                app.Do("tap " + Episodes + "[2]");
                 var screen = app.Screen();
-                Assert.Contains(Episode + "m_Title: \"Case 1: The Clockmaker\"", screen);
+                Assert.Contains(Episode + "m_Title: \"Episode 1: The Last Page\"", screen);
                 Assert.Contains(Episode + "m_Progress: \"チャプター 1/3\"", screen);
                 Assert.Contains(Episode + "StartButton: \"はじめる\", button", screen);
             }
@@ -91,18 +93,18 @@ namespace QuavoTo.Tests
         {
             using (var app = Top(new App()))
             {
-                app.Do("tap DramaGroupItem.onClick");
-                app.Do("tap EpisodeItem.OnClick");
+                // an episode banner opens the drama page and over it the episode page
+                app.Do("tap " + Groups + "DramaGroup(Clone)[2]/Content/DramaHorizontalGroupItem(Clone)");
                 // a swipe must move the finger more than 200 to the right
                 Swipe(app, 150);
                 Assert.Contains(Episode, app.Screen());
                 Swipe(app, 250);
                 var screen = app.Screen();
-                Assert.Contains(Detail + "m_Title", screen);
+                Assert.Contains(Detail + "m_Title: \"Love in the Library\"", screen);
                 Assert.DoesNotContain(Episode, screen);
                 app.Do("tap ProductPageHeader.OnBack");
                 screen = app.Screen();
-                Assert.Contains("TopScreen(Clone)/Content/DramaGroup(Clone)", screen);
+                Assert.Contains(Groups + "DramaGroup(Clone)", screen);
                 Assert.DoesNotContain(Detail, screen);
             }
         }
@@ -116,8 +118,9 @@ namespace QuavoTo.Tests
                 Assert.Contains("SearchEmptyResultItem", app.Screen());
                 app.Do("type " + Search + " love");
                 var screen = app.Screen();
-                Assert.Equal(2, Count(screen, "SearchProductItem(Clone)/m_Title"));
-                Assert.Contains("SearchProductItem(Clone)/m_Title: \"Love Letters from Tomorrow\"", screen);
+                Assert.Contains("SearchProductItem(Clone)/m_Title: \"Love in the Library\"", screen);
+                Assert.Contains("SearchProductItem(Clone)[2]/m_Title: \"Love Letters from Tomorrow\"", screen);
+                Assert.DoesNotContain("SearchProductItem(Clone)[3]", screen);
                 app.Do("type " + Search + " zzz");
                 screen = app.Screen();
                 Assert.Contains("SearchEmptyResultItem", screen);
@@ -135,7 +138,7 @@ namespace QuavoTo.Tests
                 app.Do("tap SearchProductItem.OnClick");
                 var screen = app.Screen();
                 Assert.Contains(Detail + "m_Title: \"The Winter Station\"", screen);
-                Assert.Contains("EpisodeItem(Clone)/m_Title: \"Night 1: The Waiting Room\"", screen);
+                Assert.Contains(Episodes + "[2]/m_Title: \"Night 1: The Waiting Room\"", screen);
             }
         }
 
