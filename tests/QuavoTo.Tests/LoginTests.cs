@@ -17,13 +17,13 @@ namespace QuavoTo.Tests
             {
                 var screen = app.Screen();
                 Assert.Contains("LanguagePageWindow(Clone)/m_Content/SettingItem(Clone)/m_Title: \"English\"", screen);
-                Assert.Contains("SettingItem(Clone)/m_Title: \"日本語\"", screen);
+                Assert.Contains("SettingItem(Clone)[2]/m_Title: \"日本語\"", screen);
 
                 app.Do("tap SettingItem.onClick");
 
                 screen = app.Screen();
                 Assert.DoesNotContain("LanguagePageWindow", screen);
-                Assert.Contains("TopScreen(Clone)/Content/DramaGroup(Clone)/m_Title: \"人気\"", screen);
+                Assert.Contains("TopScreen(Clone)/Content/DramaGroup(Clone)[3]/m_Title: \"人気\"", screen);
                 Assert.Contains("TopScreen(Clone)/slider/DramaGroup(Clone)/m_Title: \"特集\"", screen);
                 Assert.Contains("HeaderTicketItem(Clone)/m_TicketNumText: \"3\"", screen);
             }
@@ -43,7 +43,7 @@ namespace QuavoTo.Tests
 
                 var screen = app.Screen();
                 Assert.DoesNotContain("LanguagePageWindow", screen);
-                Assert.Contains("DramaGroup(Clone)/m_Title: \"人気\"", screen);
+                Assert.Contains("DramaGroup(Clone)[3]/m_Title: \"人気\"", screen);
             }
         }
 
@@ -62,7 +62,7 @@ namespace QuavoTo.Tests
                 app.StartServer();
                 app.Do("tap ModalConfirm.OnOK");
 
-                Assert.Contains("DramaGroup(Clone)/m_Title: \"人気\"", app.Screen());
+                Assert.Contains("DramaGroup(Clone)[3]/m_Title: \"人気\"", app.Screen());
             }
         }
 
@@ -87,7 +87,7 @@ namespace QuavoTo.Tests
                 Console.SetOut(printed);
                 try { app.Do("tap ModalConfirm.OnOK"); } finally { Console.SetOut(output); }
                 Assert.Contains("OPEN URL https://play.google.com/store/apps/details?id=com.example.storyapp", printed.ToString());
-                Assert.Contains("DramaGroup(Clone)/m_Title: \"人気\"", app.Screen());
+                Assert.Contains("DramaGroup(Clone)[3]/m_Title: \"人気\"", app.Screen());
             }
         }
 

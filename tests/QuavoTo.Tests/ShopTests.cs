@@ -38,10 +38,10 @@ namespace QuavoTo.Tests
             using (var app = OpenShop(new App()))
             {
                 var screen = app.Screen();
-                Assert.Contains("ModalShop(Clone)/Content/ShopRubyItem(Clone)/m_Title: \"x350\"", screen);
+                Assert.Contains("ModalShop(Clone)/Content/ShopRubyItem(Clone)[2]/m_Title: \"x350\"", screen);
                 Assert.Contains("ModalShop(Clone)/DealWrap/ShopRubyDealItem(Clone)/m_Price: \"$0.01\"", screen);
                 app.Do("tap ModalShop.SwitchTab 0");
-                Assert.Contains("ModalShop(Clone)/Content/ShopTicketItem(Clone)/m_Title: \"x12\"", app.Screen());
+                Assert.Contains("ModalShop(Clone)/Content/ShopTicketItem(Clone)[2]/m_Title: \"x12\"", app.Screen());
             }
         }
 
