@@ -69,6 +69,7 @@ namespace Player
             var lines = new List<string>();
             foreach (var go in ActiveObjects())
             {
+                if (Faded(go.transform)) continue;
                 var shown = new List<string>();
                 var text = go.GetComponent<Text>();
                 if (text != null && text.enabled) shown.Add("\"" + text.text + "\"");
@@ -82,6 +83,12 @@ namespace Player
                 if (shown.Count > 0) lines.Add(PathOf(go.transform) + ": " + string.Join(", ", shown));
             }
             return lines.Count == 0 ? "(nothing on screen)" : string.Join("\n", lines);
+        }
+
+        // under a canvas group at alpha 0: not seen (it may still take a tap)
+        static bool Faded(Transform t)
+        {
+            return t != null && ((t.GetComponent<CanvasGroup>()?.alpha ?? 1f) == 0f || Faded(t.parent));
         }
 
         // The Button at that path; on a list item without one, the item's own click handler, as its root button would call it.
@@ -164,8 +171,7 @@ namespace Player
 
         static IEnumerable<GameObject> Walk(Transform t)
         {
-            var group = t.GetComponent<CanvasGroup>();
-            if (!t.gameObject.activeSelf || (group != null && group.alpha == 0f)) yield break;
+            if (!t.gameObject.activeSelf) yield break;
             yield return t.gameObject;
             for (int i = 0; i < t.childCount; i++)
             {
