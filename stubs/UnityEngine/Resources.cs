@@ -187,7 +187,8 @@ namespace UnityEngine
         }
 
         /// <summary>As Unity's deserialization leaves a serialized component: prefab references from the table, empty strings and
-        /// collections, and a blank placeholder for each null object reference declared in the app's classes.</summary>
+        /// collections, and a blank placeholder for each null object reference declared in the app's classes; a child named in the
+        /// table that is no field is made with its components.</summary>
         private static void Fill(Component c, ComponentSpec spec, int depth)
         {
             c.OnCreatedFromTable();
@@ -211,7 +212,12 @@ namespace UnityEngine
                     else if (typeof(Object).IsAssignableFrom(ft) && depth <= MaxDepth) f.SetValue(c, Placeholder(c, f.Name, ft, extras, depth));
                 }
             }
-            foreach (string n in named) Debug.LogError("The tables name a field '" + n + "' that " + c.GetType().Name + " does not serialize.");
+            foreach (string n in named)
+            {
+                // "name+Component" with no such field: a child of that name that the code finds by name (transform.Find)
+                if (spec.Extras.ContainsKey(n) && !spec.Prefabs.ContainsKey(n)) Placeholder(c, n, typeof(GameObject), spec.Extras[n], depth);
+                else Debug.LogError("The tables name a field '" + n + "' that " + c.GetType().Name + " does not serialize.");
+            }
         }
 
         private static object Placeholder(Component owner, string name, Type type, List<string> extras, int depth)

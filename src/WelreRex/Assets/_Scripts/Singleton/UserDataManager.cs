@@ -138,8 +138,8 @@ namespace QuavoTo
 			string title1 = MasterDataManager.Instance.I18N("REMIND_USER_IN_A_WEEK_TITLE");
 			string message1 = MasterDataManager.Instance.I18N("REMIND_USER_IN_A_WEEK");
 			NotificationManager.Instance.Notify(
-				title1,
-				message1, 
+				message1,
+				title1, 
 				604800L,
 				10002
 			);
@@ -349,6 +349,7 @@ namespace QuavoTo
 			) {
 				string json = string.Empty;
 				if (UserLocal.ToJson(out json)) {
+					FileUtil.CreateDirectoryIfNotExist(UserLocalDataPath);
 					File.WriteAllText(UserLocalDataPath, json);
 				}
 			}
@@ -398,7 +399,7 @@ namespace QuavoTo
 
 			string title = MasterDataManager.Instance.I18N("TICKET_REFILL_TITLE");
 			string message = MasterDataManager.Instance.I18N("TICKET_REFILL_MESSAGE");
-			NotificationManager.Instance.Notify(title, message, GetTimeTillRefillTicekt(), 10001);
+			NotificationManager.Instance.Notify(message, title, GetTimeTillRefillTicekt(), 10001);
 
 			while (GetTimeTillRefillTicekt() > 0) {
 				float t = 0.5f;
