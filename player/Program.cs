@@ -46,7 +46,7 @@ namespace Player
                 switch (parts[0])
                 {
                     case "screen": return Screen();
-                    case "tap": return FindObject(rest) != null ? TapPath(rest) : TapHandler(rest);
+                    case "tap": return rest.Contains("/") || FindObject(rest) != null ? TapPath(rest) : TapHandler(rest);
                     case "type": return Type(rest);
                     case "touch": Host.Touch(); return "touched";
                     case "pause": Host.Pause(true); return "paused";
@@ -83,33 +83,24 @@ namespace Player
             return lines.Count == 0 ? "(nothing on screen)" : string.Join("\n", lines);
         }
 
-        // presses the Button at that path, or switches its Toggle
         static string TapPath(string path)
         {
             var go = FindObject(path) ?? throw new Exception("no active object at " + path);
-            var toggle = go.GetComponent<Toggle>();
-            if (toggle != null && go.GetComponent<Button>() == null)
-            {
-                toggle.isOn = !toggle.isOn;
-                return "tapped " + path;
-            }
             var button = go.GetComponent<Button>() ?? throw new Exception("no button at " + path);
             button.onClick.Invoke();
             return "tapped " + path;
         }
 
-        // "[PATH/]Component.Method [args]": calls that public handler on the topmost active component of that type (on the object at PATH).
+        // "Component.Method [args]": calls that public handler on the topmost active component of that type.
         static string TapHandler(string call)
         {
             var words = call.Split(' ');
             var dot = words[0].LastIndexOf('.');
-            var slash = words[0].LastIndexOf('/');
-            if (dot <= slash) throw new Exception("no active object at " + call);
-            var scope = slash < 0 ? ActiveObjects() : new[] { FindObject(words[0].Substring(0, slash)) ?? throw new Exception("no active object at " + words[0].Substring(0, slash)) };
-            var typeName = words[0].Substring(slash + 1, dot - slash - 1);
+            if (dot < 0) throw new Exception("no active object at " + call);
+            var typeName = words[0].Substring(0, dot);
             var methodName = words[0].Substring(dot + 1);
             var args = words.Skip(1).ToArray();
-            var target = scope.SelectMany(go => go.GetComponents<MonoBehaviour>())
+            var target = ActiveObjects().SelectMany(go => go.GetComponents<MonoBehaviour>())
                 .LastOrDefault(c => c != null && c.enabled && c.GetType().Name == typeName)
                 ?? throw new Exception("no active " + typeName);
             var method = target.GetType().GetMethods(BindingFlags.Public | BindingFlags.Instance)
@@ -163,13 +154,8 @@ namespace Player
             }
         }
 
-        // PATH#n: the n-th active object at that path, in screen order (without #n: the last one)
         static GameObject FindObject(string path)
         {
-            var hash = path.LastIndexOf('#');
-            int n;
-            if (hash > 0 && int.TryParse(path.Substring(hash + 1), out n))
-                return ActiveObjects().Where(go => PathOf(go.transform) == path.Substring(0, hash)).ElementAtOrDefault(n - 1);
             return ActiveObjects().LastOrDefault(go => PathOf(go.transform) == path);
         }
 

@@ -57,7 +57,6 @@ namespace UnityEngine
     public sealed class Coroutine : YieldInstruction
     {
         internal static readonly List<Coroutine> s_All = new List<Coroutine>();
-        internal static int s_Started;     // coroutines started since Boot: work the app set going
         internal MonoBehaviour m_Owner;
         internal IEnumerator m_Root;
         private readonly Stack<IEnumerator> m_Stack = new Stack<IEnumerator>();
@@ -76,7 +75,6 @@ namespace UnityEngine
                 Debug.LogError("Coroutine couldn't be started because the the game object '" + owner.name + "' is inactive!");
                 return null;
             }
-            s_Started++;
             var c = new Coroutine { m_Owner = owner, m_Root = routine };
             c.m_Stack.Push(routine);
             s_All.Add(c);

@@ -104,13 +104,11 @@ namespace UnityEngine
             }
         }
 
-        /// <summary>Runs frames (at least one) until the app is idle and the last frame started no coroutine (UI that builds itself over
-        /// the next frames has settled), or the virtual time is spent; returns whether it is idle.</summary>
+        /// <summary>Runs frames (at least one) until the app is idle or the virtual time is spent; returns whether it is idle.</summary>
         public static bool RunUntilIdle(float maxVirtualSeconds = 120f)
         {
             double end = Time.s_Realtime + maxVirtualSeconds;
-            int started;
-            do { started = Coroutine.s_Started; Frame(); } while ((!IsIdle || Coroutine.s_Started != started) && Time.s_Realtime < end - 1e-6);
+            do Frame(); while (!IsIdle && Time.s_Realtime < end - 1e-6);
             return IsIdle;
         }
 
