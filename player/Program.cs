@@ -41,6 +41,7 @@ namespace Player
         {
             var parts = line.Split(new[] { ' ' }, 2);
             var rest = parts.Length > 1 ? parts[1].Trim() : "";
+            if (parts[0] != "screen") Host.NoteActivity();
             try
             {
                 switch (parts[0])
@@ -77,17 +78,25 @@ namespace Player
                 if (toggle != null) shown.Add(toggle.isOn ? "toggle on" : "toggle off");
                 var button = go.GetComponent<Button>();
                 if (button != null && button.interactable) shown.Add("button");
-                if (shown.Count == 0 && (go.GetComponent<Image>() != null || go.GetComponent<RawImage>() != null)) shown.Add("image");
+                if (shown.Count == 0 && ((go.GetComponent<Image>()?.enabled ?? false) || go.GetComponent<RawImage>() != null)) shown.Add("image");
                 if (shown.Count > 0) lines.Add(PathOf(go.transform) + ": " + string.Join(", ", shown));
             }
             return lines.Count == 0 ? "(nothing on screen)" : string.Join("\n", lines);
         }
 
+        // The Button at that path; on a list item without one, the item's own click handler, as its root button would call it.
         static string TapPath(string path)
         {
             var go = FindObject(path) ?? throw new Exception("no active object at " + path);
-            var button = go.GetComponent<Button>() ?? throw new Exception("no button at " + path);
-            button.onClick.Invoke();
+            var button = go.GetComponent<Button>();
+            if (button != null)
+            {
+                button.onClick.Invoke();
+                return "tapped " + path;
+            }
+            var handler = go.GetComponents<MonoBehaviour>().Select(c => c.GetType().GetMethod("OnClick", BindingFlags.Public | BindingFlags.Instance | BindingFlags.IgnoreCase, null, System.Type.EmptyTypes, null))
+                .FirstOrDefault(m => m != null) ?? throw new Exception("no button at " + path);
+            handler.Invoke(go.GetComponents<MonoBehaviour>().First(c => handler.DeclaringType.IsInstanceOfType(c)), null);
             return "tapped " + path;
         }
 
@@ -159,9 +168,20 @@ namespace Player
             return ActiveObjects().LastOrDefault(go => PathOf(go.transform) == path);
         }
 
+        // Names joined by '/'; among siblings of the same name, the second and later get [2], [3]...
         static string PathOf(Transform t)
         {
-            return t.parent == null ? t.name : PathOf(t.parent) + "/" + t.name;
+            var name = t.name;
+            if (t.parent != null)
+            {
+                int same = 0;
+                for (int i = 0; i < t.GetSiblingIndex(); i++)
+                {
+                    if (t.parent.GetChild(i).name == t.name) same++;
+                }
+                if (same > 0) name += "[" + (same + 1) + "]";
+            }
+            return t.parent == null ? name : PathOf(t.parent) + "/" + name;
         }
     }
 }
