@@ -84,7 +84,7 @@ namespace Player
             return lines.Count == 0 ? "(nothing on screen)" : string.Join("\n", lines);
         }
 
-        // The Button at that path; on a list item without one, the item's own click handler, as its root button would call it.
+        // The Button at that path; else its Toggle switches; on a list item without either, the item's own click handler, as its root button would call it.
         static string TapPath(string path)
         {
             var go = FindObject(path) ?? throw new Exception("no active object at " + path);
@@ -92,6 +92,12 @@ namespace Player
             if (button != null)
             {
                 button.onClick.Invoke();
+                return "tapped " + path;
+            }
+            var toggle = go.GetComponent<Toggle>();
+            if (toggle != null)
+            {
+                toggle.isOn = !toggle.isOn;
                 return "tapped " + path;
             }
             var handler = go.GetComponents<MonoBehaviour>().Select(c => c.GetType().GetMethod("OnClick", BindingFlags.Public | BindingFlags.Instance | BindingFlags.IgnoreCase, null, System.Type.EmptyTypes, null))

@@ -44,7 +44,7 @@ namespace QuavoTo.Tests
                 Assert.Contains("SettingPageHeader(Clone)/AssetItem/HeaderTicketItem(Clone)/m_TicketNumText: \"3\"", screen);
                 Assert.Contains(Items + "TermsItem(Clone)/m_Title: \"利用規約\"", screen);
                 Assert.DoesNotContain("Debug Options", screen);
-                Assert.Contains("OPEN URL https://www.studio.example/ja/terms", Printed(() => app.Do("tap " + Items + "TermsItem(Clone)/SettingItem.onClick")));
+                Assert.Contains("OPEN URL https://www.studio.example/ja/terms", Printed(() => app.Do("tap " + Items + "TermsItem(Clone)")));
                 app.Do("tap SettingPageHeader.OnBack");
                 Assert.Contains("TopPageHeader(Clone)", app.Screen());
                 Assert.DoesNotContain("SettingScreen(Clone)", app.Screen());
@@ -56,7 +56,7 @@ namespace QuavoTo.Tests
         {
             using (var app = Settings())
             {
-                app.Do("tap " + Items + "UserSettingItem(Clone)/SettingItem.onClick");
+                app.Do("tap " + Items + "UserSettingItem(Clone)");
                 app.Do("tap SettingItem.onClick");
                 var id = (string)app.Call("UnityEngine.GUIUtility", "get_systemCopyBuffer");
                 Assert.Contains("\"Identifier\":\"" + id + "\"", ServerState(app));
@@ -71,8 +71,8 @@ namespace QuavoTo.Tests
         {
             using (var app = Settings())
             {
-                app.Do("tap " + Items + "LanguageItem(Clone)/SettingItem.onClick");
-                app.Do("tap UIManager/m_ModalObj/ModalLanguage(Clone)/m_Content/SettingItem(Clone)#1/SettingItem.onClick");
+                app.Do("tap " + Items + "LanguageItem(Clone)");
+                app.Do("tap UIManager/m_ModalObj/ModalLanguage(Clone)/m_Content/SettingItem(Clone)");
                 var screen = app.Screen();
                 Assert.Contains("TopScreen(Clone)/Content/DramaGroup(Clone)/m_Title: \"QuavoTo Picks\"", screen);
                 Assert.DoesNotContain("おすすめ", screen);
@@ -86,13 +86,13 @@ namespace QuavoTo.Tests
             using (var app = Settings(debug: true))
             {
                 app.Do("tap SettingItem.onClick");
-                foreach (var item in new[] { "#3", "#4" })
+                foreach (var item in new[] { "[3]", "[4]" })
                 {
-                    app.Do("tap " + DebugItems + "SettingItem(Clone)" + item + "/SettingItem.onClick");
+                    app.Do("tap " + DebugItems + "SettingItem(Clone)" + item);
                     Assert.Contains("ModalConfirm(Clone)/m_Message: \"通信エラーが発生しました。\"", app.Screen());
                     app.Do("tap ModalConfirm.OnOK");
                 }
-                app.Do("tap " + DebugItems + "SettingItem(Clone)#5/SettingItem.onClick");
+                app.Do("tap " + DebugItems + "SettingItem(Clone)[5]");
                 app.Do("type UIManager/m_ModalObj/ModalInput(Clone)/m_inputField 5");
                 app.Do("tap ModalInput.OnOk");
                 var screen = app.Screen();
@@ -108,16 +108,16 @@ namespace QuavoTo.Tests
             using (var app = Settings(debug: true))
             {
                 app.Do("tap SettingItem.onClick");
-                app.Do("tap " + DebugItems + "SettingItemToggle(Clone)#2");
+                app.Do("tap " + DebugItems + "SettingItemToggle(Clone)[2]");
                 Assert.Contains("TopScreen(Clone)/Content/DramaGroup(Clone)/m_Title: \"QuavoToのおすすめ\"", app.Screen());
                 Assert.True(File.Exists(Path.Combine(app.Data, "dev", "usr", "user_status")));
                 Assert.True(Directory.Exists(Path.Combine(app.Data, "cache", "dev")));
                 app.Do("tap MainFooter.OnSetting");
                 app.Do("tap SettingItem.onClick");
-                app.Do("tap " + DebugItems + "SettingItem(Clone)#1/SettingItem.onClick");
+                app.Do("tap " + DebugItems + "SettingItem(Clone)");
                 Assert.False(Directory.Exists(Path.Combine(app.Data, "cache", "dev")));
                 Assert.True(Directory.Exists(Path.Combine(app.Data, "cache", "app")));
-                Assert.Contains("WEBVIEW http://google.co.jp/", Printed(() => app.Do("tap " + DebugItems + "SettingItem(Clone)#2/SettingItem.onClick")));
+                Assert.Contains("WEBVIEW http://google.co.jp/", Printed(() => app.Do("tap " + DebugItems + "SettingItem(Clone)[2]")));
             }
         }
 
