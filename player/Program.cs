@@ -91,20 +91,20 @@ namespace Player
             return t != null && ((t.GetComponent<CanvasGroup>()?.alpha ?? 1f) == 0f || Faded(t.parent));
         }
 
-        // The Button at that path; on a list item without one, the item's own click handler, as its root button would call it.
+        // The Button at that path; else its Toggle switches; on a list item without either, the item's own click handler, as its root button would call it.
         static string TapPath(string path)
         {
             var go = FindObject(path) ?? throw new Exception("no active object at " + path);
-            var toggle = go.GetComponent<Toggle>();
-            if (toggle != null && go.GetComponent<Button>() == null)
-            {
-                toggle.isOn = !toggle.isOn;
-                return "tapped " + path;
-            }
             var button = go.GetComponent<Button>();
             if (button != null)
             {
                 button.onClick.Invoke();
+                return "tapped " + path;
+            }
+            var toggle = go.GetComponent<Toggle>();
+            if (toggle != null)
+            {
+                toggle.isOn = !toggle.isOn;
                 return "tapped " + path;
             }
             var handler = go.GetComponents<MonoBehaviour>().Select(c => c.GetType().GetMethod("OnClick", BindingFlags.Public | BindingFlags.Instance | BindingFlags.IgnoreCase, null, System.Type.EmptyTypes, null))
