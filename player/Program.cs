@@ -69,6 +69,7 @@ namespace Player
             var lines = new List<string>();
             foreach (var go in ActiveObjects())
             {
+                if (Faded(go.transform)) continue;
                 var shown = new List<string>();
                 var text = go.GetComponent<Text>();
                 if (text != null && text.enabled) shown.Add("\"" + text.text + "\"");
@@ -84,7 +85,13 @@ namespace Player
             return lines.Count == 0 ? "(nothing on screen)" : string.Join("\n", lines);
         }
 
-        // The Button at that path; on a list item without one, the item's own click handler, as its root button would call it.
+        // under a canvas group at alpha 0: not seen (it may still take a tap)
+        static bool Faded(Transform t)
+        {
+            return t != null && ((t.GetComponent<CanvasGroup>()?.alpha ?? 1f) == 0f || Faded(t.parent));
+        }
+
+        // The Button at that path; else its Toggle switches; on a list item without either, the item's own click handler, as its root button would call it.
         static string TapPath(string path)
         {
             var go = FindObject(path) ?? throw new Exception("no active object at " + path);
@@ -92,6 +99,12 @@ namespace Player
             if (button != null)
             {
                 button.onClick.Invoke();
+                return "tapped " + path;
+            }
+            var toggle = go.GetComponent<Toggle>();
+            if (toggle != null)
+            {
+                toggle.isOn = !toggle.isOn;
                 return "tapped " + path;
             }
             var handler = go.GetComponents<MonoBehaviour>().Select(c => c.GetType().GetMethod("OnClick", BindingFlags.Public | BindingFlags.Instance | BindingFlags.IgnoreCase, null, System.Type.EmptyTypes, null))
@@ -115,7 +128,10 @@ namespace Player
             var method = target.GetType().GetMethods(BindingFlags.Public | BindingFlags.Instance)
                 .FirstOrDefault(m => m.Name == methodName && m.GetParameters().Length == args.Length)
                 ?? throw new Exception(typeName + " has no handler " + methodName + " with " + args.Length + " arguments");
-            var values = method.GetParameters().Select((p, i) => Convert.ChangeType(args[i], p.ParameterType, CultureInfo.InvariantCulture)).ToArray();
+            // a pointer event (the drag handlers) is given as the pointer's move along x
+            var values = method.GetParameters().Select((p, i) => p.ParameterType == typeof(UnityEngine.EventSystems.PointerEventData)
+                ? new UnityEngine.EventSystems.PointerEventData(null) { delta = new Vector2(float.Parse(args[i], CultureInfo.InvariantCulture), 0f) }
+                : Convert.ChangeType(args[i], p.ParameterType, CultureInfo.InvariantCulture)).ToArray();
             method.Invoke(target, values);
             return "tapped " + call;
         }
