@@ -47,6 +47,7 @@ namespace UnityEngine
         public string Type;
         public readonly Dictionary<string, string[]> Prefabs = new Dictionary<string, string[]>();
         public readonly Dictionary<string, List<string>> Extras = new Dictionary<string, List<string>>();
+        public readonly Dictionary<string, string> Parents = new Dictionary<string, string>();
     }
 
     /// <summary>The prefab and scene tables, the prefab templates and the placeholder rules.</summary>
@@ -93,6 +94,10 @@ namespace UnityEngine
                         string field = token.Substring(0, plus);
                         if (!last.Extras.ContainsKey(field)) last.Extras[field] = new List<string>();
                         last.Extras[field].Add(token.Substring(plus + 1));
+                    }
+                    else if (token.IndexOf('.') > 0 && last != null)
+                    {
+                        last.Parents[token.Substring(token.IndexOf('.') + 1)] = token.Substring(0, token.IndexOf('.'));
                     }
                     else
                     {
@@ -192,7 +197,7 @@ namespace UnityEngine
         {
             c.OnCreatedFromTable();
             var named = new HashSet<string>();
-            if (spec != null) { named.UnionWith(spec.Prefabs.Keys); named.UnionWith(spec.Extras.Keys); }
+            if (spec != null) { named.UnionWith(spec.Prefabs.Keys); named.UnionWith(spec.Extras.Keys); named.UnionWith(spec.Parents.Keys); }
             for (Type t = c.GetType(); t != null && t.Assembly != typeof(Object).Assembly; t = t.BaseType)
             {
                 foreach (FieldInfo f in t.GetFields(BindingFlags.DeclaredOnly | BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
@@ -204,17 +209,18 @@ namespace UnityEngine
                     if (f.GetValue(c) != null) continue;
                     Type ft = f.FieldType;
                     List<string> extras = null;
-                    if (spec != null) spec.Extras.TryGetValue(f.Name, out extras);
+                    string parent = null;
+                    if (spec != null) { spec.Extras.TryGetValue(f.Name, out extras); spec.Parents.TryGetValue(f.Name, out parent); }
                     if (ft == typeof(string)) f.SetValue(c, "");
                     else if (ft.IsArray) f.SetValue(c, Array.CreateInstance(ft.GetElementType(), 0));
                     else if (Lifecycle.IsList(ft) || (Lifecycle.IsSerializableClass(ft) && ft.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null)) f.SetValue(c, Activator.CreateInstance(ft, true));
-                    else if (typeof(Object).IsAssignableFrom(ft) && depth <= MaxDepth) f.SetValue(c, Placeholder(c, f.Name, ft, extras, depth));
+                    else if (typeof(Object).IsAssignableFrom(ft) && depth <= MaxDepth) f.SetValue(c, Placeholder(c, f.Name, ft, extras, depth, parent));
                 }
             }
             foreach (string n in named) Debug.LogError("The tables name a field '" + n + "' that " + c.GetType().Name + " does not serialize.");
         }
 
-        private static object Placeholder(Component owner, string name, Type type, List<string> extras, int depth)
+        private static object Placeholder(Component owner, string name, Type type, List<string> extras, int depth, string parent = null)
         {
             if (type == typeof(Texture2D) || type == typeof(Texture)) return Texture2D.Blank();
             if (type == typeof(Material)) return new Material(Shader.Find("Sprites/Default"));
@@ -226,9 +232,13 @@ namespace UnityEngine
                 return Activator.CreateInstance(type);
             }
             if (type.IsAbstract || type == typeof(Component) || type == typeof(Behaviour) || type == typeof(MonoBehaviour)) return null;
-            var child = new GameObject(name);
-            child.m_Transform.SetParent(owner.transform, false);
-            object value = type == typeof(GameObject) ? child : typeof(Transform).IsAssignableFrom(type) ? (object)child.transform : AddFilled(child, type, depth);
+            // "Parent.field": the placeholder sits in the owner's child Parent (another field's placeholder, or a new child)
+            Transform at = parent == null ? owner.transform : owner.transform.Find(parent);
+            if (at == null) { at = new GameObject(parent).m_Transform; at.SetParent(owner.transform, false); }
+            bool plain = type == typeof(GameObject) || typeof(Transform).IsAssignableFrom(type);
+            var child = plain && owner.transform.Find(name) != null ? owner.transform.Find(name).gameObject : new GameObject(name);
+            child.m_Transform.SetParent(at, false);
+            object value = !plain ? AddFilled(child, type, depth) : type == typeof(GameObject) ? child : (object)child.transform;
             if (extras != null)
             {
                 foreach (string extra in extras)
