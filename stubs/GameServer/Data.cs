@@ -33,6 +33,7 @@ namespace GameServer
         public int Serial;
         public string Version, Xml, Hash, Key;
         public Dictionary<string, string> Assets = new Dictionary<string, string>();   // hash -> path
+        public Dictionary<string, byte[]> Packs = new Dictionary<string, byte[]>();     // hash -> the asset pack served for it
     }
 
     public class Drama
@@ -162,6 +163,7 @@ namespace GameServer
         }
 
         // Each asset's hash becomes the MD5 of its file, so changed content gets a new cache name on the device.
+        // An asset marked pack="true" is served as an asset pack made by the app's own writer (AssetPack.Write).
         Manifest LoadManifest(Drama d, int serial, string file)
         {
             var doc = XDocument.Load(file);
@@ -174,9 +176,18 @@ namespace GameServer
             {
                 var path = (string)asset.Attribute("path");
                 var assetFile = Path.Combine(Dir, "assets", d.PackageName, path);
+                var pack = (string)asset.Attribute("pack") == "true";
+                asset.SetAttributeValue("pack", null);
                 if (File.Exists(assetFile))
                 {
-                    asset.SetAttributeValue("hash", Md5(File.ReadAllBytes(assetFile)));
+                    var bytes = File.ReadAllBytes(assetFile);
+                    asset.SetAttributeValue("hash", Md5(bytes));
+                    if (pack)
+                    {
+                        var packed = new MemoryStream();
+                        QuavoTo.AssetPack.Write(new BinaryWriter(packed), path, bytes);
+                        m.Packs[Md5(bytes)] = packed.ToArray();
+                    }
                 }
                 m.Assets[(string)asset.Attribute("hash")] = path;
             }

@@ -11,7 +11,8 @@
 //   manifests/<package>/<serial>.xml  a drama's manifest, served at /manifests/<package>/<serial>;
 //                                     dramas.json's serial names the current one, older ones are reached through 020007
 //   assets/<package>/<path>           the asset that the manifest lists under that path, served at /assets/<package>/<hash>;
-//                                     its hash is the MD5 of the file, written into the served manifest
+//                                     its hash is the MD5 of the file, written into the served manifest; an asset marked
+//                                     pack="true" in the manifest is served packed by the app's AssetPack writer
 // Every file served carries x-amz-meta-customhash, the lowercase hex MD5 of the body.
 // The users and store transactions live in memory; with a statePath they are read from that JSON file at Start
 // and written back to it after every change (access tokens are not kept: the app signs in again).
@@ -251,7 +252,8 @@ namespace GameServer
             {
                 var asset = drama.Manifests.Select(m => m.Assets.GetValueOrDefault(parts[2])).FirstOrDefault(p => p != null);
                 var file = asset == null ? null : Path.Combine(m_Data.Dir, "assets", drama.PackageName, asset);
-                body = file != null && File.Exists(file) ? File.ReadAllBytes(file) : null;
+                body = drama.Manifests.Select(m => m.Packs.GetValueOrDefault(parts[2])).FirstOrDefault(p => p != null)
+                    ?? (file != null && File.Exists(file) ? File.ReadAllBytes(file) : null);
             }
             if (body == null)
             {
