@@ -86,10 +86,11 @@ namespace QuavoTo
 
         /// <summary>
         /// Waits for the reader's tap (Next); in auto mode the thread taps itself.
-        /// The position is saved first, so the story resumes at this line.
+        /// The position is saved first, so the story resumes at this line; the moved save goes up with the next upload (050004).
         /// </summary>
         protected IEnumerator WaitInput()
         {
+            SingletonMonoBehaviour<GameManager>.Instance.LoadedSaveData.IsDirty = true;
             SingletonMonoBehaviour<GameManager>.Instance.AutoSave();
 
             STATUS = COMMAND_STATUS.WAITING;
