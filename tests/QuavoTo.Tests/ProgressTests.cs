@@ -1,13 +1,106 @@
+using System;
 using System.IO;
+using System.Linq;
+using Newtonsoft.Json.Linq;
 using Xunit;
 
 namespace QuavoTo.Tests
 {
     public class ProgressTests
     {
+        const string Modal = "UIManager/m_ModalObj/";
+        const string Text = "GameUIManager/UIWrap/GameTextUI(Clone)/context";
+
+        // a new user picks English on the first run and lands on the top page
+        static App NewUser(App app)
+        {
+            app.Boot().Do("tap LoginScreen/m_WindowWrapObj/LanguagePageWindow(Clone)/m_Content/SettingItem(Clone)");
+            app.Do("tap ModalRubyPrize.OnOK");
+            return app;
+        }
+
+        // from the top page: Love in the Library, its episode 1 (or its prologue), start, and the nickname asked at the first line
+        static App StartEpisode(App app, int item = 2)
+        {
+            app.Do("tap UIManager/m_ScreenObj/TopScreen(Clone)/Content/DramaGroup(Clone)/Content/DramaGroupItem(Clone)");
+            app.Do("tap UIManager/m_windowObj/ProductPageWindow(Clone)/m_Content/EpisodeItem(Clone)" + (item > 1 ? "[" + item + "]" : ""));
+            app.Do("tap EpisodeDetailItem.OnBtnStartEpisode");
+            app.Do("tap ModalInput.OnOk");
+            return app;
+        }
+
+        // taps through the chapter in play to its end (the first choice where one is asked, OK on the script's popups)
+        static string FinishChapter(App app)
+        {
+            for (var i = 0; i < 60; i++)
+            {
+                var screen = app.Screen();
+                if (!screen.Contains(Text) || screen.Contains("ModalRubyPrize") || screen.Contains("ModalReview") || screen.Contains("ModalEpisodeSelect"))
+                {
+                    return screen;
+                }
+                app.Do(screen.Contains("QuestionUI(Clone)") ? "tap QuestionUI.OnChoice 1" : screen.Contains("ModalWrap/ModalConfirm") ? "tap ModalConfirm.OnOK" : "tap GameUIManager.Next");
+            }
+            throw new Exception("the chapter does not end");
+        }
+
+        // chapter 1 of episode 1 played, chapter 2 opened with a ticket and played: the read-ahead modal of chapter 3 is up
+        static string ToChapter3(App app)
+        {
+            FinishChapter(StartEpisode(app));
+            app.Do("tap ModalChapterStart.OnStartEpisode");
+            return FinishChapter(app);
+        }
+
+        static string StatePath(App app)
+        {
+            return Path.Combine(app.Data, "server-state.json");
+        }
+
+        static JToken User(App app)
+        {
+            return JObject.Parse(File.ReadAllText(StatePath(app)))["Users"].First.First;
+        }
+
+        static JToken Save(App app, int episodeId = 1012)
+        {
+            return User(app)["Saves"].FirstOrDefault(s => (int)s["EpisodeId"] == episodeId);
+        }
+
         static string Local(App app)
         {
             return File.ReadAllText(Path.Combine(app.Data, "app", "usr", "user_local"));
+        }
+
+        // the test's own data: the user's balance set in the server's state file while the server is down
+        static void SetBalance(App app, int tickets, int rubies)
+        {
+            app.StopServer();
+            var state = JObject.Parse(File.ReadAllText(StatePath(app)));
+            var user = state["Users"].First.First;
+            user["Ticket"] = tickets;
+            user["Ruby"] = rubies;
+            File.WriteAllText(StatePath(app), state.ToString());
+            app.StartServer();
+        }
+
+        // what the app writes to standard output and error meanwhile
+        static string Output(Action action)
+        {
+            var log = new StringWriter();
+            TextWriter err = Console.Error, @out = Console.Out;
+            Console.SetError(log);
+            Console.SetOut(log);
+            try
+            {
+                action();
+            }
+            finally
+            {
+                Console.SetError(err);
+                Console.SetOut(@out);
+            }
+            return log.ToString();
         }
 
         // The app measures time away with TimeUtil, the phone's wall clock (the server stand-in keeps the same clock), which no
@@ -19,20 +112,255 @@ namespace QuavoTo.Tests
         }
 
         [Fact]
-        public void ComingBackToTheTopPageAfterAnHourLogsInAgain()
+        public void NextChapterOpensWithATicket()
         {
-            using (var app = new App().Boot())
+            using (var app = StartEpisode(NewUser(new App())))
             {
-                app.Do("tap SettingItem.onClick");
+                var screen = FinishChapter(app);
+                Assert.Contains(Modal + "ModalChapterStart(Clone)/m_start_next_chapter: \"Start Chapter 2\"", screen);
+                Assert.Contains("HeaderTicketItem(Clone)/m_TicketNumText: \"3\"", screen);
+                app.Do("tap ModalChapterStart.OnStartEpisode");
+                Assert.Contains(Text, app.Screen());
+                Assert.Equal((2, 2), ((int)User(app)["Ticket"], (int)Save(app)["ChapterId"]));
+                Assert.Contains("HeaderTicketItem(Clone)/m_TicketNumText: \"2\"", FinishChapter(app));
+            }
+        }
+
+        [Fact]
+        public void WithoutTicketsTheNextChapterOffersTheShop()
+        {
+            using (var app = NewUser(new App()))
+            {
+                SetBalance(app, 0, 6);
+                FinishChapter(StartEpisode(app.Boot()));
+                app.Do("tap ModalChapterStart.OnStartEpisode");
+                Assert.Contains(Modal + "ModalNotEnoughTicket(Clone)", app.Screen());
+                app.Do("tap ModalNotEnoughTicket.OpenShop");
+                Assert.Contains("ModalShop(Clone)/Content/ShopTicketItem(Clone)[2]/m_Title: \"x12\"", app.Screen());
+                Assert.Equal(1, (int)Save(app)["ChapterId"]);
+            }
+        }
+
+        [Fact]
+        public void TheServerRefusesATicketTheUserNoLongerHas()
+        {
+            using (var app = StartEpisode(NewUser(new App())))
+            {
+                FinishChapter(app);
+                // the app still shows 3 tickets; the restarted server first asks it to sign in again
+                SetBalance(app, 0, 6);
+                app.Do("tap ModalChapterStart.OnStartEpisode");
+                app.Do("tap ModalConfirm.OnOK");
+                var log = Output(() => app.Do("tap ModalChapterStart.OnStartEpisode"));
+                Assert.Contains("refused batch: not enough of asset group 3", log);
+                Assert.Contains(Modal + "ModalConfirm(Clone)/m_Message: \"A network error occurred.\"", app.Screen());
+                Assert.Equal((0, 1), ((int)User(app)["Ticket"], (int)Save(app)["ChapterId"]));
+            }
+        }
+
+        [Fact]
+        public void RestartReplaysChapterOneFreeAndALaterChapterForATicket()
+        {
+            using (var app = StartEpisode(NewUser(new App())))
+            {
+                FinishChapter(app);
+                app.Do("tap ModalChapterStart.OnRestartEpisode");
+                Assert.Contains(Modal + "ModalConfirm(Clone)/m_Message: \"Play this chapter again from the start?\"", app.Screen());
+                app.Do("tap ModalConfirm.OnOK");
+                Assert.Contains(Text, app.Screen());
+                Assert.Equal((3, 1), ((int)User(app)["Ticket"], (int)Save(app)["ChapterId"]));
+                FinishChapter(app);
+                app.Do("tap ModalChapterStart.OnStartEpisode");
+                Assert.Contains("ModalAheadRead(Clone)/m_restart_chapter: \"Replay Chapter 2\"", FinishChapter(app));
+                app.Do("tap ModalAheadRead.OnRestartEpisode");
+                app.Do("tap ModalConfirm.OnOK");
+                Assert.Contains(Text, app.Screen());
+                Assert.Equal((1, 2), ((int)User(app)["Ticket"], (int)Save(app)["ChapterId"]));
+            }
+        }
+
+        [Fact]
+        public void ReadAheadChargesTheRubiesAndATicket()
+        {
+            using (var app = NewUser(new App()))
+            {
+                var screen = ToChapter3(app);
+                Assert.Contains("ModalAheadRead(Clone)/m_read_ahead_title: \"Read Chapter 3 Early\"", screen);
+                Assert.Contains("ModalAheadRead(Clone)/m_ruby: \"5\"", screen);
+                app.Do("tap ModalAheadRead.OnStartEpisode");
+                Assert.Contains(Text, app.Screen());
+                Assert.Equal((1, 1, 3), ((int)User(app)["Ticket"], (int)User(app)["Ruby"], (int)Save(app)["ChapterId"]));
+            }
+        }
+
+        [Fact]
+        public void WithoutAReadAheadPriceTheNextChapterCountsDown()
+        {
+            using (var app = new App())
+            {
+                // the test's own server data: chapter 3 of episode 1 without its read-ahead price
+                var data = Path.Combine(app.Data, "server-data");
+                var from = Path.Combine(AppContext.BaseDirectory, "data");
+                foreach (var file in Directory.GetFiles(from, "*", SearchOption.AllDirectories))
+                {
+                    var to = Path.Combine(data, Path.GetRelativePath(from, file));
+                    Directory.CreateDirectory(Path.GetDirectoryName(to));
+                    File.Copy(file, to);
+                }
+                File.WriteAllText(Path.Combine(data, "dramas.json"), File.ReadAllText(Path.Combine(from, "dramas.json")).Replace("\"ruby\": 5, ", ""));
+                app.StopServer();
+                app.Server = new GameServer.Server(new Uri(app.Url).Port, data, StatePath(app));
+                app.Server.Start();
+                var screen = ToChapter3(NewUser(app));
+                Assert.Matches(Modal + "ModalComingSoon\\(Clone\\)/m_CoolDownTime: \"\\d+:\\d\\d:\\d\\d:\\d\\d\"", screen);
+                Assert.Contains("ModalComingSoon(Clone)/m_restart_chapter: \"Replay Chapter 2\"", screen);
+            }
+        }
+
+        [Fact]
+        public void WithoutRubiesReadingAheadOffersTheShop()
+        {
+            using (var app = NewUser(new App()))
+            {
+                SetBalance(app, 3, 0);
+                ToChapter3(app.Boot());
+                app.Do("tap ModalAheadRead.OnStartEpisode");
+                Assert.Contains(Modal + "ModalNotEnoughRuby(Clone)/m_Title: \"Not enough rubies to read ahead.\"", app.Screen());
+                app.Do("tap ModalNotEnoughRuby.OpenShop");
+                Assert.Contains("ModalShop(Clone)/Content/ShopRubyItem(Clone)", app.Screen());
+                Assert.Equal(2, (int)Save(app)["ChapterId"]);
+            }
+        }
+
+        [Fact]
+        public void ReadAheadSharesOnFacebook()
+        {
+            using (var app = NewUser(new App()))
+            {
+                ToChapter3(app);
+                var log = Output(() => app.Do("tap ModalAheadRead.OnShareFacebook"));
+                Assert.Contains("FB.ShareLink http://app.example/land.html", log);
+                Assert.Contains("ShareLink Error", log);
+                Assert.Contains("ModalAheadRead(Clone)", app.Screen());
+            }
+        }
+
+        [Fact]
+        public void LastChapterEndGivesTheBonusThenAsksForAReview()
+        {
+            using (var app = NewUser(new App()))
+            {
+                ToChapter3(app);
+                app.Do("tap ModalAheadRead.OnStartEpisode");
+                var screen = FinishChapter(app);
+                Assert.Contains("ModalRubyPrize(Clone)/m_Message: \"You got 3 rubies for finishing the chapter!\"", screen);
+                Assert.Equal((4, 30), ((int)User(app)["Ruby"], (int)User(app)["Point"]));
+                app.Do("tap ModalRubyPrize.OnOK");
+                Assert.Contains("ModalReview(Clone)", app.Screen());
+            }
+        }
+
+        [Fact]
+        public void FiveStarsOpenTheStore()
+        {
+            using (var app = NewUser(new App()))
+            {
+                ToChapter3(app);
+                app.Do("tap ModalAheadRead.OnStartEpisode");
+                FinishChapter(app);
+                app.Do("tap ModalRubyPrize.OnOK");
+                app.Do("tap ModalReview.OnReview 5");
+                var log = Output(() => app.Do("tap ModalReview.OnSubmit"));
+                Assert.Contains("OPEN URL https://play.google.com/store/apps/details?id=com.example.storyapp", log);
+                Assert.Contains("\"IsReviewed\":true", Local(app));
+                Assert.Contains("EpisodeDetailItem(Clone)/m_Progress: \"Chapter 3/3\"", app.Screen());
+                app.Do("tap EpisodeDetailItem.OnBtnStartEpisode");
+                Assert.Contains(Modal + "ModalChapterRestart(Clone)/m_restart_chapter: \"Replay Chapter 3\"", app.Screen());
+            }
+        }
+
+        [Fact]
+        public void PrologueEndResetsItAndOffersTheEpisodes()
+        {
+            using (var app = StartEpisode(NewUser(new App()), 1))
+            {
+                FinishChapter(app);
+                app.Do("tap ModalChapterStart.OnStartEpisode");
+                var screen = FinishChapter(app);
+                Assert.Contains("ModalEpisodeSelect(Clone)", screen);
+                Assert.Null(Save(app, 1011));
+                app.Do("tap EpisodeSelectThumbnail.OnClick");
+                Assert.Contains(Text, app.Screen());
+                Assert.Equal(1, (int)Save(app)["ChapterId"]);
+            }
+        }
+
+        [Fact]
+        public void InGameMenuRenamesAndItsChapterJumpIsRefused()
+        {
+            using (var app = StartEpisode(NewUser(new App(debug: true))))
+            {
+                app.Do("tap GameUI.OnMenu");
+                app.Do("tap GameUIManager/ModalWrap/GameSettingUI(Clone)/m_Content/SettingItem(Clone)[2]");
+                Assert.Contains("ModalChapterList(Clone)/m_Content/SettingItem(Clone)[2]/m_Title: \"Chapter 2\"", app.Screen());
+                var log = Output(() => app.Do("tap GameUIManager/ModalWrap/ModalChapterList(Clone)/m_Content/SettingItem(Clone)[2]"));
+                Assert.Contains("refused batch: id 050016 is not served", log);
+                Assert.Equal((3, 1), ((int)User(app)["Ticket"], (int)Save(app)["ChapterId"]));
+                app.Do("tap ModalConfirm.OnOK");
+                app.Do("tap ModalChapterList.Hide");
+                app.Do("tap GameUIManager/ModalWrap/GameSettingUI(Clone)/m_Content/RenameItem(Clone)");
+                app.Do("type GameUIManager/ModalWrap/ModalInput(Clone)/m_inputField Aoi");
+                app.Do("tap ModalInput.OnOk");
+                Assert.Equal("Aoi", (string)User(app)["Nicknames"]["101"]);
+                app.Do("tap GameUI.OnHome");
+                Assert.Contains("EpisodeDetailItem(Clone)/StartButton: \"Resume\"", app.Screen());
+            }
+        }
+
+        [Fact]
+        public void AnInterruptedEpisodeResumesAtTheNextStart()
+        {
+            using (var app = StartEpisode(NewUser(new App())))
+            {
+                Assert.Contains("\"InGame\":true", Local(app));
+                app.Boot();
+                Assert.Contains(Text, app.Screen());
+                Assert.DoesNotContain("TopScreen", app.Screen());
+            }
+        }
+
+        [Fact]
+        public void PauseInGameSendsTheProgressAndAnHourAwayLogsInAgain()
+        {
+            using (var app = StartEpisode(NewUser(new App()), 1))
+            {
+                app.Do("tap GameUIManager.Next");
+                app.Do("tap GameUIManager.Next");
                 var login = Local(app);
+                Assert.Equal(1, (int)Save(app, 1011)["CommandId"]);
                 app.Do("pause");
+                Assert.True((int)Save(app, 1011)["CommandId"] > 1);
                 app.Do("resume");
                 Assert.Equal(login, Local(app));
                 AnHourAway(app);
                 app.Do("pause");
                 app.Do("resume");
                 Assert.NotEqual(login, Local(app));
-                Assert.Contains("/m_Title: \"人気\"", app.Screen());
+                Assert.Contains(Text, app.Screen());
+            }
+        }
+
+        [Fact]
+        public void ComingBackToTheTopPageAfterAnHourLogsInAgain()
+        {
+            using (var app = NewUser(new App()))
+            {
+                AnHourAway(app);
+                var login = Local(app);
+                app.Do("pause");
+                app.Do("resume");
+                Assert.NotEqual(login, Local(app));
+                Assert.Contains("/m_Title: \"Popular\"", app.Screen());
             }
         }
     }
