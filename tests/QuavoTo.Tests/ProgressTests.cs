@@ -134,7 +134,7 @@ namespace QuavoTo.Tests
                 SetBalance(app, 0, 6);
                 FinishChapter(StartEpisode(app.Boot()));
                 app.Do("tap ModalChapterStart.OnStartEpisode");
-                Assert.Contains(Modal + "ModalNotEnoughTicket(Clone)", app.Screen());
+                Assert.Matches(Modal + "ModalNotEnoughTicket\\(Clone\\)/m_CoolDownObj/m_CoolDownTime: \"0[23]:", app.Screen());
                 app.Do("tap ModalNotEnoughTicket.OpenShop");
                 Assert.Contains("ModalShop(Clone)/Content/ShopTicketItem(Clone)[2]/m_Title: \"x12\"", app.Screen());
                 Assert.Equal(1, (int)Save(app)["ChapterId"]);
@@ -275,7 +275,9 @@ namespace QuavoTo.Tests
                 Assert.Contains("\"IsReviewed\":true", Local(app));
                 Assert.Contains("EpisodeDetailItem(Clone)/m_Progress: \"Chapter 3/3\"", app.Screen());
                 app.Do("tap EpisodeDetailItem.OnBtnStartEpisode");
-                Assert.Contains(Modal + "ModalChapterRestart(Clone)/m_restart_chapter: \"Replay Chapter 3\"", app.Screen());
+                var screen = app.Screen();
+                Assert.Contains(Modal + "ModalChapterRestart(Clone)/m_restart_chapter: \"Replay Chapter 3\"", screen);
+                Assert.DoesNotContain("m_start_next_chapter", screen);
             }
         }
 
