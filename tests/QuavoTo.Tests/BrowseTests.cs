@@ -204,5 +204,59 @@ namespace QuavoTo.Tests
                 Assert.Contains("ModalEpisodeSetting(Clone)/m_Content/DownloadAllItem(Clone): toggle on", app.Screen());
             }
         }
+            // the prologue of Love in the Library played to its third line, then home: its save is on the phone and on the server
+        static App PlayedPrologue(App app)
+        {
+            Top(app).Do("tap ModalRubyPrize.OnOK");
+            app.Do("tap " + Groups + "DramaGroup(Clone)/Content/DramaGroupItem(Clone)");
+            app.Do("tap " + Episodes);
+            app.Do("tap EpisodeDetailItem.OnBtnStartEpisode");
+            app.Do("tap ModalInput.OnOk");
+            app.Do("tap GameUIManager.Next");
+            app.Do("tap GameUIManager.Next");
+            app.Do("tap GameUI.OnHome");
+            return app;
+        }
+
+        static Newtonsoft.Json.Linq.JToken Saves(App app)
+        {
+            return Newtonsoft.Json.Linq.JObject.Parse(File.ReadAllText(Path.Combine(app.Data, "server-state.json")))["Users"].First.First["Saves"];
+        }
+
+        [Fact]
+        public void DramaSettingResetsThePrologueProgress()
+        {
+            using (var app = PlayedPrologue(new App()))
+            {
+                Assert.Contains(Detail + "StartButton: \"つづきから\"", app.Screen());
+                Assert.Contains(Saves(app), s => (int)s["EpisodeId"] == 1011);
+                app.Do("tap ProductPageWindow.OnSetting");
+                app.Do("tap UIManager/m_ModalObj/ModalProductSetting(Clone)/m_Content/ResetItem(Clone)");
+                Assert.Contains("ModalMessage(Clone)/m_Message: \"このエピソードの進行をリセットしますか？\"", app.Screen());
+                app.Do("tap ModalMessage.OnOK");
+                Assert.DoesNotContain(Saves(app), s => (int)s["EpisodeId"] == 1011);
+                app.Do("tap ModalProductSetting.Hide");
+                Assert.Contains(Detail + "StartButton: \"プロローグ\", button", app.Screen());
+            }
+        }
+
+        [Fact]
+        public void EpisodeSettingDeletesTheDownloadedFiles()
+        {
+            using (var app = PlayedPrologue(new App()))
+            {
+                var assets = Path.Combine(app.Data, "cache", "app", "assets", "library_love");
+                Assert.NotEmpty(Directory.GetFiles(assets));
+                app.Do("tap " + Episodes);
+                app.Do("tap EpisodePageWindow.OnSetting");
+                app.Do("tap UIManager/m_ModalObj/ModalEpisodeSetting(Clone)/m_Content/DeleteItem(Clone)");
+                Assert.Contains("ModalMessage(Clone)/m_Message: \"このドラマのデータを削除しますか？\"", app.Screen());
+                app.Do("tap ModalMessage.OnOK");
+                app.Do("wait 1");
+                Assert.False(Directory.Exists(assets));
+                // the modal, drawn again, no longer offers the deletion
+                Assert.DoesNotContain("ModalEpisodeSetting(Clone)/m_Content/DeleteItem", app.Screen());
+            }
+        }
     }
 }
