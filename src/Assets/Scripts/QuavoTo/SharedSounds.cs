@@ -4,34 +4,34 @@ using UnityEngine;
 
 namespace QuavoTo
 {
-    /// <summary>
-    /// Sound clips (PCM WAV resources) shared by name.
-    /// </summary>
-    public class SharedSounds : SharedResources<AudioClip>
-    {
-        protected override AudioClip LoadResource(string name)
-        {
-            byte[] data = ResourcesProvider.LoadData(name);
-            if (data == null || data.Length < 12 || Encoding.ASCII.GetString(data, 0, 4) != "RIFF" || Encoding.ASCII.GetString(data, 8, 4) != "WAVE")
-                return null;
+	/// <summary>
+	/// Sound clips (PCM WAV resources) shared by name.
+	/// </summary>
+	public class SharedSounds : SharedResources<AudioClip>
+	{
+		protected override AudioClip LoadResource(string name)
+		{
+			byte[] data = ResourcesProvider.LoadData(name);
+			if (data == null || data.Length < 12 || Encoding.ASCII.GetString(data, 0, 4) != "RIFF" || Encoding.ASCII.GetString(data, 8, 4) != "WAVE")
+				return null;
 
-            int channels = 0, frequency = 0, bits = 0;
-            for (int pos = 12; pos + 8 <= data.Length; pos += 8 + BitConverter.ToInt32(data, pos + 4))
-            {
-                string chunk = Encoding.ASCII.GetString(data, pos, 4);
-                if (chunk == "fmt ")
-                {
-                    channels = BitConverter.ToInt16(data, pos + 10);
-                    frequency = BitConverter.ToInt32(data, pos + 12);
-                    bits = BitConverter.ToInt16(data, pos + 22);
-                }
-                else if (chunk == "data" && channels > 0 && bits > 0)
-                {
-                    int samples = BitConverter.ToInt32(data, pos + 4) / (channels * bits / 8);
-                    return AudioClip.Create(name, samples, channels, frequency, false);
-                }
-            }
-            return null;
-        }
-    }
+			int channels = 0, frequency = 0, bits = 0;
+			for (int pos = 12; pos + 8 <= data.Length; pos += 8 + BitConverter.ToInt32(data, pos + 4))
+			{
+				string chunk = Encoding.ASCII.GetString(data, pos, 4);
+				if (chunk == "fmt ")
+				{
+					channels = BitConverter.ToInt16(data, pos + 10);
+					frequency = BitConverter.ToInt32(data, pos + 12);
+					bits = BitConverter.ToInt16(data, pos + 22);
+				}
+				else if (chunk == "data" && channels > 0 && bits > 0)
+				{
+					int samples = BitConverter.ToInt32(data, pos + 4) / (channels * bits / 8);
+					return AudioClip.Create(name, samples, channels, frequency, false);
+				}
+			}
+			return null;
+		}
+	}
 }

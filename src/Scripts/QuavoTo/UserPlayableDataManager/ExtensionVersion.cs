@@ -1,10 +1,10 @@
 namespace QuavoTo
 {
-    /// <summary>
-    /// セーブデータ形式のバージョン
-    /// </summary>
-    public enum ExtensionVersion
-    {
-        SAVEDATA_4 = 4,
-    }
+	/// <summary>
+	/// セーブデータ形式のバージョン
+	/// </summary>
+	public enum ExtensionVersion
+	{
+		SAVEDATA_4 = 4,
+	}
 }
