@@ -1,9 +1,9 @@
 // Stand-in for Unity IAP (UnityEngine.Purchasing), the app store: products initialize as in Unity's fake store, every purchase fails as unpaid
-// unless a test's own call (StoreTestHooks.ApproveNextPurchase) approves one; a paid purchase stays pending (kept across runs in the
-// data folder, and processed again when the store next initializes) until ConfirmPendingPurchase records the confirmation.
+// unless a test's own call (StoreTestHooks.ApproveNextPurchase) approves one; a paid purchase stays pending (processed again when the store
+// next initializes) until ConfirmPendingPurchase records the confirmation. Pending purchases are kept in process memory only, never in a file:
+// an app restarted inside the same process finds them, and nothing on disk can make one.
 using System;
 using System.Collections.Generic;
-using System.IO;
 using Newtonsoft.Json.Linq;
 
 namespace UnityEngine.Purchasing
@@ -119,7 +119,7 @@ namespace UnityEngine.Purchasing
     public static class UnityPurchasing
     {
         /// <summary>The store answers on the next frame: OnInitialized with the products asked for, then ProcessPurchase for each purchase
-        /// left pending in an earlier run; or OnInitializeFailed if there are none.</summary>
+        /// left pending earlier in this process; or OnInitializeFailed if there are none.</summary>
         public static void Initialize(IStoreListener listener, ConfigurationBuilder builder)
         {
             var store = new Store(listener, builder.m_Products);
@@ -152,10 +152,19 @@ namespace UnityEngine.Purchasing
         private readonly IStoreListener m_Listener;
         private readonly ProductCollection m_Products;
         internal readonly List<Product> m_Pending = new List<Product>();
-        private readonly JArray m_Others = new JArray();    // pending purchases of products this app did not ask for
 
-        /// <summary>The phone's store account: the purchases paid and not yet confirmed.</summary>
-        private static string PendingPath { get { return Path.Combine(Application.persistentDataPath, "store-pending.json"); } }
+        /// <summary>The phone's store account (by data folder): product id, transaction id and receipt of each purchase paid and not yet
+        /// confirmed. Process-wide data, so every load of this assembly in the process (an app booted again) shares it.</summary>
+        private static List<string[]> Account
+        {
+            get
+            {
+                string key = "UnityEngine.Purchasing.Pending:" + Application.persistentDataPath;
+                var account = (List<string[]>)AppDomain.CurrentDomain.GetData(key);
+                if (account == null) AppDomain.CurrentDomain.SetData(key, account = new List<string[]>());
+                return account;
+            }
+        }
 
         internal static void Reset()
         {
@@ -167,13 +176,12 @@ namespace UnityEngine.Purchasing
         {
             m_Listener = listener;
             m_Products = new ProductCollection(definitions.ConvertAll(d => new Product(d)));
-            if (!File.Exists(PendingPath)) return;
-            foreach (JObject p in JArray.Parse(File.ReadAllText(PendingPath)))
+            foreach (string[] p in Account)
             {
-                Product product = m_Products.WithID((string)p["productId"]);
-                if (product == null) { m_Others.Add(p); continue; }
-                product.transactionID = (string)p["transactionID"];
-                product.receipt = (string)p["receipt"];
+                Product product = m_Products.WithID(p[0]);
+                if (product == null) continue;
+                product.transactionID = p[1];
+                product.receipt = p[2];
                 m_Pending.Add(product);
             }
         }
@@ -193,7 +201,7 @@ namespace UnityEngine.Purchasing
                 s_Approvals.RemoveAt(approval);
                 Pay(product);
                 m_Pending.Add(product);
-                SavePending();
+                Account.Add(new[] { product.definition.id, product.transactionID, product.receipt });
                 Host.s_MainThread.Enqueue(() => Process(product));
                 return;
             }
@@ -231,17 +239,7 @@ namespace UnityEngine.Purchasing
         {
             if (!m_Pending.Remove(product)) return;
             s_Confirmed.Add(product.transactionID);
-            SavePending();
-        }
-
-        private void SavePending()
-        {
-            var pending = new JArray(m_Others);
-            foreach (Product p in m_Pending)
-            {
-                pending.Add(new JObject { ["productId"] = p.definition.id, ["transactionID"] = p.transactionID, ["receipt"] = p.receipt });
-            }
-            File.WriteAllText(PendingPath, pending.ToString(Newtonsoft.Json.Formatting.None));
+            Account.RemoveAll(p => p[1] == product.transactionID);
         }
 
         public T GetExtension<T>() where T : IStoreExtension { return (T)(object)this; }

@@ -72,8 +72,9 @@ namespace QuavoTo.Tests
             }
         }
 
+        // the store keeps a paid purchase pending (in this process's memory) until the app finishes it: the app started again sends it again
         [Fact]
-        public void PurchaseLeftPendingIsSentAgainAtTheNextLogin()
+        public void PurchaseLeftPendingIsSentAgainAtTheNextStart()
         {
             using (var app = OpenShop(new App()))
             {
