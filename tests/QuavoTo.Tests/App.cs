@@ -5,6 +5,7 @@ using System.Net;
 using System.Net.Sockets;
 using System.Reflection;
 using System.Runtime.Loader;
+using Newtonsoft.Json.Linq;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -17,6 +18,7 @@ namespace QuavoTo.Tests
     {
         public readonly string Data = Path.Combine(Path.GetTempPath(), "quavoto-test-" + Guid.NewGuid().ToString("N"));
         public readonly string Url;
+        public string State { get { return Path.Combine(Data, "server-state.json"); } }     // the server stand-in's state file
         public GameServer.Server Server;
         Phone m_Phone;
 
@@ -36,7 +38,7 @@ namespace QuavoTo.Tests
 
         public void StartServer()
         {
-            Server = new GameServer.Server(new Uri(Url).Port, null, Path.Combine(Data, "server-state.json"));
+            Server = new GameServer.Server(new Uri(Url).Port, null, State);
             Server.Start();
         }
 
@@ -53,6 +55,53 @@ namespace QuavoTo.Tests
             m_Phone = new Phone();
             m_Phone.Call("Player.Program", "Start");
             return this;
+        }
+
+        // A new user's first start: the language page, a pick (日本語, the last item, which a handler tap reaches; or English, the first),
+        // and the top page with its login bonus closed.
+        public App NewUser(bool english = false)
+        {
+            Boot().Do(english ? "tap LoginScreen/m_WindowWrapObj/LanguagePageWindow(Clone)/m_Content/SettingItem(Clone)" : "tap SettingItem.onClick");
+            Do("tap ModalRubyPrize.OnOK");
+            return this;
+        }
+
+        // From the top page: Love in the Library, its prologue (item 1) or episode 1 (item 2), start, and the nickname asked at the first line.
+        public App StartLoveInTheLibrary(int item = 2, string nickname = "")
+        {
+            Do("tap UIManager/m_ScreenObj/TopScreen(Clone)/Content/DramaGroup(Clone)/Content/DramaGroupItem(Clone)");
+            Do("tap UIManager/m_windowObj/ProductPageWindow(Clone)/m_Content/EpisodeItem(Clone)" + (item > 1 ? "[" + item + "]" : ""));
+            Do("tap EpisodeDetailItem.OnBtnStartEpisode");
+            if (nickname != "") Do("type GameUIManager/ModalWrap/ModalInput(Clone)/m_inputField " + nickname);
+            Do("tap ModalInput.OnOk");
+            return this;
+        }
+
+        // The user as the server keeps it (balances, saves, settings), read from its state file.
+        public JToken User()
+        {
+            return JObject.Parse(File.ReadAllText(State))["Users"].First.First;
+        }
+
+        // The test's own data: the user changed in the server's state file while the server is down.
+        public void ChangeUser(Action<JToken> change)
+        {
+            StopServer();
+            var state = JObject.Parse(File.ReadAllText(State));
+            change(state["Users"].First.First);
+            File.WriteAllText(State, state.ToString());
+            StartServer();
+        }
+
+        // What the app and the phone write to standard output and error meanwhile (opened URLs, web view pages, notifications, logs).
+        public static string Output(Action action)
+        {
+            TextWriter @out = Console.Out, err = Console.Error;
+            var printed = new StringWriter();
+            Console.SetOut(TextWriter.Synchronized(printed));
+            Console.SetError(Console.Out);
+            try { action(); } finally { Console.SetOut(@out); Console.SetError(err); }
+            return printed.ToString();
         }
 
         // Runs one player line and lets the app settle; returns what the player printed.

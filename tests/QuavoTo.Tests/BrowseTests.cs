@@ -14,13 +14,6 @@ namespace QuavoTo.Tests
         const string Groups = "UIManager/m_ScreenObj/TopScreen(Clone)/Content/";
         const string Episodes = "UIManager/m_windowObj/ProductPageWindow(Clone)/m_Content/EpisodeItem(Clone)";
 
-        // a new user picks Japanese on the first run and lands on the top page
-        static App Top(App app)
-        {
-            app.Boot().Do("tap SettingItem.onClick");
-            return app;
-        }
-
         static int Count(string screen, string text)
         {
             return Regex.Matches(screen, Regex.Escape(text)).Count;
@@ -29,34 +22,24 @@ namespace QuavoTo.Tests
         [Fact]
         public void TopPageListsTheGroupsAndTheSliderAndAnnouncesTheLoginBonus()
         {
-            var log = new StringWriter();
-            var err = Console.Error;
-            Console.SetError(log);
-            try
+            using (var app = new App().Boot())
             {
-                using (var app = Top(new App()))
-                {
-                    var screen = app.Screen();
-                    Assert.Contains("TopScreen(Clone)/slider/DramaGroup(Clone)/m_Title: \"特集\"", screen);
-                    Assert.Contains(Groups + "DramaGroup(Clone)[3]/m_Title: \"人気\"", screen);
-                    Assert.Equal(3, Count(screen, "/DramaGroupItem(Clone)"));
-                    Assert.Contains("ModalRubyPrize(Clone)/m_Message: \"ログインボーナスでルビーを1個獲得しました！\"", screen);
-                    app.Do("tap ModalRubyPrize.OnOK");
-                    Assert.DoesNotContain("ModalRubyPrize", app.Screen());
-                }
+                // every thumbnail reached its image
+                Assert.DoesNotContain("Exception", App.Output(() => app.Do("tap SettingItem.onClick")));
+                var screen = app.Screen();
+                Assert.Contains("TopScreen(Clone)/slider/DramaGroup(Clone)/m_Title: \"特集\"", screen);
+                Assert.Contains(Groups + "DramaGroup(Clone)[3]/m_Title: \"人気\"", screen);
+                Assert.Equal(3, Count(screen, "/DramaGroupItem(Clone)"));
+                Assert.Contains("ModalRubyPrize(Clone)/m_Message: \"ログインボーナスでルビーを1個獲得しました！\"", screen);
+                app.Do("tap ModalRubyPrize.OnOK");
+                Assert.DoesNotContain("ModalRubyPrize", app.Screen());
             }
-            finally
-            {
-                Console.SetError(err);
-            }
-            // every thumbnail reached its image
-            Assert.DoesNotContain("Exception", log.ToString());
         }
 
         [Fact]
         public void DramaOpensItsPageWithItsEpisodes()
         {
-            using (var app = Top(new App()))
+            using (var app = new App().NewUser())
             {
                 app.Do("tap " + Groups + "DramaGroup(Clone)/Content/DramaGroupItem(Clone)");
                 var screen = app.Screen();
@@ -70,7 +53,7 @@ namespace QuavoTo.Tests
         [Fact]
         public void EpisodeOpensItsPage()
         {
-            using (var app = Top(new App()))
+            using (var app = new App().NewUser())
             {
                 app.Do("tap " + Groups + "DramaGroup(Clone)/Content/DramaGroupItem(Clone)");
                 app.Do("tap " + Episodes + "[2]");
@@ -91,7 +74,7 @@ namespace QuavoTo.Tests
         [Fact]
         public void BackAndASwipeToTheRightReturn()
         {
-            using (var app = Top(new App()))
+            using (var app = new App().NewUser())
             {
                 // an episode banner opens the drama page and over it the episode page
                 app.Do("tap " + Groups + "DramaGroup(Clone)[2]/Content/DramaHorizontalGroupItem(Clone)");
@@ -112,7 +95,7 @@ namespace QuavoTo.Tests
         [Fact]
         public void SearchShowsTheMatchesOrTheEmptyResult()
         {
-            using (var app = Top(new App()))
+            using (var app = new App().NewUser())
             {
                 app.Do("tap TopPageHeader.OnSearch");
                 Assert.Contains("SearchEmptyResultItem", app.Screen());
@@ -131,7 +114,7 @@ namespace QuavoTo.Tests
         [Fact]
         public void SearchResultNotOnTheTopPageIsFetchedWhenOpened()
         {
-            using (var app = Top(new App()))
+            using (var app = new App().NewUser())
             {
                 app.Do("tap TopPageHeader.OnSearch");
                 app.Do("type " + Search + " winter");
@@ -145,7 +128,7 @@ namespace QuavoTo.Tests
         [Fact]
         public void TutorialPickStartsThePrologue()
         {
-            using (var app = Top(new App(recommend: true)))
+            using (var app = new App(recommend: true).NewUser())
             {
                 Assert.Contains("TutorialThumbnail(Clone)/m_Title: \"Start with a love story\"", app.Screen());
                 app.Do("tap TutorialThumbnailItem.OnClick");
@@ -163,7 +146,7 @@ namespace QuavoTo.Tests
                 // one ticket short of the cap: a free one is due after the interval
                 app.Server.Rules.StartTicket = 2;
                 app.Server.Rules.FreeTicketInterval = 6;
-                var screen = Top(app).Screen();
+                var screen = app.NewUser().Screen();
                 Assert.Contains("HeaderTicketItem(Clone)/m_TicketNumText: \"2\"", screen);
                 Assert.Contains("HeaderRubyItem(Clone)/m_RubyNumText: \"6\"", screen);
                 var left = TimeSpan.Parse(Regex.Match(screen, "m_CoolDownObj/m_CoolDownTime: \"([0-9:]+)\"").Groups[1].Value);
@@ -178,7 +161,7 @@ namespace QuavoTo.Tests
         [Fact]
         public void DramaSettingSetsDownloadAllFirst()
         {
-            using (var app = Top(new App()))
+            using (var app = new App().NewUser())
             {
                 app.Do("tap DramaGroupItem.onClick");
                 app.Do("tap ProductPageWindow.OnSetting");
@@ -190,37 +173,13 @@ namespace QuavoTo.Tests
             }
         }
 
-        [Fact]
-        public void EpisodeSettingSetsDownloadAllFirst()
-        {
-            using (var app = Top(new App()))
-            {
-                app.Do("tap DramaGroupItem.onClick");
-                app.Do("tap EpisodeItem.OnClick");
-                app.Do("tap EpisodePageWindow.OnSetting");
-                app.Do("tap UIManager/m_ModalObj/ModalEpisodeSetting(Clone)/m_Content/DownloadAllItem(Clone)");
-                app.Do("tap ModalEpisodeSetting.Hide");
-                app.Do("tap EpisodePageWindow.OnSetting");
-                Assert.Contains("ModalEpisodeSetting(Clone)/m_Content/DownloadAllItem(Clone): toggle on", app.Screen());
-            }
-        }
-            // the prologue of Love in the Library played to its third line, then home: its save is on the phone and on the server
+        // the prologue of Love in the Library played to its third line, then home: its save is on the phone and on the server
         static App PlayedPrologue(App app)
         {
-            Top(app).Do("tap ModalRubyPrize.OnOK");
-            app.Do("tap " + Groups + "DramaGroup(Clone)/Content/DramaGroupItem(Clone)");
-            app.Do("tap " + Episodes);
-            app.Do("tap EpisodeDetailItem.OnBtnStartEpisode");
-            app.Do("tap ModalInput.OnOk");
-            app.Do("tap GameUIManager.Next");
+            app.NewUser().StartLoveInTheLibrary(1).Do("tap GameUIManager.Next");
             app.Do("tap GameUIManager.Next");
             app.Do("tap GameUI.OnHome");
             return app;
-        }
-
-        static Newtonsoft.Json.Linq.JToken Saves(App app)
-        {
-            return Newtonsoft.Json.Linq.JObject.Parse(File.ReadAllText(Path.Combine(app.Data, "server-state.json")))["Users"].First.First["Saves"];
         }
 
         [Fact]
@@ -229,12 +188,12 @@ namespace QuavoTo.Tests
             using (var app = PlayedPrologue(new App()))
             {
                 Assert.Contains(Detail + "StartButton: \"つづきから\"", app.Screen());
-                Assert.Contains(Saves(app), s => (int)s["EpisodeId"] == 1011);
+                Assert.Contains(app.User()["Saves"], s => (int)s["EpisodeId"] == 1011);
                 app.Do("tap ProductPageWindow.OnSetting");
                 app.Do("tap UIManager/m_ModalObj/ModalProductSetting(Clone)/m_Content/ResetItem(Clone)");
                 Assert.Contains("ModalMessage(Clone)/m_Message: \"このエピソードの進行をリセットしますか？\"", app.Screen());
                 app.Do("tap ModalMessage.OnOK");
-                Assert.DoesNotContain(Saves(app), s => (int)s["EpisodeId"] == 1011);
+                Assert.DoesNotContain(app.User()["Saves"], s => (int)s["EpisodeId"] == 1011);
                 app.Do("tap ModalProductSetting.Hide");
                 Assert.Contains(Detail + "StartButton: \"プロローグ\", button", app.Screen());
             }

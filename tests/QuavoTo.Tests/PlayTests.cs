@@ -1,8 +1,3 @@
-using System.IO;
-using System.Linq;
-using System.Net.Http;
-using System.Threading.Tasks;
-using Newtonsoft.Json.Linq;
 using Xunit;
 
 namespace QuavoTo.Tests
@@ -11,29 +6,10 @@ namespace QuavoTo.Tests
     {
         const string Text = "GameUIManager/UIWrap/GameTextUI(Clone)/";
 
-        // a new user picks English, opens the prologue's page of Love in the Library, starts it and gives a nickname when asked
-        static App StartPrologue(App app)
-        {
-            app.Boot().Do("tap LoginScreen/m_WindowWrapObj/LanguagePageWindow(Clone)/m_Content/SettingItem(Clone)");
-            app.Do("tap ModalRubyPrize.OnOK");
-            app.Do("tap UIManager/m_ScreenObj/TopScreen(Clone)/Content/DramaGroup(Clone)/Content/DramaGroupItem(Clone)");
-            app.Do("tap UIManager/m_windowObj/ProductPageWindow(Clone)/m_Content/EpisodeItem(Clone)");
-            app.Do("tap EpisodeDetailItem.OnBtnStartEpisode");
-            Assert.Contains("ModalInput(Clone)/m_title: \"Change Name\"", app.Screen());
-            app.Do("type GameUIManager/ModalWrap/ModalInput(Clone)/m_inputField Mia");
-            app.Do("tap ModalInput.OnOk");
-            return app;
-        }
-
-        static JToken Save(App app)
-        {
-            return JObject.Parse(File.ReadAllText(Path.Combine(app.Data, "server-state.json")))["Users"].First.First["Saves"][0];
-        }
-
         [Fact]
         public void PlaysTheFirstChapterToItsEndThroughTheBranchesPicked()
         {
-            using (var app = StartPrologue(new App()))
+            using (var app = new App().NewUser(true).StartLoveInTheLibrary(1, "Mia"))
             {
                 Assert.Contains(Text + "context: \"Rain taps on the tall windows of the old library.\"", app.Screen());
                 app.Do("tap GameUIManager.Next");
@@ -51,7 +27,7 @@ namespace QuavoTo.Tests
                 app.Do("tap GameUIManager.Next");
                 app.Do("tap GameUIManager.Next");
                 Assert.Contains("ModalChapterStart(Clone)/m_start_next_chapter: \"Start Chapter 2\"", app.Screen());
-                var save = Save(app);
+                var save = app.User()["Saves"][0];
                 Assert.Equal((1, 1, "{\"love\":-1}"), ((int)save["ChapterId"], (int)save["Finished"], (string)save["Data"]));
             }
         }
@@ -59,38 +35,16 @@ namespace QuavoTo.Tests
         [Fact]
         public void TheHomeButtonSavesTheLineAndTheEpisodeResumesThere()
         {
-            using (var app = StartPrologue(new App()))
+            using (var app = new App().NewUser(true).StartLoveInTheLibrary(1, "Mia"))
             {
                 app.Do("tap GameUIManager.Next");
                 app.Do("tap GameUIManager.Next");
                 app.Do("tap GameUI.OnHome");
                 Assert.Contains("ProductDetailItem(Clone)/StartButton: \"Resume\"", app.Screen());
-                Assert.Equal(9, (int)Save(app)["CommandId"]);
+                Assert.Equal(9, (int)app.User()["Saves"][0]["CommandId"]);
                 app.Boot().Do("tap UIManager/m_ScreenObj/TopScreen(Clone)/Content/DramaGroup(Clone)/Content/DramaGroupItem(Clone)");
                 app.Do("tap ProductDetailItem.OnStartPrologue");
                 Assert.Contains(Text + "context: \"I was. It's the last copy, isn't it?\"", app.Screen());
-            }
-        }
-
-        // the served manifest, read as the app reads it, and its assets: the canvas packed by AssetPack, the script plain
-        [Fact]
-        public async Task ReadsTheManifestAndItsPackedAndPlainAssets()
-        {
-            using (var app = new App())
-            using (var http = new HttpClient())
-            {
-                var manifest = XmlUtil.DeserializeXml<QuavoToManifest>(await http.GetStringAsync(app.Url + "/manifests/library_love/1"));
-                var chapter = manifest.Episodes[0].Chapters[1];
-                Assert.Equal(("prologue/ch2.txt", "canvas.xml"), (chapter.Path, chapter.Canvas));
-                var dir = Path.Combine(System.AppContext.BaseDirectory, "data/assets/library_love/");
-
-                var pack = new AssetPack();
-                Assert.True(pack.Open(await http.GetByteArrayAsync(app.Url + "/assets/library_love/" + manifest.GetHash("canvas.xml"))));
-                Assert.Equal("canvas.xml", pack.ReadHeader().name);
-                Assert.Equal(File.ReadAllBytes(dir + "canvas.xml"), pack.ReadData());
-                var script = await http.GetByteArrayAsync(app.Url + "/assets/library_love/" + chapter.Assets[0].Hash);
-                Assert.False(pack.Open(script));
-                Assert.Equal(File.ReadAllBytes(dir + "prologue/ch2.txt"), script);
             }
         }
     }

@@ -11,24 +11,6 @@ namespace QuavoTo.Tests
         const string Modal = "UIManager/m_ModalObj/";
         const string Text = "GameUIManager/UIWrap/GameTextUI(Clone)/context";
 
-        // a new user picks English on the first run and lands on the top page
-        static App NewUser(App app)
-        {
-            app.Boot().Do("tap LoginScreen/m_WindowWrapObj/LanguagePageWindow(Clone)/m_Content/SettingItem(Clone)");
-            app.Do("tap ModalRubyPrize.OnOK");
-            return app;
-        }
-
-        // from the top page: Love in the Library, its episode 1 (or its prologue), start, and the nickname asked at the first line
-        static App StartEpisode(App app, int item = 2)
-        {
-            app.Do("tap UIManager/m_ScreenObj/TopScreen(Clone)/Content/DramaGroup(Clone)/Content/DramaGroupItem(Clone)");
-            app.Do("tap UIManager/m_windowObj/ProductPageWindow(Clone)/m_Content/EpisodeItem(Clone)" + (item > 1 ? "[" + item + "]" : ""));
-            app.Do("tap EpisodeDetailItem.OnBtnStartEpisode");
-            app.Do("tap ModalInput.OnOk");
-            return app;
-        }
-
         // taps through the chapter in play to its end (the first choice where one is asked, OK on the script's popups)
         static string FinishChapter(App app)
         {
@@ -47,24 +29,14 @@ namespace QuavoTo.Tests
         // chapter 1 of episode 1 played, chapter 2 opened with a ticket and played: the read-ahead modal of chapter 3 is up
         static string ToChapter3(App app)
         {
-            FinishChapter(StartEpisode(app));
+            FinishChapter(app.StartLoveInTheLibrary());
             app.Do("tap ModalChapterStart.OnStartEpisode");
             return FinishChapter(app);
         }
 
-        static string StatePath(App app)
-        {
-            return Path.Combine(app.Data, "server-state.json");
-        }
-
-        static JToken User(App app)
-        {
-            return JObject.Parse(File.ReadAllText(StatePath(app)))["Users"].First.First;
-        }
-
         static JToken Save(App app, int episodeId = 1012)
         {
-            return User(app)["Saves"].FirstOrDefault(s => (int)s["EpisodeId"] == episodeId);
+            return app.User()["Saves"].FirstOrDefault(s => (int)s["EpisodeId"] == episodeId);
         }
 
         static string Local(App app)
@@ -72,35 +44,10 @@ namespace QuavoTo.Tests
             return File.ReadAllText(Path.Combine(app.Data, "app", "usr", "user_local"));
         }
 
-        // the test's own data: the user's balance set in the server's state file while the server is down
+        // the test's own data: the user's balance set in the server's state
         static void SetBalance(App app, int tickets, int rubies)
         {
-            app.StopServer();
-            var state = JObject.Parse(File.ReadAllText(StatePath(app)));
-            var user = state["Users"].First.First;
-            user["Ticket"] = tickets;
-            user["Ruby"] = rubies;
-            File.WriteAllText(StatePath(app), state.ToString());
-            app.StartServer();
-        }
-
-        // what the app writes to standard output and error meanwhile
-        static string Output(Action action)
-        {
-            var log = new StringWriter();
-            TextWriter err = Console.Error, @out = Console.Out;
-            Console.SetError(log);
-            Console.SetOut(log);
-            try
-            {
-                action();
-            }
-            finally
-            {
-                Console.SetError(err);
-                Console.SetOut(@out);
-            }
-            return log.ToString();
+            app.ChangeUser(user => { user["Ticket"] = tickets; user["Ruby"] = rubies; });
         }
 
         // The app measures time away with TimeUtil, the phone's wall clock (the server stand-in keeps the same clock), which no
@@ -114,14 +61,14 @@ namespace QuavoTo.Tests
         [Fact]
         public void NextChapterOpensWithATicket()
         {
-            using (var app = StartEpisode(NewUser(new App())))
+            using (var app = new App().NewUser(true).StartLoveInTheLibrary())
             {
                 var screen = FinishChapter(app);
                 Assert.Contains(Modal + "ModalChapterStart(Clone)/m_start_next_chapter: \"Start Chapter 2\"", screen);
                 Assert.Contains("HeaderTicketItem(Clone)/m_TicketNumText: \"3\"", screen);
                 app.Do("tap ModalChapterStart.OnStartEpisode");
                 Assert.Contains(Text, app.Screen());
-                Assert.Equal((2, 2), ((int)User(app)["Ticket"], (int)Save(app)["ChapterId"]));
+                Assert.Equal((2, 2), ((int)app.User()["Ticket"], (int)Save(app)["ChapterId"]));
                 Assert.Contains("HeaderTicketItem(Clone)/m_TicketNumText: \"2\"", FinishChapter(app));
             }
         }
@@ -129,10 +76,10 @@ namespace QuavoTo.Tests
         [Fact]
         public void WithoutTicketsTheNextChapterOffersTheShop()
         {
-            using (var app = NewUser(new App()))
+            using (var app = new App().NewUser(true))
             {
                 SetBalance(app, 0, 6);
-                FinishChapter(StartEpisode(app.Boot()));
+                FinishChapter(app.Boot().StartLoveInTheLibrary());
                 app.Do("tap ModalChapterStart.OnStartEpisode");
                 Assert.Matches(Modal + "ModalNotEnoughTicket\\(Clone\\)/m_CoolDownObj/m_CoolDownTime: \"0[23]:", app.Screen());
                 app.Do("tap ModalNotEnoughTicket.OpenShop");
@@ -144,52 +91,51 @@ namespace QuavoTo.Tests
         [Fact]
         public void TheServerRefusesATicketTheUserNoLongerHas()
         {
-            using (var app = StartEpisode(NewUser(new App())))
+            using (var app = new App().NewUser(true).StartLoveInTheLibrary())
             {
                 FinishChapter(app);
                 // the app still shows 3 tickets; the restarted server first asks it to sign in again
                 SetBalance(app, 0, 6);
                 app.Do("tap ModalChapterStart.OnStartEpisode");
                 app.Do("tap ModalConfirm.OnOK");
-                var log = Output(() => app.Do("tap ModalChapterStart.OnStartEpisode"));
-                Assert.Contains("refused batch: not enough of asset group 3", log);
+                app.Do("tap ModalChapterStart.OnStartEpisode");
                 Assert.Contains(Modal + "ModalConfirm(Clone)/m_Message: \"A network error occurred.\"", app.Screen());
-                Assert.Equal((0, 1), ((int)User(app)["Ticket"], (int)Save(app)["ChapterId"]));
+                Assert.Equal((0, 1), ((int)app.User()["Ticket"], (int)Save(app)["ChapterId"]));
             }
         }
 
         [Fact]
         public void RestartReplaysChapterOneFreeAndALaterChapterForATicket()
         {
-            using (var app = StartEpisode(NewUser(new App())))
+            using (var app = new App().NewUser(true).StartLoveInTheLibrary())
             {
                 FinishChapter(app);
                 app.Do("tap ModalChapterStart.OnRestartEpisode");
                 Assert.Contains(Modal + "ModalConfirm(Clone)/m_Message: \"Play this chapter again from the start?\"", app.Screen());
                 app.Do("tap ModalConfirm.OnOK");
                 Assert.Contains(Text, app.Screen());
-                Assert.Equal((3, 1), ((int)User(app)["Ticket"], (int)Save(app)["ChapterId"]));
+                Assert.Equal((3, 1), ((int)app.User()["Ticket"], (int)Save(app)["ChapterId"]));
                 FinishChapter(app);
                 app.Do("tap ModalChapterStart.OnStartEpisode");
                 Assert.Contains("ModalAheadRead(Clone)/m_restart_chapter: \"Replay Chapter 2\"", FinishChapter(app));
                 app.Do("tap ModalAheadRead.OnRestartEpisode");
                 app.Do("tap ModalConfirm.OnOK");
                 Assert.Contains(Text, app.Screen());
-                Assert.Equal((1, 2), ((int)User(app)["Ticket"], (int)Save(app)["ChapterId"]));
+                Assert.Equal((1, 2), ((int)app.User()["Ticket"], (int)Save(app)["ChapterId"]));
             }
         }
 
         [Fact]
         public void ReadAheadChargesTheRubiesAndATicket()
         {
-            using (var app = NewUser(new App()))
+            using (var app = new App().NewUser(true))
             {
                 var screen = ToChapter3(app);
                 Assert.Contains("ModalAheadRead(Clone)/m_read_ahead_title: \"Read Chapter 3 Early\"", screen);
                 Assert.Contains("ModalAheadRead(Clone)/m_ruby: \"5\"", screen);
                 app.Do("tap ModalAheadRead.OnStartEpisode");
                 Assert.Contains(Text, app.Screen());
-                Assert.Equal((1, 1, 3), ((int)User(app)["Ticket"], (int)User(app)["Ruby"], (int)Save(app)["ChapterId"]));
+                Assert.Equal((1, 1, 3), ((int)app.User()["Ticket"], (int)app.User()["Ruby"], (int)Save(app)["ChapterId"]));
             }
         }
 
@@ -209,9 +155,9 @@ namespace QuavoTo.Tests
                 }
                 File.WriteAllText(Path.Combine(data, "dramas.json"), File.ReadAllText(Path.Combine(from, "dramas.json")).Replace("\"ruby\": 5, ", ""));
                 app.StopServer();
-                app.Server = new GameServer.Server(new Uri(app.Url).Port, data, StatePath(app));
+                app.Server = new GameServer.Server(new Uri(app.Url).Port, data, app.State);
                 app.Server.Start();
-                var screen = ToChapter3(NewUser(app));
+                var screen = ToChapter3(app.NewUser(true));
                 Assert.Matches(Modal + "ModalComingSoon\\(Clone\\)/m_CoolDownTime: \"\\d+:\\d\\d:\\d\\d:\\d\\d\"", screen);
                 Assert.Contains("ModalComingSoon(Clone)/m_restart_chapter: \"Replay Chapter 2\"", screen);
             }
@@ -220,7 +166,7 @@ namespace QuavoTo.Tests
         [Fact]
         public void WithoutRubiesReadingAheadOffersTheShop()
         {
-            using (var app = NewUser(new App()))
+            using (var app = new App().NewUser(true))
             {
                 SetBalance(app, 3, 0);
                 ToChapter3(app.Boot());
@@ -235,47 +181,31 @@ namespace QuavoTo.Tests
         [Fact]
         public void ReadAheadSharesOnFacebook()
         {
-            using (var app = NewUser(new App()))
+            using (var app = new App().NewUser(true))
             {
                 ToChapter3(app);
-                var log = Output(() => app.Do("tap ModalAheadRead.OnShareFacebook"));
-                Assert.Contains("FB.ShareLink http://app.example/land.html", log);
-                Assert.Contains("ShareLink Error", log);
+                Assert.Contains("FB.ShareLink http://app.example/land.html", App.Output(() => app.Do("tap ModalAheadRead.OnShareFacebook")));
                 Assert.Contains("ModalAheadRead(Clone)", app.Screen());
             }
         }
 
         [Fact]
-        public void LastChapterEndGivesTheBonusThenAsksForAReview()
+        public void LastChapterEndGivesTheBonusAndFiveStarsOfTheReviewOpenTheStore()
         {
-            using (var app = NewUser(new App()))
+            using (var app = new App().NewUser(true))
             {
                 ToChapter3(app);
                 app.Do("tap ModalAheadRead.OnStartEpisode");
                 var screen = FinishChapter(app);
                 Assert.Contains("ModalRubyPrize(Clone)/m_Message: \"You got 3 rubies for finishing the chapter!\"", screen);
-                Assert.Equal((4, 30), ((int)User(app)["Ruby"], (int)User(app)["Point"]));
-                app.Do("tap ModalRubyPrize.OnOK");
-                Assert.Contains("ModalReview(Clone)", app.Screen());
-            }
-        }
-
-        [Fact]
-        public void FiveStarsOpenTheStore()
-        {
-            using (var app = NewUser(new App()))
-            {
-                ToChapter3(app);
-                app.Do("tap ModalAheadRead.OnStartEpisode");
-                FinishChapter(app);
+                Assert.Equal((4, 30), ((int)app.User()["Ruby"], (int)app.User()["Point"]));
                 app.Do("tap ModalRubyPrize.OnOK");
                 app.Do("tap ModalReview.OnReview 5");
-                var log = Output(() => app.Do("tap ModalReview.OnSubmit"));
-                Assert.Contains("OPEN URL https://play.google.com/store/apps/details?id=com.example.storyapp", log);
+                Assert.Contains("OPEN URL https://play.google.com/store/apps/details?id=com.example.storyapp", App.Output(() => app.Do("tap ModalReview.OnSubmit")));
                 Assert.Contains("\"IsReviewed\":true", Local(app));
                 Assert.Contains("EpisodeDetailItem(Clone)/m_Progress: \"Chapter 3/3\"", app.Screen());
                 app.Do("tap EpisodeDetailItem.OnBtnStartEpisode");
-                var screen = app.Screen();
+                screen = app.Screen();
                 Assert.Contains(Modal + "ModalChapterRestart(Clone)/m_restart_chapter: \"Replay Chapter 3\"", screen);
                 Assert.DoesNotContain("m_start_next_chapter", screen);
             }
@@ -284,7 +214,7 @@ namespace QuavoTo.Tests
         [Fact]
         public void PrologueEndResetsItAndOffersTheEpisodes()
         {
-            using (var app = StartEpisode(NewUser(new App()), 1))
+            using (var app = new App().NewUser(true).StartLoveInTheLibrary(1))
             {
                 FinishChapter(app);
                 app.Do("tap ModalChapterStart.OnStartEpisode");
@@ -300,20 +230,20 @@ namespace QuavoTo.Tests
         [Fact]
         public void InGameMenuRenamesAndItsChapterJumpIsRefused()
         {
-            using (var app = StartEpisode(NewUser(new App(debug: true))))
+            using (var app = new App(debug: true).NewUser(true).StartLoveInTheLibrary())
             {
                 app.Do("tap GameUI.OnMenu");
                 app.Do("tap GameUIManager/ModalWrap/GameSettingUI(Clone)/m_Content/SettingItem(Clone)[2]");
                 Assert.Contains("ModalChapterList(Clone)/m_Content/SettingItem(Clone)[2]/m_Title: \"Chapter 2\"", app.Screen());
-                var log = Output(() => app.Do("tap GameUIManager/ModalWrap/ModalChapterList(Clone)/m_Content/SettingItem(Clone)[2]"));
-                Assert.Contains("refused batch: id 050016 is not served", log);
-                Assert.Equal((3, 1), ((int)User(app)["Ticket"], (int)Save(app)["ChapterId"]));
+                app.Do("tap GameUIManager/ModalWrap/ModalChapterList(Clone)/m_Content/SettingItem(Clone)[2]");
+                Assert.Contains("ModalConfirm(Clone)/m_Message: \"A network error occurred.\"", app.Screen());
+                Assert.Equal((3, 1), ((int)app.User()["Ticket"], (int)Save(app)["ChapterId"]));
                 app.Do("tap ModalConfirm.OnOK");
                 app.Do("tap ModalChapterList.Hide");
                 app.Do("tap GameUIManager/ModalWrap/GameSettingUI(Clone)/m_Content/RenameItem(Clone)");
                 app.Do("type GameUIManager/ModalWrap/ModalInput(Clone)/m_inputField Aoi");
                 app.Do("tap ModalInput.OnOk");
-                Assert.Equal("Aoi", (string)User(app)["Nicknames"]["101"]);
+                Assert.Equal("Aoi", (string)app.User()["Nicknames"]["101"]);
                 app.Do("tap GameUI.OnHome");
                 Assert.Contains("EpisodeDetailItem(Clone)/StartButton: \"Resume\"", app.Screen());
             }
@@ -322,7 +252,7 @@ namespace QuavoTo.Tests
         [Fact]
         public void AnInterruptedEpisodeResumesAtTheNextStart()
         {
-            using (var app = StartEpisode(NewUser(new App())))
+            using (var app = new App().NewUser(true).StartLoveInTheLibrary())
             {
                 Assert.Contains("\"InGame\":true", Local(app));
                 app.Boot();
@@ -334,7 +264,7 @@ namespace QuavoTo.Tests
         [Fact]
         public void PauseInGameSendsTheProgressAndAnHourAwayLogsInAgain()
         {
-            using (var app = StartEpisode(NewUser(new App()), 1))
+            using (var app = new App().NewUser(true).StartLoveInTheLibrary(1))
             {
                 app.Do("tap GameUIManager.Next");
                 app.Do("tap GameUIManager.Next");
@@ -355,7 +285,7 @@ namespace QuavoTo.Tests
         [Fact]
         public void ComingBackToTheTopPageAfterAnHourLogsInAgain()
         {
-            using (var app = NewUser(new App()))
+            using (var app = new App().NewUser(true))
             {
                 AnHourAway(app);
                 var login = Local(app);

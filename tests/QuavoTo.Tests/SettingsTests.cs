@@ -1,4 +1,4 @@
-using System;
+using System.Linq;
 using System.Collections.Generic;
 using System.IO;
 using Xunit;
@@ -10,29 +10,12 @@ namespace QuavoTo.Tests
         const string Items = "UIManager/m_ScreenObj/SettingScreen(Clone)/m_Content/";
         const string DebugItems = "UIManager/m_ModalObj/ModalDebug(Clone)/m_Content/";
 
-        // a new user picks the last language (日本語) on the first run, then opens settings from the footer
+        // a new user (日本語) opens settings from the footer
         static App Settings(bool debug = false)
         {
-            var app = new App(debug: debug).Boot();
-            app.Do("tap SettingItem.onClick");
+            var app = new App(debug: debug).NewUser();
             app.Do("tap MainFooter.OnSetting");
             return app;
-        }
-
-        // what the phone prints meanwhile (opened URLs, web view pages, scheduled notifications)
-        static string Printed(Action action)
-        {
-            TextWriter was = Console.Out, wasError = Console.Error;
-            var printed = new StringWriter();
-            Console.SetOut(TextWriter.Synchronized(printed));
-            Console.SetError(Console.Out);
-            try { action(); } finally { Console.SetOut(was); Console.SetError(wasError); }
-            return printed.ToString();
-        }
-
-        static string ServerState(App app)
-        {
-            return File.ReadAllText(Path.Combine(app.Data, "server-state.json"));
         }
 
         [Fact]
@@ -44,7 +27,7 @@ namespace QuavoTo.Tests
                 Assert.Contains("SettingPageHeader(Clone)/AssetItem/HeaderTicketItem(Clone)/m_TicketNumText: \"3\"", screen);
                 Assert.Contains(Items + "TermsItem(Clone)/m_Title: \"利用規約\"", screen);
                 Assert.DoesNotContain("Debug Options", screen);
-                Assert.Contains("OPEN URL https://www.studio.example/ja/terms", Printed(() => app.Do("tap " + Items + "TermsItem(Clone)")));
+                Assert.Contains("OPEN URL https://www.studio.example/ja/terms", App.Output(() => app.Do("tap " + Items + "TermsItem(Clone)")));
                 app.Do("tap SettingPageHeader.OnBack");
                 Assert.Contains("TopPageHeader(Clone)", app.Screen());
                 Assert.DoesNotContain("SettingScreen(Clone)", app.Screen());
@@ -59,7 +42,7 @@ namespace QuavoTo.Tests
                 app.Do("tap " + Items + "UserSettingItem(Clone)");
                 app.Do("tap SettingItem.onClick");
                 var id = (string)app.Call("UnityEngine.GUIUtility", "get_systemCopyBuffer");
-                Assert.Contains("\"Identifier\":\"" + id + "\"", ServerState(app));
+                Assert.Equal(id, (string)app.User()["Identifier"]);
                 var screen = app.Screen();
                 Assert.Contains("ModalUserSetting(Clone)/m_Content/SettingItem(Clone)/m_Title: \"ID : " + id + "\"", screen);
                 Assert.Contains("\"ユーザーIDをコピーしました。\"", screen);
@@ -76,7 +59,7 @@ namespace QuavoTo.Tests
                 var screen = app.Screen();
                 Assert.Contains("TopScreen(Clone)/Content/DramaGroup(Clone)/m_Title: \"QuavoTo Picks\"", screen);
                 Assert.DoesNotContain("おすすめ", screen);
-                Assert.Contains("\"Lang\":1", ServerState(app));
+                Assert.Equal(1, (int)app.User()["Lang"]);
             }
         }
 
@@ -98,7 +81,7 @@ namespace QuavoTo.Tests
                 var screen = app.Screen();
                 Assert.Contains("ModalConfirm(Clone)/m_Message: \"通信エラーが発生しました。\"", screen);
                 Assert.Contains("HeaderRubyItem(Clone)/m_RubyNumText: \"6\"", screen);
-                Assert.Contains("\"Ruby\":6", ServerState(app));
+                Assert.Equal(6, (int)app.User()["Ruby"]);
             }
         }
 
@@ -117,7 +100,7 @@ namespace QuavoTo.Tests
                 app.Do("tap " + DebugItems + "SettingItem(Clone)");
                 Assert.False(Directory.Exists(Path.Combine(app.Data, "cache", "dev")));
                 Assert.True(Directory.Exists(Path.Combine(app.Data, "cache", "app")));
-                Assert.Contains("WEBVIEW http://google.co.jp/", Printed(() => app.Do("tap " + DebugItems + "SettingItem(Clone)[2]")));
+                Assert.Contains("WEBVIEW http://google.co.jp/", App.Output(() => app.Do("tap " + DebugItems + "SettingItem(Clone)[2]")));
             }
         }
 
@@ -126,14 +109,12 @@ namespace QuavoTo.Tests
         {
             using (var app = new App())
             {
-                var printed = Printed(() => app.Boot().Do("tap SettingItem.onClick"));
+                var printed = App.Output(() => app.NewUser());
                 Assert.Contains("NOTIFICATION 10002 in 604800s", printed);
                 Assert.DoesNotContain("NOTIFICATION 10001", printed);
                 // the user has spent two tickets: a free one is pending
-                app.StopServer();
-                File.WriteAllText(Path.Combine(app.Data, "server-state.json"), ServerState(app).Replace("\"Ticket\":3", "\"Ticket\":1"));
-                app.StartServer();
-                printed = Printed(() => app.Boot());
+                app.ChangeUser(user => user["Ticket"] = 1);
+                printed = App.Output(() => app.Boot());
                 Assert.Contains("NOTIFICATION 10002 in 604800s: おひさしぶりです！", printed);
                 Assert.Matches(@"NOTIFICATION 10001 in 10(79\d|800)s: チケット回復", printed);
             }
@@ -142,9 +123,8 @@ namespace QuavoTo.Tests
         [Fact]
         public void PushOpensTheDramaOrEpisodePageAndTheTokenSubscribes()
         {
-            using (var app = new App().Boot())
+            using (var app = new App().NewUser())
             {
-                app.Do("tap SettingItem.onClick");
                 app.Do("pause");
                 app.Do("resume");
                 app.Do("push command=drama id=102");
@@ -154,7 +134,7 @@ namespace QuavoTo.Tests
                 Assert.StartsWith("EpisodePageWindow(Clone)", window.ToString());
                 Assert.Equal(1012, ((IDictionary<string, object>)window.GetType().GetProperty("Data").GetValue(window))["episode_id"]);
                 app.Do("tap FirebaseManager.SubscribeEvent news True");
-                Assert.Contains("\"Topics\":[\"news\"]", ServerState(app));
+                Assert.Equal("news", (string)app.User()["Topics"].Single());
             }
         }
     }

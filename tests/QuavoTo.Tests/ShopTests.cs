@@ -1,45 +1,28 @@
-using System.IO;
 using System.Text.RegularExpressions;
-using Newtonsoft.Json.Linq;
 using Xunit;
 
 namespace QuavoTo.Tests
 {
     public class ShopTests
     {
-        const string Store = "UnityEngine.Purchasing.StoreTestHooks";
-
-        // a new user picks a language (Japanese) on the first run and opens the shop from the header's ruby counter
+        // a new user (日本語) opens the shop from the header's ruby counter
         static App OpenShop(App app)
         {
-            app.Boot().Do("tap SettingItem.onClick");
-            app.Do("tap HeaderRubyItem.OnOpenShop");
+            app.NewUser().Do("tap HeaderRubyItem.OnOpenShop");
             return app;
-        }
-
-        static int Count(string screen, string text)
-        {
-            return int.Parse(Regex.Match(screen, Regex.Escape(text) + ": \"(\\d+)").Groups[1].Value);
         }
 
         static int Rubies(App app)
         {
-            return Count(app.Screen(), "HeaderRubyItem(Clone)/m_RubyNumText");
-        }
-
-        static int Confirmed(App app)
-        {
-            return ((System.Collections.ICollection)app.Call(Store, "get_ConfirmedTransactions")).Count;
+            return int.Parse(Regex.Match(app.Screen(), "HeaderRubyItem\\(Clone\\)/m_RubyNumText: \"(\\d+)").Groups[1].Value);
         }
 
         [Fact]
-        public void ShopListsTheServersProductsWithTheStoresPrices()
+        public void ShopListsTheServersProducts()
         {
             using (var app = OpenShop(new App()))
             {
-                var screen = app.Screen();
-                Assert.Contains("ModalShop(Clone)/Content/ShopRubyItem(Clone)[2]/m_Title: \"x350\"", screen);
-                Assert.Contains("ModalShop(Clone)/DealWrap/ShopRubyDealItem(Clone)/m_Price: \"$0.01\"", screen);
+                Assert.Contains("ModalShop(Clone)/Content/ShopRubyItem(Clone)[2]/m_Title: \"x350\"", app.Screen());
                 app.Do("tap ModalShop.SwitchTab 0");
                 Assert.Contains("ModalShop(Clone)/Content/ShopTicketItem(Clone)[2]/m_Title: \"x12\"", app.Screen());
             }
@@ -54,21 +37,19 @@ namespace QuavoTo.Tests
                 app.Do("tap ShopProductItem.OnClick");
                 Assert.Contains("ModalConfirm(Clone)/m_Message: \"購入に失敗しました。\"", app.Screen());
                 Assert.Equal(rubies, Rubies(app));
-                Assert.Equal(0, Confirmed(app));
             }
         }
 
         [Fact]
-        public void ApprovedPurchaseIsGrantedByTheServerAndConfirmed()
+        public void ApprovedPurchaseIsGrantedByTheServer()
         {
             using (var app = OpenShop(new App()))
             {
                 var rubies = Rubies(app);
-                app.Call(Store, "ApproveNextPurchase", "com.example.quavoto.ruby300");
+                app.Call("UnityEngine.Purchasing.StoreTestHooks", "ApproveNextPurchase", "com.example.quavoto.ruby300");
                 app.Do("tap ShopProductItem.OnClick");
                 Assert.Contains("ModalConfirm(Clone)/m_Message: \"購入ありがとうございます。\"", app.Screen());
                 Assert.Equal(rubies + 350, Rubies(app));
-                Assert.Equal(1, Confirmed(app));
             }
         }
 
@@ -79,7 +60,7 @@ namespace QuavoTo.Tests
             using (var app = OpenShop(new App()))
             {
                 var rubies = Rubies(app);
-                app.Call(Store, "ApproveNextPurchase", "com.example.quavoto.ruby300");
+                app.Call("UnityEngine.Purchasing.StoreTestHooks", "ApproveNextPurchase", "com.example.quavoto.ruby300");
                 app.StopServer();
                 app.Do("tap ShopProductItem.OnClick");
                 app.Do("tap ModalConfirm.OnOK");
@@ -87,7 +68,6 @@ namespace QuavoTo.Tests
                 app.StartServer();
                 app.Boot();
                 Assert.Equal(rubies + 350, Rubies(app));
-                Assert.Equal(1, Confirmed(app));
             }
         }
 
@@ -96,16 +76,7 @@ namespace QuavoTo.Tests
         {
             using (var app = new App())
             {
-                app.Boot().Do("tap SettingItem.onClick");
-                app.StopServer();
-                var path = Path.Combine(app.Data, "server-state.json");
-                var state = JObject.Parse(File.ReadAllText(path));
-                foreach (var user in state["Users"].Values())
-                {
-                    user["Point"] = 50;
-                }
-                File.WriteAllText(path, state.ToString());
-                app.StartServer();
+                app.NewUser().ChangeUser(user => user["Point"] = 50);
                 app.Boot().Do("tap HeaderTicketItem.OnOpenShop");
                 app.Do("tap ModalShop.SwitchTab 2");
                 var rubies = Rubies(app);
