@@ -1,18 +1,11 @@
 // Stand-in for the gree unity-webview plugin's WebViewObject: no page is drawn; a loaded URL is printed to standard output as "WEBVIEW <url>" and reported loaded on the next frame.
 using System;
-using System.Collections.Generic;
 using UnityEngine;
 
 public class WebViewObject : MonoBehaviour
 {
     private Action<string> m_OnLoaded;
     private string m_Loading;
-
-    public string Url { get; private set; }
-
-    public bool Visible { get; private set; }
-
-    public List<string> EvaluatedScripts { get; } = new List<string>();
 
     public void Init(Action<string> cb, bool transparent, string ua, Action<string> err, Action<string> ld, bool enableWKWebView)
     {
@@ -21,7 +14,6 @@ public class WebViewObject : MonoBehaviour
 
     public void LoadURL(string url)
     {
-        Url = url;
         m_Loading = url;
         Console.WriteLine("WEBVIEW " + url);
     }
@@ -31,14 +23,14 @@ public class WebViewObject : MonoBehaviour
     {
     }
 
+    // Nothing is drawn, so showing or hiding changes nothing.
     public void SetVisibility(bool v)
     {
-        Visible = v;
     }
 
+    // No page runs, so there is no script to run it in.
     public void EvaluateJS(string js)
     {
-        EvaluatedScripts.Add(js);
     }
 
     void Update()

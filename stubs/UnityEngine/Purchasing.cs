@@ -1,6 +1,6 @@
 // Stand-in for Unity IAP (UnityEngine.Purchasing), the app store: products initialize as in Unity's fake store, every purchase fails as unpaid
 // unless a test's own call (StoreTestHooks.ApproveNextPurchase) approves one; a paid purchase stays pending (processed again when the store
-// next initializes) until ConfirmPendingPurchase records the confirmation. Pending purchases are kept in process memory only, never in a file:
+// next initializes) until ConfirmPendingPurchase finishes it. Pending purchases are kept in process memory only, never in a file:
 // an app restarted inside the same process finds them, and nothing on disk can make one.
 using System;
 using System.Collections.Generic;
@@ -140,15 +140,11 @@ namespace UnityEngine.Purchasing
     {
         /// <summary>The next purchase of that product (any product if null) is paid: ProcessPurchase gets it with a receipt.</summary>
         public static void ApproveNextPurchase(string productId = null) { Store.s_Approvals.Add(productId); }
-
-        /// <summary>Transaction ids of purchases finished by ConfirmPendingPurchase (or completed by ProcessPurchase).</summary>
-        public static IList<string> ConfirmedTransactions { get { return Store.s_Confirmed.AsReadOnly(); } }
     }
 
     internal sealed class Store : IStoreController, IExtensionProvider, IAppleExtensions
     {
         internal static readonly List<string> s_Approvals = new List<string>();
-        internal static readonly List<string> s_Confirmed = new List<string>();
         private readonly IStoreListener m_Listener;
         private readonly ProductCollection m_Products;
         internal readonly List<Product> m_Pending = new List<Product>();
@@ -169,7 +165,6 @@ namespace UnityEngine.Purchasing
         internal static void Reset()
         {
             s_Approvals.Clear();
-            s_Confirmed.Clear();
         }
 
         internal Store(IStoreListener listener, List<ProductDefinition> definitions)
@@ -238,7 +233,6 @@ namespace UnityEngine.Purchasing
         public void ConfirmPendingPurchase(Product product)
         {
             if (!m_Pending.Remove(product)) return;
-            s_Confirmed.Add(product.transactionID);
             Account.RemoveAll(p => p[1] == product.transactionID);
         }
 
