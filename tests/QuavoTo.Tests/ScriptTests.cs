@@ -19,7 +19,7 @@ namespace QuavoTo.Tests
             Assert.Equal(new[] { "town" }, ((FuncCommand)commands[2]).Args);
             var enter = (CharacterCommand)commands[3];
             Assert.Equal(("Alice", "enter"), (enter.Name, enter.FuncName));
-            Assert.Equal(new[] { "casual", "x: 10", "anim:\"fade, in" }, enter.Args);
+            Assert.Equal(new[] { "casual", "x: 10", "anim:fade, in" }, enter.Args);
             Assert.Empty(((FuncCommand)commands[4]).Args);
         }
 

@@ -207,7 +207,7 @@ namespace QuavoTo.V1
             command.Id = commands.Count;
         }
 
-        // comma separated; commas inside double quotes stay, the quotes around an argument are dropped
+        // comma separated; commas inside double quotes stay, the quotes around an argument (or around the value of key:value) are dropped
         private static List<string> ParseArgs(string text)
         {
             List<string> args = new List<string>();
@@ -222,7 +222,7 @@ namespace QuavoTo.V1
                     quoted = !quoted;
                 if (c == ',' && !quoted)
                 {
-                    args.Add(arg.ToString().Trim().Trim('"'));
+                    args.Add(Unquote(arg.ToString()));
                     arg.Length = 0;
                 }
                 else
@@ -233,8 +233,17 @@ namespace QuavoTo.V1
             if (quoted)
                 return null;
 
-            args.Add(arg.ToString().Trim().Trim('"'));
+            args.Add(Unquote(arg.ToString()));
             return args;
+        }
+
+        private static string Unquote(string arg)
+        {
+            arg = arg.Trim();
+            int colon = arg.IndexOf(':');
+            if (arg.StartsWith("\"") || colon < 0 || !arg.Substring(colon + 1).TrimStart().StartsWith("\""))
+                return arg.Trim('"');
+            return arg.Substring(0, colon).TrimEnd() + ":" + arg.Substring(colon + 1).Trim().Trim('"');
         }
     }
 }
