@@ -91,13 +91,14 @@ namespace Player
             return t != null && ((t.GetComponent<CanvasGroup>()?.alpha ?? 1f) == 0f || Faded(t.parent));
         }
 
-        // The Button at that path; else its Toggle switches; on a list item without either, the item's own click handler, as its root button would call it.
+        // The Button at that path (one that is not interactable takes no tap); else its Toggle switches; on a list item without either, the item's own click handler, as its root button would call it.
         static string TapPath(string path)
         {
             var go = FindObject(path) ?? throw new Exception("no active object at " + path);
             var button = go.GetComponent<Button>();
             if (button != null)
             {
+                if (!button.interactable) return "not interactable: " + path;
                 button.onClick.Invoke();
                 return "tapped " + path;
             }

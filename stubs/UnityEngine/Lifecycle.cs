@@ -363,7 +363,12 @@ namespace UnityEngine
                 Object mapped;
                 return map.TryGetValue(o, out mapped) ? mapped : o;
             }
-            if (v is UnityEventBase) return Activator.CreateInstance(v.GetType());
+            if (v is UnityEventBase)
+            {
+                object n = Activator.CreateInstance(v.GetType());
+                if (v is UnityEvent e) foreach (var p in e.m_PersistentCalls) ((UnityEvent)n).m_PersistentCalls.Add(new KeyValuePair<Object, string>((Object)CopyValue(p.Key, map, depth), p.Value));
+                return n;
+            }
             if (v is Array a)
             {
                 Array n = Array.CreateInstance(a.GetType().GetElementType(), a.Length);

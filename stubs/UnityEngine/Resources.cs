@@ -48,6 +48,7 @@ namespace UnityEngine
         public readonly Dictionary<string, string[]> Prefabs = new Dictionary<string, string[]>();
         public readonly Dictionary<string, List<string>> Extras = new Dictionary<string, List<string>>();
         public readonly Dictionary<string, string> Parents = new Dictionary<string, string>();
+        public readonly Dictionary<string, string> Clicks = new Dictionary<string, string>();
     }
 
     /// <summary>The prefab and scene tables, the prefab templates and the placeholder rules.</summary>
@@ -83,7 +84,7 @@ namespace UnityEngine
                 var entry = new TableEntry { Name = line.Substring(0, colon).Trim() };
                 foreach (string token in line.Substring(colon + 1).Split(new[] { ' ', '\t' }, StringSplitOptions.RemoveEmptyEntries))
                 {
-                    int eq = token.IndexOf('='), plus = token.IndexOf('+');
+                    int eq = token.IndexOf('='), plus = token.IndexOf('+'), gt = token.IndexOf('>');
                     ComponentSpec last = entry.Components.Count > 0 ? entry.Components[entry.Components.Count - 1] : null;
                     if (eq > 0 && last != null)
                     {
@@ -94,6 +95,10 @@ namespace UnityEngine
                         string field = token.Substring(0, plus);
                         if (!last.Extras.ContainsKey(field)) last.Extras[field] = new List<string>();
                         last.Extras[field].Add(token.Substring(plus + 1));
+                    }
+                    else if (gt > 0 && last != null)
+                    {
+                        last.Clicks[token.Substring(0, gt)] = token.Substring(gt + 1);
                     }
                     else if (token.IndexOf('.') > 0 && last != null)
                     {
@@ -198,7 +203,7 @@ namespace UnityEngine
         {
             c.OnCreatedFromTable();
             var named = new HashSet<string>();
-            if (spec != null) { named.UnionWith(spec.Prefabs.Keys); named.UnionWith(spec.Extras.Keys); named.UnionWith(spec.Parents.Keys); }
+            if (spec != null) { named.UnionWith(spec.Prefabs.Keys); named.UnionWith(spec.Extras.Keys); named.UnionWith(spec.Parents.Keys); named.UnionWith(spec.Clicks.Keys); }
             for (Type t = c.GetType(); t != null && t.Assembly != typeof(Object).Assembly; t = t.BaseType)
             {
                 foreach (FieldInfo f in t.GetFields(BindingFlags.DeclaredOnly | BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
@@ -216,6 +221,8 @@ namespace UnityEngine
                     else if (ft.IsArray) f.SetValue(c, Array.CreateInstance(ft.GetElementType(), 0));
                     else if (Lifecycle.IsList(ft) || (Lifecycle.IsSerializableClass(ft) && ft.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null)) f.SetValue(c, Activator.CreateInstance(ft, true));
                     else if (typeof(Object).IsAssignableFrom(ft) && depth <= MaxDepth) f.SetValue(c, Placeholder(c, f.Name, ft, extras, depth, parent));
+                    string click;
+                    if (spec != null && spec.Clicks.TryGetValue(f.Name, out click)) ((UI.Button)f.GetValue(c)).onClick.m_PersistentCalls.Add(new KeyValuePair<Object, string>(c, click));
                 }
             }
             foreach (string n in named)

@@ -18,10 +18,17 @@ namespace UnityEngine.Events
     public class UnityEvent : UnityEventBase
     {
         private readonly List<UnityAction> m_Calls = new List<UnityAction>();
+        /// <summary>The calls wired in the editor (the prefab table's "field>Method"): a target and its method's name; they are serialized, so a clone calls its own target.</summary>
+        internal readonly List<KeyValuePair<Object, string>> m_PersistentCalls = new List<KeyValuePair<Object, string>>();
         public void AddListener(UnityAction call) { m_Calls.Add(call); }
         public void RemoveListener(UnityAction call) { m_Calls.Remove(call); }
         public void RemoveAllListeners() { m_Calls.Clear(); }
-        public void Invoke() { foreach (UnityAction call in m_Calls.ToArray()) call(); }
+
+        public void Invoke()
+        {
+            foreach (KeyValuePair<Object, string> p in m_PersistentCalls.ToArray()) p.Key.GetType().GetMethod(p.Value, Type.EmptyTypes).Invoke(p.Key, null);
+            foreach (UnityAction call in m_Calls.ToArray()) call();
+        }
     }
 
     [Serializable]

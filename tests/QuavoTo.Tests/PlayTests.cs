@@ -12,7 +12,7 @@ namespace QuavoTo.Tests
         const string Text = "GameUIManager/UIWrap/GameTextUI(Clone)/";
 
         // a new user picks English, opens the prologue's page of Love in the Library, starts it and gives a nickname when asked
-        static App StartPrologue(App app)
+        static App StartPrologue(App app, string name = "Mia")
         {
             app.Boot().Do("tap LoginScreen/m_WindowWrapObj/LanguagePageWindow(Clone)/m_Content/SettingItem(Clone)");
             app.Do("tap ModalRubyPrize.OnOK");
@@ -20,8 +20,8 @@ namespace QuavoTo.Tests
             app.Do("tap UIManager/m_windowObj/ProductPageWindow(Clone)/m_Content/EpisodeItem(Clone)");
             app.Do("tap EpisodeDetailItem.OnBtnStartEpisode");
             Assert.Contains("ModalInput(Clone)/m_title: \"Change Name\"", app.Screen());
-            app.Do("type GameUIManager/ModalWrap/ModalInput(Clone)/m_inputField Mia");
-            app.Do("tap ModalInput.OnOk");
+            app.Do("type GameUIManager/ModalWrap/ModalInput(Clone)/m_inputField " + name);
+            app.Do("tap GameUIManager/ModalWrap/ModalInput(Clone)/m_okButton");
             return app;
         }
 
@@ -53,6 +53,21 @@ namespace QuavoTo.Tests
                 Assert.Contains("ModalChapterStart(Clone)/m_start_next_chapter: \"Start Chapter 2\"", app.Screen());
                 var save = Save(app);
                 Assert.Equal((1, 1, "{\"love\":-1}"), ((int)save["ChapterId"], (int)save["Finished"], (string)save["Data"]));
+            }
+        }
+
+        // the nickname's OK button is not interactable while the name is empty: a tap on it leaves the modal open
+        [Fact]
+        public void TheNicknameOkButtonTakesNoTapWhileTheNameIsEmpty()
+        {
+            using (var app = StartPrologue(new App(), ""))
+            {
+                var screen = app.Screen();
+                Assert.Contains("ModalInput(Clone)/m_okButton: image", screen);
+                Assert.DoesNotContain(Text, screen);
+                app.Do("type GameUIManager/ModalWrap/ModalInput(Clone)/m_inputField Mia");
+                app.Do("tap GameUIManager/ModalWrap/ModalInput(Clone)/m_okButton");
+                Assert.Contains(Text + "context: \"Rain taps on the tall windows of the old library.\"", app.Screen());
             }
         }
 
