@@ -49,7 +49,7 @@ namespace Player
                     case "screen": return Screen();
                     case "tap": return rest.Contains("/") || FindObject(rest) != null ? TapPath(rest) : TapHandler(rest);
                     case "type": return Type(rest);
-                    case "touch": Host.Touch(); return "touched";
+                    case "touch": return Touch(rest);
                     case "pause": Host.Pause(true); return "paused";
                     case "resume": Host.Pause(false); return "resumed";
                     case "wait": Host.Wait(float.Parse(rest, CultureInfo.InvariantCulture)); return "waited " + rest;
@@ -135,6 +135,15 @@ namespace Player
                 : Convert.ChangeType(args[i], p.ParameterType, CultureInfo.InvariantCulture)).ToArray();
             method.Invoke(target, values);
             return "tapped " + call;
+        }
+
+        // "X Y": a touch at that point in screen pixels, from the bottom left as Input.mousePosition gives them; none: the screen's centre.
+        static string Touch(string rest)
+        {
+            var xy = rest.Length == 0 ? new[] { UnityEngine.Screen.width / 2f, UnityEngine.Screen.height / 2f }
+                : rest.Split(' ', StringSplitOptions.RemoveEmptyEntries).Select(v => float.Parse(v, CultureInfo.InvariantCulture)).ToArray();
+            Host.Touch(xy[0], xy[1]);
+            return "touched " + xy[0].ToString(CultureInfo.InvariantCulture) + " " + xy[1].ToString(CultureInfo.InvariantCulture);
         }
 
         static string Type(string rest)

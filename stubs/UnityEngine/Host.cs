@@ -29,8 +29,8 @@ namespace UnityEngine
             lock (s_InFlight) { foreach (WWW w in s_InFlight.ToArray()) w.Dispose(); s_InFlight.Clear(); }
             s_MainThread.Clear();
             Time.Reset();
-            Input.Reset();
             Screen.Reset();
+            Input.Reset();
             s_Server = Environment.GetEnvironmentVariable("QUAVOTO_SERVER");
             s_Server = string.IsNullOrEmpty(s_Server) ? null : s_Server.TrimEnd('/');
             string data = Environment.GetEnvironmentVariable("QUAVOTO_DATA");
@@ -119,8 +119,12 @@ namespace UnityEngine
             while (Time.s_Realtime < end - 1e-6) Frame();
         }
 
-        /// <summary>One touch: Input.GetMouseButtonDown(0) and GetMouseButton(0) are true during the next frame.</summary>
-        public static void Touch() { Input.s_TouchPending = true; }
+        /// <summary>One touch at that screen point (pixels, as Input.mousePosition gives them): Input.GetMouseButtonDown(0) and GetMouseButton(0) are true during the next frame.</summary>
+        public static void Touch(float x, float y)
+        {
+            Input.s_Position = new Vector3(x, y, 0f);
+            Input.s_TouchPending = true;
+        }
 
         /// <summary>The app goes to the background (true) or comes back (false).</summary>
         public static void Pause(bool paused)

@@ -110,9 +110,14 @@ namespace UnityEngine
     public static class Input
     {
         internal static bool s_TouchPending;
+        internal static Vector3 s_Position;
         private static bool s_Down, s_Up;
 
-        internal static void Reset() { s_TouchPending = s_Down = s_Up = false; }
+        internal static void Reset()
+        {
+            s_TouchPending = s_Down = s_Up = false;
+            s_Position = new Vector3(Screen.width / 2f, Screen.height / 2f, 0f);
+        }
 
         internal static void BeginFrame()
         {
@@ -127,8 +132,8 @@ namespace UnityEngine
         public static bool GetKey(KeyCode key) { return false; }
         public static bool GetKeyDown(KeyCode key) { return false; }
 
-        /// <summary>Touches land in the middle of the screen.</summary>
-        public static Vector3 mousePosition { get { return new Vector3(Screen.width / 2f, Screen.height / 2f, 0f); } }
+        /// <summary>Where the last touch landed, in screen pixels from the bottom left (the middle of the screen before any).</summary>
+        public static Vector3 mousePosition { get { return s_Position; } }
 
         public static DeviceOrientation deviceOrientation
         {

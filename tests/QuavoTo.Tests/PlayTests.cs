@@ -71,6 +71,32 @@ namespace QuavoTo.Tests
             }
         }
 
+        // @choice objects: the option is the canvas object under the touch (the test's own script in place of the prologue's first chapter)
+        [Fact]
+        public void ATouchPicksTheObjectUnderIt()
+        {
+            using (var app = new App())
+            {
+                var from = Path.Combine(System.AppContext.BaseDirectory, "data");
+                var data = Path.Combine(app.Data, "server-data");
+                foreach (var file in Directory.GetFiles(from, "*", SearchOption.AllDirectories))
+                {
+                    Directory.CreateDirectory(Path.GetDirectoryName(Path.Combine(data, Path.GetRelativePath(from, file))));
+                    File.Copy(file, Path.Combine(data, Path.GetRelativePath(from, file)));
+                }
+                File.WriteAllText(Path.Combine(data, "assets/library_love/prologue/ch1.txt"), "@canvas_add(left, Ren, 180, 640, 0.5)\n@canvas_add(right, Ren, 540, 640, 0.5)\n"
+                    + ": Which one is Ren?\n@choice objects\n@option left\n: The one on the left.\n@option right\n: The one on the right.\n@end\n");
+                app.StopServer();
+                app.Server = new GameServer.Server(new System.Uri(app.Url).Port, data, Path.Combine(app.Data, "server-state.json"));
+                app.Server.Start();
+                StartPrologue(app).Do("tap GameUIManager.Next");
+                app.Do("touch");
+                Assert.Contains(Text + "context: \"Which one is Ren?\"", app.Screen());
+                app.Do("touch 810 960");
+                Assert.Contains(Text + "context: \"The one on the right.\"", app.Screen());
+            }
+        }
+
         [Fact]
         public void TheHomeButtonSavesTheLineAndTheEpisodeResumesThere()
         {
