@@ -66,14 +66,14 @@ namespace QuavoTo.Tests
             return this;
         }
 
-        // From the top page: Love in the Library, its prologue (item 1) or episode 1 (item 2), start, and the nickname asked at the first line.
-        public App StartLoveInTheLibrary(int item = 2, string nickname = "")
+        // From the top page: Love in the Library, its prologue (item 1) or episode 1 (item 2), start, and the nickname asked at the first line, confirmed with its OK button.
+        public App StartLoveInTheLibrary(int item = 2, string nickname = "Mia")
         {
             Do("tap UIManager/m_ScreenObj/TopScreen(Clone)/Content/DramaGroup(Clone)/Content/DramaGroupItem(Clone)");
             Do("tap UIManager/m_windowObj/ProductPageWindow(Clone)/m_Content/EpisodeItem(Clone)" + (item > 1 ? "[" + item + "]" : ""));
             Do("tap EpisodeDetailItem.OnBtnStartEpisode");
-            if (nickname != "") Do("type GameUIManager/ModalWrap/ModalInput(Clone)/m_inputField " + nickname);
-            Do("tap ModalInput.OnOk");
+            Do("type GameUIManager/ModalWrap/ModalInput(Clone)/m_inputField " + nickname);
+            Do("tap GameUIManager/ModalWrap/ModalInput(Clone)/m_okButton");
             return this;
         }
 

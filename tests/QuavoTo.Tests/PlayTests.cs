@@ -1,3 +1,4 @@
+using System.IO;
 using Xunit;
 
 namespace QuavoTo.Tests
@@ -29,6 +30,47 @@ namespace QuavoTo.Tests
                 Assert.Contains("ModalChapterStart(Clone)/m_start_next_chapter: \"Start Chapter 2\"", app.Screen());
                 var save = app.User()["Saves"][0];
                 Assert.Equal((1, 1, "{\"love\":-1}"), ((int)save["ChapterId"], (int)save["Finished"], (string)save["Data"]));
+            }
+        }
+
+        // the nickname's OK button is not interactable while the name is empty: a tap on it leaves the modal open
+        [Fact]
+        public void TheNicknameOkButtonTakesNoTapWhileTheNameIsEmpty()
+        {
+            using (var app = new App().NewUser(true).StartLoveInTheLibrary(1, ""))
+            {
+                var screen = app.Screen();
+                Assert.Contains("ModalInput(Clone)/m_okButton: image", screen);
+                Assert.DoesNotContain(Text, screen);
+                app.Do("type GameUIManager/ModalWrap/ModalInput(Clone)/m_inputField Mia");
+                app.Do("tap GameUIManager/ModalWrap/ModalInput(Clone)/m_okButton");
+                Assert.Contains(Text + "context: \"Rain taps on the tall windows of the old library.\"", app.Screen());
+            }
+        }
+
+        // @choice objects: the option is the canvas object under the touch (the test's own script in place of the prologue's first chapter)
+        [Fact]
+        public void ATouchPicksTheObjectUnderIt()
+        {
+            using (var app = new App())
+            {
+                var from = Path.Combine(System.AppContext.BaseDirectory, "data");
+                var data = Path.Combine(app.Data, "server-data");
+                foreach (var file in Directory.GetFiles(from, "*", SearchOption.AllDirectories))
+                {
+                    Directory.CreateDirectory(Path.GetDirectoryName(Path.Combine(data, Path.GetRelativePath(from, file))));
+                    File.Copy(file, Path.Combine(data, Path.GetRelativePath(from, file)));
+                }
+                File.WriteAllText(Path.Combine(data, "assets/library_love/prologue/ch1.txt"), "@canvas_add(left, Ren, 180, 640, 0.5)\n@canvas_add(right, Ren, 540, 640, 0.5)\n"
+                    + ": Which one is Ren?\n@choice objects\n@option left\n: The one on the left.\n@option right\n: The one on the right.\n@end\n");
+                app.StopServer();
+                app.Server = new GameServer.Server(new System.Uri(app.Url).Port, data, Path.Combine(app.Data, "server-state.json"));
+                app.Server.Start();
+                app.NewUser(true).StartLoveInTheLibrary(1).Do("tap GameUIManager.Next");
+                app.Do("touch");
+                Assert.Contains(Text + "context: \"Which one is Ren?\"", app.Screen());
+                app.Do("touch 810 960");
+                Assert.Contains(Text + "context: \"The one on the right.\"", app.Screen());
             }
         }
 

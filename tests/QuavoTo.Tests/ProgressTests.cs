@@ -242,7 +242,7 @@ namespace QuavoTo.Tests
                 app.Do("tap ModalChapterList.Hide");
                 app.Do("tap GameUIManager/ModalWrap/GameSettingUI(Clone)/m_Content/RenameItem(Clone)");
                 app.Do("type GameUIManager/ModalWrap/ModalInput(Clone)/m_inputField Aoi");
-                app.Do("tap ModalInput.OnOk");
+                app.Do("tap GameUIManager/ModalWrap/ModalInput(Clone)/m_okButton");
                 Assert.Equal("Aoi", (string)app.User()["Nicknames"]["101"]);
                 app.Do("tap GameUI.OnHome");
                 Assert.Contains("EpisodeDetailItem(Clone)/StartButton: \"Resume\"", app.Screen());

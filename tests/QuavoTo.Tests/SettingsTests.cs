@@ -77,7 +77,7 @@ namespace QuavoTo.Tests
                 }
                 app.Do("tap " + DebugItems + "SettingItem(Clone)[5]");
                 app.Do("type UIManager/m_ModalObj/ModalInput(Clone)/m_inputField 5");
-                app.Do("tap ModalInput.OnOk");
+                app.Do("tap UIManager/m_ModalObj/ModalInput(Clone)/m_okButton");
                 var screen = app.Screen();
                 Assert.Contains("ModalConfirm(Clone)/m_Message: \"通信エラーが発生しました。\"", screen);
                 Assert.Contains("HeaderRubyItem(Clone)/m_RubyNumText: \"6\"", screen);
