@@ -73,11 +73,7 @@ namespace GameServer
                 case "050007": return SelectLanguage(r);
                 case "020001": return ProductPage(r);
                 case "020005": return Search(r);
-                case "020006": return SetFavorite(r);
-                case "050003": return Favorites;
                 case "050011": return Refill();
-                case "050010": return TimeStamps(r);
-                case "050012": return UpdateEmail(r);
                 case "090001": return Subscribe(r);
                 case "011002": Str(r, "json"); return Ack;    // analytics: accepted and ignored
                 case "050008": return Open(r);
@@ -89,15 +85,12 @@ namespace GameServer
                 case "050004": return Upload(r);
                 case "050015": return Nickname(r);
                 case "050006": return Reset(r);
-                case "011001": return Choice(r);
                 case "020007": return ArchivedManifest(r);
                 case "020002": return Resources(r);
                 case "060001": return ShopProducts();
                 case "060004": return Exchange(r);
-                case "060005":
                 case "060006": return Purchase(r);
                 case "080001": return LocalProducts(r);
-                case "080002": return LocalPurchase(r);
             }
             // as in production: the debug ids 012001-012003 and 050016, the store-less purchase 060003, anything unknown
             throw Refuse("id " + id + " is not served");

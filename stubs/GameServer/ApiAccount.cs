@@ -1,4 +1,4 @@
-// Game server stand-in: API ids of the account and the master data (login, status, languages, top page, search, favorites...).
+// Game server stand-in: API ids of the account and the master data (login, status, languages, top page, search, refill, topics).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -122,64 +122,11 @@ namespace GameServer
             };
         }
 
-        // 020006
-        Func<object> SetFavorite(Dictionary<object, object> r)
-        {
-            var d = FindDrama(Int(r, "drama_id"));
-            switch (Int(r, "favorite_flg"))
-            {
-                case 0: m_User.Favorites.Remove(d.DramaId); break;
-                case 1: m_User.Favorites.Add(d.DramaId); break;
-                default: throw Refuse("favorite_flg must be 0 or 1");
-            }
-            return Ack;
-        }
-
-        // 050003
-        object Favorites()
-        {
-            return m_User.Favorites.ToList();
-        }
-
         // 050011
         Func<object> Refill()
         {
             var refilled = m_User.ClaimRefill(m_Data.Rules, m_Now);
             return () => refilled;
-        }
-
-        // 050010
-        Func<object> TimeStamps(Dictionary<object, object> r)
-        {
-            foreach (var name in new[] { "last_login", "last_ticket_consumed", "last_local_purchase", "last_remote_purchase" })
-            {
-                if (Bool(r, name))
-                {
-                    m_User.TimeStamps[name] = m_Now;
-                }
-            }
-            return Ack;
-        }
-
-        // 050012: [ok, message]; a bad or taken address is answered, not refused
-        Func<object> UpdateEmail(Dictionary<object, object> r)
-        {
-            var email = Str(r, "email").Trim();
-            var at = email.IndexOf('@');
-            var message = "";
-            if (at < 1 || at == email.Length - 1 || email.Contains(' '))
-            {
-                message = "This is not an e-mail address.";
-            }
-            else if (m_Users.Values.Any(u => u.Username != m_User.Username && string.Equals(u.Email, email, StringComparison.OrdinalIgnoreCase)))
-            {
-                message = "This address is already in use.";
-            }
-            else
-            {
-                m_User.Email = email;
-            }
-            return () => new object[] { message == "", message };
         }
 
         // 090001

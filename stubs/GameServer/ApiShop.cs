@@ -32,7 +32,7 @@ namespace GameServer
             return Ack;
         }
 
-        // 060006 (and the iOS 060005): a receipt in Unity IAP's form {"Store", "TransactionID", "Payload"} from the
+        // 060006: a receipt in Unity IAP's form {"Store", "TransactionID", "Payload"} from the
         // app-store stand-in, a Google Play one whose Payload {"json": "{orderId = TransactionID, productId, purchaseState 0...}"} says paid.
         // A new transaction grants the product's num + bonus once and is answered [TransactionID]; one granted before is answered
         // [TransactionID] again without a grant (so the app can finish it); anything else is refused.
@@ -72,23 +72,6 @@ namespace GameServer
                 .Where(p => p.DramaId == dramaId && (episodeId == 0 || p.EpisodeId == episodeId)
                     && (typeId == 0 || p.TypeId == typeId) && (chapterId == 0 || p.ChapterId == chapterId))
                 .Select(LocalMap).ToList();
-        }
-
-        // 080002: buy product_num of a local product for its rubies and tickets
-        Func<object> LocalPurchase(Dictionary<object, object> r)
-        {
-            var key = Str(r, "product_key");
-            int dramaId = Int(r, "drama_id"), episodeId = Int(r, "episode_id"), chapterId = Int(r, "chapter_id"), num = Int(r, "product_num");
-            var product = m_Data.Shop.Local.Find(p => p.Key == key && p.DramaId == dramaId && p.EpisodeId == episodeId && p.ChapterId == chapterId)
-                ?? throw Refuse("no local product " + key);
-            if (num < 1)
-            {
-                throw Refuse("product_num must be positive");
-            }
-            m_User.Pay(2, product.Rubies * num);
-            m_User.Pay(3, product.Tickets * num);
-            m_User.LocalProducts[product.Id] = m_User.LocalProducts.GetValueOrDefault(product.Id) + num;
-            return Ack;
         }
     }
 }

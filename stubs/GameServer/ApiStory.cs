@@ -1,4 +1,4 @@
-// Game server stand-in: API ids of the story (chapter open/restart/end, schedule, saves, nicknames, choices, drama resources).
+// Game server stand-in: API ids of the story (chapter open/restart/end, schedule, saves, nicknames, drama resources).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -175,20 +175,6 @@ namespace GameServer
             var e = FindEpisode(r);
             var slot = Int(r, "save_slot");
             m_User.Saves.RemoveAll(s => s.DramaId == e.Drama.DramaId && s.EpisodeId == e.EpisodeId && s.SaveSlot == slot);
-            return Ack;
-        }
-
-        // 011001: recorded; paid choices are bought as local products (080002)
-        Func<object> Choice(Dictionary<object, object> r)
-        {
-            var e = FindEpisode(r);
-            var chapterId = Int(r, "chapter_id");
-            FindChapter(e, chapterId);
-            Int(r, "choice_command_id");
-            Int(r, "ruby_num");
-            Int(r, "question_command_id");
-            Str(r, "question_text");
-            m_User.Choices[e.Drama.DramaId + "/" + e.EpisodeId + "/" + chapterId + "/" + Str(r, "key")] = Str(r, "choice_text");
             return Ack;
         }
 

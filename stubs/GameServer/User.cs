@@ -1,4 +1,4 @@
-// Game server stand-in: one user's state (balances, language, saves, nicknames, favorites...), and the whole server state.
+// Game server stand-in: one user's state (balances, language, saves, nicknames...), and the whole server state.
 using System;
 using System.Collections.Generic;
 using Newtonsoft.Json;
@@ -29,12 +29,9 @@ namespace GameServer
         public string LastBonusDay = "";
         public List<Save> Saves = new List<Save>();
         public Dictionary<int, string> Nicknames = new Dictionary<int, string>();
-        public SortedSet<int> Favorites = new SortedSet<int>();
         public HashSet<string> Completed = new HashSet<string>();   // "drama/episode/chapter" ever finished
         public Dictionary<int, int> LocalProducts = new Dictionary<int, int>();
-        public Dictionary<string, string> Choices = new Dictionary<string, string>();
         public HashSet<string> Topics = new HashSet<string>();
-        public Dictionary<string, long> TimeStamps = new Dictionary<string, long>();
 
         public User Clone()
         {
