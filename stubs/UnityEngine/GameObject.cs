@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.GameObject: name, tag, layer, active state, components, Find.
+// Stand-in for UnityEngine.GameObject: name, tag, layer, active state, components.
 using System;
 using System.Collections.Generic;
 using UnityEngine.SceneManagement;
@@ -12,8 +12,6 @@ namespace UnityEngine
         internal bool m_ActiveSelf = true;
         internal SceneData m_Scene;
         private string m_Tag = "Untagged";
-
-        public GameObject() : this("New Game Object") { }
 
         public GameObject(string name, params Type[] components)
         {
@@ -31,7 +29,6 @@ namespace UnityEngine
         public int layer { get; set; }
         public string tag { get { return m_Tag; } set { m_Tag = value; } }
         public bool CompareTag(string tag) { return m_Tag == tag; }
-        public Scene scene { get { return new Scene(transform.root.gameObject.m_Scene); } }
         public bool activeSelf { get { return m_ActiveSelf; } }
 
         public bool activeInHierarchy
@@ -76,13 +73,6 @@ namespace UnityEngine
 
         public T GetComponent<T>() { return (T)(object)GetComponent(typeof(T)); }
 
-        public Component[] GetComponents(Type type)
-        {
-            var list = new List<Component>();
-            foreach (Component c in m_Components) if (!c.m_Destroyed && type.IsInstanceOfType(c)) list.Add(c);
-            return list.ToArray();
-        }
-
         public T[] GetComponents<T>()
         {
             var list = new List<T>();
@@ -104,58 +94,5 @@ namespace UnityEngine
         }
 
         public T GetComponentInChildren<T>(bool includeInactive = false) { return (T)(object)GetComponentInChildren(typeof(T), includeInactive); }
-
-        public T[] GetComponentsInChildren<T>(bool includeInactive = false)
-        {
-            var list = new List<T>();
-            CollectInChildren(list, includeInactive);
-            return list.ToArray();
-        }
-
-        private void CollectInChildren<T>(List<T> list, bool includeInactive)
-        {
-            if (!includeInactive && !activeInHierarchy) return;
-            foreach (Component c in m_Components) if (!c.m_Destroyed && c is T t) list.Add(t);
-            foreach (Transform child in m_Transform.m_Children) child.m_GameObject.CollectInChildren(list, includeInactive);
-        }
-
-        public Component GetComponentInParent(Type type)
-        {
-            for (Transform t = m_Transform; t != null; t = t.m_Parent)
-            {
-                if (!t.m_GameObject.activeInHierarchy) continue;
-                Component c = t.m_GameObject.GetComponent(type);
-                if (c != null) return c;
-            }
-            return null;
-        }
-
-        public T GetComponentInParent<T>() { return (T)(object)GetComponentInParent(typeof(T)); }
-
-        /// <summary>Finds an active live object by name, or by path from a root when the name holds '/'.</summary>
-        public static GameObject Find(string name)
-        {
-            if (name.Contains("/"))
-            {
-                string path = name.TrimStart('/');
-                int slash = path.IndexOf('/');
-                string rootName = slash < 0 ? path : path.Substring(0, slash);
-                foreach (SceneData s in SceneManager.s_Loaded)
-                {
-                    foreach (GameObject root in s.m_Roots)
-                    {
-                        if (root.m_Destroyed || root.m_Name != rootName) continue;
-                        Transform t = slash < 0 ? root.m_Transform : root.m_Transform.Find(path.Substring(slash + 1));
-                        if (t != null && t.m_GameObject.activeInHierarchy) return t.m_GameObject;
-                    }
-                }
-                return null;
-            }
-            foreach (GameObject go in Lifecycle.LiveObjects(false))
-            {
-                if (go.m_Name == name) return go;
-            }
-            return null;
-        }
     }
 }

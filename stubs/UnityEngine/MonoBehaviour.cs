@@ -9,12 +9,6 @@ namespace UnityEngine
 
         public Coroutine StartCoroutine(IEnumerator routine) { return Coroutine.Start(this, routine); }
 
-        public void StopCoroutine(Coroutine routine) { if (routine != null && routine.m_Owner == this) routine.Stop(); }
-
-        public void StopCoroutine(IEnumerator routine) { Coroutine.StopWhere(c => c.m_Owner == this && c.m_Root == routine); }
-
         public void StopAllCoroutines() { Coroutine.StopWhere(c => c.m_Owner == this); }
-
-        public static void print(object message) { Debug.Log(message); }
     }
 }

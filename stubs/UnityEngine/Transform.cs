@@ -19,11 +19,6 @@ namespace UnityEngine
         public int childCount { get { return m_Children.Count; } }
         public Transform GetChild(int index) { return m_Children[index]; }
 
-        public Transform root
-        {
-            get { Transform t = this; while (t.m_Parent != null) t = t.m_Parent; return t; }
-        }
-
         public void SetParent(Transform parent) { SetParent(parent, true); }
 
         public void SetParent(Transform parent, bool worldPositionStays)
@@ -66,23 +61,6 @@ namespace UnityEngine
 
         public int GetSiblingIndex() { return SiblingList().IndexOf(this); }
 
-        public void SetSiblingIndex(int index)
-        {
-            if (m_Parent == null)
-            {
-                List<GameObject> roots = m_GameObject.m_Scene == null ? null : m_GameObject.m_Scene.m_Roots;
-                if (roots == null) return;
-                roots.Remove(m_GameObject);
-                roots.Insert(Mathf.Clamp(index, 0, roots.Count), m_GameObject);
-                return;
-            }
-            m_Parent.m_Children.Remove(this);
-            m_Parent.m_Children.Insert(Mathf.Clamp(index, 0, m_Parent.m_Children.Count), this);
-        }
-
-        public void SetAsLastSibling() { SetSiblingIndex(int.MaxValue); }
-        public void SetAsFirstSibling() { SetSiblingIndex(0); }
-
         /// <summary>Finds a direct child by name, or a descendant by a path of names separated by '/'.</summary>
         public Transform Find(string n)
         {
@@ -101,27 +79,14 @@ namespace UnityEngine
             return t;
         }
 
-        public bool IsChildOf(Transform p)
-        {
-            for (Transform t = this; t != null; t = t.m_Parent) if (t == p) return true;
-            return false;
-        }
-
-        public void DetachChildren()
-        {
-            foreach (Transform c in m_Children.ToArray()) c.SetParent(null);
-        }
-
         public IEnumerator GetEnumerator()
         {
             for (int i = 0; i < m_Children.Count; i++) yield return m_Children[i];
         }
 
         public Vector3 localPosition { get { return m_LocalPosition; } set { m_LocalPosition = value; } }
-        public Quaternion localRotation { get { return m_LocalRotation; } set { m_LocalRotation = value; } }
         public Vector3 localScale { get { return m_LocalScale; } set { m_LocalScale = value; } }
         public Vector3 localEulerAngles { get { return m_LocalRotation.eulerAngles; } set { m_LocalRotation = Quaternion.Euler(value); } }
-        public Vector3 eulerAngles { get { return rotation.eulerAngles; } set { rotation = Quaternion.Euler(value); } }
 
         public Vector3 position
         {
@@ -154,8 +119,6 @@ namespace UnityEngine
         }
 
         private static float Div(float a, float b) { return b == 0f ? 0f : a / b; }
-
-        public void Translate(Vector3 translation) { position = position + translation; }
     }
 
     public sealed class RectTransform : Transform
@@ -165,9 +128,7 @@ namespace UnityEngine
 
         public Vector2 anchorMin { get { return m_AnchorMin; } set { m_AnchorMin = value; } }
         public Vector2 anchorMax { get { return m_AnchorMax; } set { m_AnchorMax = value; } }
-        public Vector2 anchoredPosition { get { return m_AnchoredPosition; } set { m_AnchoredPosition = value; } }
         public Vector2 sizeDelta { get { return m_SizeDelta; } set { m_SizeDelta = value; } }
-        public Vector2 pivot { get { return m_Pivot; } set { m_Pivot = value; } }
 
         public Vector2 offsetMin
         {
@@ -200,15 +161,6 @@ namespace UnityEngine
                 Vector2 size = m_SizeDelta + Vector2.Scale(parentSize, m_AnchorMax - m_AnchorMin);
                 return new Rect(-m_Pivot.x * size.x, -m_Pivot.y * size.y, size.x, size.y);
             }
-        }
-
-        public void GetWorldCorners(Vector3[] corners)
-        {
-            Rect r = rect;
-            corners[0] = TransformPoint(new Vector3(r.xMin, r.yMin, 0f));
-            corners[1] = TransformPoint(new Vector3(r.xMin, r.yMax, 0f));
-            corners[2] = TransformPoint(new Vector3(r.xMax, r.yMax, 0f));
-            corners[3] = TransformPoint(new Vector3(r.xMax, r.yMin, 0f));
         }
     }
 }
