@@ -6,9 +6,6 @@ namespace UnityEngine
     public class Camera : Behaviour
     {
         public float orthographicSize { get; set; } = 5f;
-        public bool orthographic { get; set; } = true;
-        public float depth { get; set; }
-        public Color backgroundColor { get; set; } = Color.black;
         public float aspect { get { return (float)Screen.width / Screen.height; } }
 
         /// <summary>The first enabled live camera tagged "MainCamera".</summary>
@@ -38,7 +35,6 @@ namespace UnityEngine
         private bool m_Instanced;
 
         public bool enabled { get; set; } = true;
-        public int sortingOrder { get; set; }
 
         /// <summary>As in Unity, reading material gives this renderer its own copy of the shared one.</summary>
         public Material material
@@ -54,8 +50,6 @@ namespace UnityEngine
             }
             set { m_Material = value; m_Instanced = false; }
         }
-
-        public Material sharedMaterial { get { return m_Material; } set { m_Material = value; m_Instanced = false; } }
 
         /// <summary>World-space bounds of what would be drawn.</summary>
         public Bounds bounds
@@ -76,8 +70,6 @@ namespace UnityEngine
         private Vector2? m_Size;
         public Sprite sprite { get; set; }
         public Color color { get; set; } = Color.white;
-        public bool flipX { get; set; }
-        public bool flipY { get; set; }
         public Vector2 size { get { return m_Size ?? (sprite == null ? Vector2.zero : (Vector2)sprite.bounds.size); } set { m_Size = value; } }
         internal override Bounds LocalBounds() { return sprite == null ? base.LocalBounds() : sprite.bounds; }
     }
@@ -114,38 +106,27 @@ namespace UnityEngine
     public class Animator : Behaviour
     {
         private readonly Dictionary<string, object> m_Params = new Dictionary<string, object>();
-        public float speed { get; set; } = 1f;
         public void SetTrigger(string name) { m_Params[name] = true; }
         public void ResetTrigger(string name) { m_Params.Remove(name); }
         public void SetBool(string name, bool value) { m_Params[name] = value; }
-        public bool GetBool(string name) { object v; return m_Params.TryGetValue(name, out v) && (bool)v; }
-        public void SetInteger(string name, int value) { m_Params[name] = value; }
-        public void SetFloat(string name, float value) { m_Params[name] = value; }
-        public void Play(string stateName) { }
     }
 
     /// <summary>Plays a clip on the virtual clock: it is playing until stopped or until the clip's length has passed (unless looping).</summary>
     public class AudioSource : Behaviour
     {
-        private bool m_Playing, m_Paused;
+        private bool m_Playing;
         private double m_Start;
         public AudioClip clip { get; set; }
         public float volume { get; set; } = 1f;
-        public float pitch { get; set; } = 1f;
         public bool loop { get; set; }
-        public bool mute { get; set; }
-        public bool playOnAwake { get; set; } = true;
 
         public bool isPlaying
         {
-            get { return m_Playing && !m_Paused && (loop || clip == null || Time.s_Time - m_Start < clip.length); }
+            get { return m_Playing && (loop || clip == null || Time.s_Time - m_Start < clip.length); }
         }
 
-        public void Play() { m_Playing = true; m_Paused = false; m_Start = Time.s_Time; }
-        public void PlayOneShot(AudioClip oneShot, float volumeScale = 1f) { }
-        public void Stop() { m_Playing = false; m_Paused = false; }
-        public void Pause() { m_Paused = true; }
-        public void UnPause() { m_Paused = false; }
+        public void Play() { m_Playing = true; m_Start = Time.s_Time; }
+        public void Stop() { m_Playing = false; }
     }
 }
 
