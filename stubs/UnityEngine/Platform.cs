@@ -26,15 +26,12 @@ namespace UnityEngine
             s_Realtime += dt;
         }
 
-        public static float time { get { return (float)s_Time; } }
         public static float deltaTime { get { return Host.FrameTime * s_TimeScale; } }
-        public static float unscaledDeltaTime { get { return Host.FrameTime; } }
         public static float realtimeSinceStartup { get { return (float)s_Realtime; } }
-        public static int frameCount { get { return s_FrameCount; } }
         public static float timeScale { get { return s_TimeScale; } set { s_TimeScale = value; } }
     }
 
-    public enum RuntimePlatform { OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, WindowsEditor = 7, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13, LinuxEditor = 16 }
+    public enum RuntimePlatform { OSXPlayer = 1, IPhonePlayer = 8, Android = 11 }
 
     public static class Application
     {
@@ -47,8 +44,6 @@ namespace UnityEngine
         public static RuntimePlatform platform { get { return RuntimePlatform.Android; } }
         public static string identifier { get { return "com.example.storyapp"; } }
         public static string version { get { return "1.0.0"; } }
-        public static bool isEditor { get { return false; } }
-        public static bool isMobilePlatform { get { return true; } }
 
         /// <summary>The phone opens the browser: here the URL is printed on standard output.</summary>
         public static void OpenURL(string url) { Console.Out.WriteLine("OPEN URL " + url); }
@@ -66,17 +61,9 @@ namespace UnityEngine
     public static class SystemInfo
     {
         public static string deviceModel { get { return "Google Pixel 7"; } }
-        public static string deviceName { get { return "Pixel 7"; } }
-        public static string operatingSystem { get { return "Android OS 13 / API-33"; } }
-
-        /// <summary>Stable for this data folder, like the phone's own id.</summary>
-        public static string deviceUniqueIdentifier
-        {
-            get { return Convert.ToHexString(MD5.HashData(Encoding.UTF8.GetBytes("device:" + Application.s_PersistentDataPath))).ToLowerInvariant(); }
-        }
     }
 
-    public enum ScreenOrientation { Unknown = 0, Portrait = 1, PortraitUpsideDown = 2, LandscapeLeft = 3, LandscapeRight = 4, AutoRotation = 5 }
+    public enum ScreenOrientation { Portrait = 1, LandscapeLeft = 3, LandscapeRight = 4, AutoRotation = 5 }
 
     public enum DeviceOrientation { Unknown, Portrait, PortraitUpsideDown, LandscapeLeft, LandscapeRight, FaceUp, FaceDown }
 
@@ -96,7 +83,6 @@ namespace UnityEngine
         /// <summary>A portrait phone of 1080x1920; turned to landscape the sides swap.</summary>
         public static int width { get { return Landscape ? 1920 : 1080; } }
         public static int height { get { return Landscape ? 1080 : 1920; } }
-        public static float dpi { get { return 420f; } }
         public static Rect safeArea { get { return new Rect(0f, 0f, width, height); } }
         public static ScreenOrientation orientation { get { return s_Orientation; } set { if (value != ScreenOrientation.AutoRotation) s_Orientation = value; } }
         public static bool autorotateToPortrait { get; set; }
@@ -105,7 +91,7 @@ namespace UnityEngine
         public static bool autorotateToLandscapeRight { get; set; }
     }
 
-    public enum KeyCode { None = 0, Escape = 27, RightShift = 303, LeftShift = 304, RightControl = 305, LeftControl = 306 }
+    public enum KeyCode { RightShift = 303, LeftShift = 304, RightControl = 305, LeftControl = 306 }
 
     public static class Input
     {
@@ -122,10 +108,8 @@ namespace UnityEngine
         }
 
         public static bool GetMouseButtonDown(int button) { return button == 0 && s_Down; }
-        public static bool GetMouseButton(int button) { return button == 0 && s_Down; }
         public static bool GetMouseButtonUp(int button) { return button == 0 && s_Up; }
         public static bool GetKey(KeyCode key) { return false; }
-        public static bool GetKeyDown(KeyCode key) { return false; }
 
         /// <summary>Touches land in the middle of the screen.</summary>
         public static Vector3 mousePosition { get { return new Vector3(Screen.width / 2f, Screen.height / 2f, 0f); } }
@@ -136,7 +120,7 @@ namespace UnityEngine
         }
     }
 
-    public enum CursorLockMode { None, Locked, Confined }
+    public enum CursorLockMode { None }
 
     public static class Cursor
     {
@@ -179,8 +163,6 @@ namespace UnityEngine
         }
 
         public void CallStatic(string methodName, params object[] args) { Invoke(methodName, args); }
-
-        public T CallStatic<T>(string methodName, params object[] args) { return (T)Invoke(methodName, args); }
 
         private object Invoke(string methodName, object[] args)
         {
