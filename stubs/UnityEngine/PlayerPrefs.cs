@@ -25,31 +25,13 @@ namespace UnityEngine
             File.WriteAllText(FilePath, JsonConvert.SerializeObject(s_Values));
         }
 
-        private static void Set(string key, object value) { s_Values[key] = value; Save(); }
-
         public static bool HasKey(string key) { return s_Values.ContainsKey(key); }
-        public static void DeleteKey(string key) { if (s_Values.Remove(key)) Save(); }
-        public static void DeleteAll() { s_Values.Clear(); Save(); }
-        public static void SetString(string key, string value) { Set(key, value); }
-        public static void SetInt(string key, int value) { Set(key, value); }
-        public static void SetFloat(string key, float value) { Set(key, value); }
+        public static void SetString(string key, string value) { s_Values[key] = value; Save(); }
 
         public static string GetString(string key, string defaultValue = "")
         {
             object v;
             return s_Values.TryGetValue(key, out v) && v is string s ? s : defaultValue;
-        }
-
-        public static int GetInt(string key, int defaultValue = 0)
-        {
-            object v;
-            return s_Values.TryGetValue(key, out v) && (v is long || v is int) ? Convert.ToInt32(v) : defaultValue;
-        }
-
-        public static float GetFloat(string key, float defaultValue = 0f)
-        {
-            object v;
-            return s_Values.TryGetValue(key, out v) && (v is double || v is float || v is long || v is int) ? Convert.ToSingle(v) : defaultValue;
         }
     }
 
@@ -82,9 +64,5 @@ namespace UnityEngine
         private static readonly JsonSerializerSettings s_Settings = new JsonSerializerSettings { ContractResolver = new FieldsOnly() };
 
         public static T FromJson<T>(string json) { return JsonConvert.DeserializeObject<T>(json, s_Settings); }
-        public static object FromJson(string json, Type type) { return JsonConvert.DeserializeObject(json, type, s_Settings); }
-        public static void FromJsonOverwrite(string json, object objectToOverwrite) { JsonConvert.PopulateObject(json, objectToOverwrite, s_Settings); }
-        public static string ToJson(object obj) { return JsonConvert.SerializeObject(obj, s_Settings); }
-        public static string ToJson(object obj, bool prettyPrint) { return JsonConvert.SerializeObject(obj, prettyPrint ? Formatting.Indented : Formatting.None, s_Settings); }
     }
 }
