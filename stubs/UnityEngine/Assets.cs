@@ -3,11 +3,9 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public enum TextureWrapMode { Repeat, Clamp, Mirror, MirrorOnce }
-    public enum FilterMode { Point, Bilinear, Trilinear }
-    public enum TextureFormat { Alpha8 = 1, RGB24 = 3, RGBA32 = 4, ARGB32 = 5 }
-    public enum RenderTextureFormat { ARGB32 = 0, Depth = 1, Default = 7 }
-    public enum RenderTextureReadWrite { Default, Linear, sRGB }
+    public enum TextureWrapMode { Clamp = 1 }
+    public enum RenderTextureFormat { Default = 7 }
+    public enum RenderTextureReadWrite { Linear = 1 }
     public enum SpriteMeshType { FullRect, Tight }
 
     public class Texture : Object
@@ -16,7 +14,6 @@ namespace UnityEngine
         public virtual int width { get { return m_Width; } set { m_Width = value; } }
         public virtual int height { get { return m_Height; } set { m_Height = value; } }
         public TextureWrapMode wrapMode { get; set; }
-        public FilterMode filterMode { get; set; } = FilterMode.Bilinear;
     }
 
     public class Texture2D : Texture
@@ -25,7 +22,6 @@ namespace UnityEngine
         private byte[] m_Bytes;
 
         public Texture2D(int width, int height) { m_Width = width; m_Height = height; }
-        public Texture2D(int width, int height, TextureFormat format, bool mipChain) : this(width, height) { }
 
         internal static Texture2D Blank() { return new Texture2D(1, 1); }
 
@@ -42,7 +38,6 @@ namespace UnityEngine
             return true;
         }
 
-        public byte[] EncodeToPNG() { return m_Bytes; }
         public void Apply() { }
         public Color GetPixel(int x, int y) { return Color.white; }
         public void ReadPixels(Rect source, int destX, int destY) { }
@@ -83,9 +78,7 @@ namespace UnityEngine
 
     public static class Graphics
     {
-        public static void Blit(Texture source, RenderTexture dest) { }
         public static void Blit(Texture source, RenderTexture dest, Vector2 scale, Vector2 offset) { }
-        public static void Blit(Texture source, RenderTexture dest, Material mat) { }
     }
 
     public sealed class Sprite : Object
@@ -134,16 +127,11 @@ namespace UnityEngine
         public Shader shader { get; set; }
         public int renderQueue { get; set; } = 2000;
         public Color color { get { return GetColor("_Color"); } set { SetColor("_Color", value); } }
-        public Texture mainTexture { get { return GetTexture("_MainTex"); } set { SetTexture("_MainTex", value); } }
 
         public void SetColor(string name, Color value) { m_Props[name] = value; }
         public Color GetColor(string name) { object v; return m_Props.TryGetValue(name, out v) ? (Color)v : Color.white; }
         public void SetVector(string name, Vector4 value) { m_Props[name] = value; }
-        public Vector4 GetVector(string name) { object v; return m_Props.TryGetValue(name, out v) ? (Vector4)v : Vector4.zero; }
-        public void SetFloat(string name, float value) { m_Props[name] = value; }
-        public float GetFloat(string name) { object v; return m_Props.TryGetValue(name, out v) ? (float)v : 0f; }
         public void SetTexture(string name, Texture value) { m_Props[name] = value; }
-        public Texture GetTexture(string name) { object v; return m_Props.TryGetValue(name, out v) ? (Texture)v : null; }
     }
 
     public sealed class AudioClip : Object
