@@ -1,4 +1,4 @@
-// Stand-in for Unity's coroutine scheduler and yield instructions (Coroutine, WaitForSeconds, WaitForEndOfFrame, WaitUntil/WaitWhile, AsyncOperation) on the virtual clock.
+// Stand-in for Unity's coroutine scheduler and yield instructions (Coroutine, WaitForSeconds, WaitForSecondsRealtime, AsyncOperation) on the virtual clock.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -13,8 +13,6 @@ namespace UnityEngine
         public WaitForSeconds(float seconds) { m_Seconds = seconds; }
     }
 
-    public sealed class WaitForEndOfFrame : YieldInstruction { }
-
     /// <summary>Yielded as a nested enumerator: MoveNext keeps the coroutine waiting while keepWaiting is true.</summary>
     public abstract class CustomYieldInstruction : IEnumerator
     {
@@ -22,20 +20,6 @@ namespace UnityEngine
         public object Current { get { return null; } }
         public bool MoveNext() { return keepWaiting; }
         public virtual void Reset() { }
-    }
-
-    public sealed class WaitUntil : CustomYieldInstruction
-    {
-        private readonly Func<bool> m_Predicate;
-        public WaitUntil(Func<bool> predicate) { m_Predicate = predicate; }
-        public override bool keepWaiting { get { return !m_Predicate(); } }
-    }
-
-    public sealed class WaitWhile : CustomYieldInstruction
-    {
-        private readonly Func<bool> m_Predicate;
-        public WaitWhile(Func<bool> predicate) { m_Predicate = predicate; }
-        public override bool keepWaiting { get { return m_Predicate(); } }
     }
 
     public class WaitForSecondsRealtime : CustomYieldInstruction
@@ -49,9 +33,6 @@ namespace UnityEngine
     {
         internal bool m_Done;
         public bool isDone { get { return m_Done; } }
-        public float progress { get { return m_Done ? 1f : 0f; } }
-        public bool allowSceneActivation { get; set; } = true;
-        public int priority { get; set; }
     }
 
     public sealed class Coroutine : YieldInstruction
@@ -81,8 +62,6 @@ namespace UnityEngine
             c.Step();
             return c;
         }
-
-        internal void Stop() { m_Done = true; }
 
         internal static void StopWhere(Predicate<Coroutine> match)
         {
@@ -123,10 +102,8 @@ namespace UnityEngine
             }
         }
 
-        private bool Ready(bool endOfFrame)
+        private bool Ready()
         {
-            if ((m_Wait is WaitForEndOfFrame) != endOfFrame) return false;
-            if (endOfFrame) return true;
             if (Time.s_FrameCount <= m_Frame) return false;
             if (m_Wait is WaitForSeconds) return Time.s_Time >= m_Until - 1e-6;
             if (m_Wait is Coroutine c) return c.m_Done;
@@ -134,14 +111,14 @@ namespace UnityEngine
             return true;
         }
 
-        /// <summary>Resumes every coroutine whose wait is over: after Update (endOfFrame false) or at the end of the frame.</summary>
-        internal static void RunPhase(bool endOfFrame)
+        /// <summary>Resumes every coroutine whose wait is over (after Update).</summary>
+        internal static void RunPhase()
         {
             foreach (Coroutine c in s_All.ToArray())
             {
                 if (c.m_Done) continue;
                 if (c.m_Owner == null || !Lifecycle.IsLiveActive(c.m_Owner.m_GameObject)) { c.m_Done = true; continue; }
-                if (c.Ready(endOfFrame)) c.Step();
+                if (c.Ready()) c.Step();
             }
             s_All.RemoveAll(c => c.m_Done);
         }

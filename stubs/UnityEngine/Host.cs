@@ -47,7 +47,7 @@ namespace UnityEngine
             Lifecycle.ProcessDestroys();
         }
 
-        /// <summary>One frame: queued loads, Start for new scripts, Update, coroutines, LateUpdate, end-of-frame coroutines, destroys;
+        /// <summary>One frame: queued loads, Start for new scripts, Update, coroutines, LateUpdate, destroys;
         /// then it waits for web requests in flight (so they end on the frame boundary) and advances the clock.</summary>
         public static void Frame()
         {
@@ -57,9 +57,8 @@ namespace UnityEngine
             SceneManager.ProcessPending();
             Lifecycle.RunStarts();
             Lifecycle.RunUpdates("Update");
-            Coroutine.RunPhase(false);
+            Coroutine.RunPhase();
             Lifecycle.RunUpdates("LateUpdate");
-            Coroutine.RunPhase(true);
             Lifecycle.ProcessDestroys();
             FinishRequests();
             Time.Advance(FrameTime);

@@ -13,7 +13,7 @@ namespace UnityStandardAssets.ImageEffects
 
     public class ScreenOverlay : MonoBehaviour
     {
-        public enum OverlayBlendMode { Additive = 0, ScreenBlend = 1, Multiply = 2, Overlay = 3, AlphaBlend = 4 }
+        public enum OverlayBlendMode { Multiply = 2, Overlay = 3 }
         public OverlayBlendMode blendMode = OverlayBlendMode.Overlay;
     }
 }
