@@ -13,8 +13,6 @@ namespace UnityEngine
         /// <summary>"Prefabs/..." gives the prefab template from the table (null if absent); another path gives an image file of that name, else null.</summary>
         public static Object Load(string path) { return Load(path, typeof(Object)); }
 
-        public static T Load<T>(string path) where T : Object { return Load(path, typeof(T)) as T; }
-
         public static Object Load(string path, Type systemTypeInstance)
         {
             if (path.StartsWith("Prefabs/")) return Tables.Template(path.Substring("Prefabs/".Length));

@@ -8,7 +8,6 @@ namespace UnityEngine.SceneManagement
     internal sealed class SceneData
     {
         internal string m_Name;
-        internal int m_BuildIndex;
         internal bool m_Loaded;
         internal readonly List<GameObject> m_Roots = new List<GameObject>();
     }
@@ -19,15 +18,9 @@ namespace UnityEngine.SceneManagement
     {
         internal SceneData m_Data;
         internal Scene(SceneData data) { m_Data = data; }
-        public string name { get { return m_Data == null ? null : m_Data.m_Name; } }
-        public string path { get { return m_Data == null ? "" : SceneUtility.GetScenePathByBuildIndex(m_Data.m_BuildIndex); } }
-        public int buildIndex { get { return m_Data == null ? -1 : m_Data.m_BuildIndex; } }
         public bool isLoaded { get { return m_Data != null && m_Data.m_Loaded; } }
-        public int rootCount { get { return m_Data == null ? 0 : m_Data.m_Roots.Count; } }
         public bool IsValid() { return m_Data != null; }
         public GameObject[] GetRootGameObjects() { return m_Data == null ? new GameObject[0] : m_Data.m_Roots.FindAll(g => !g.m_Destroyed).ToArray(); }
-        public static bool operator ==(Scene a, Scene b) { return a.m_Data == b.m_Data; }
-        public static bool operator !=(Scene a, Scene b) { return a.m_Data != b.m_Data; }
         public override bool Equals(object o) { return o is Scene s && s.m_Data == m_Data; }
         public override int GetHashCode() { return m_Data == null ? 0 : m_Data.GetHashCode(); }
     }
@@ -65,7 +58,6 @@ namespace UnityEngine.SceneManagement
         public static int sceneCount { get { return s_Loaded.Count; } }
         public static int sceneCountInBuildSettings { get { return Tables.s_Scenes.Count; } }
         public static Scene GetSceneAt(int index) { return new Scene(s_Loaded[index]); }
-        public static Scene GetActiveScene() { return new Scene(s_Active); }
 
         public static bool SetActiveScene(Scene scene)
         {
@@ -86,11 +78,6 @@ namespace UnityEngine.SceneManagement
             return i;
         }
 
-        public static void LoadScene(string sceneName, LoadSceneMode mode = LoadSceneMode.Single)
-        {
-            LoadSceneAsync(sceneName, mode);
-        }
-
         /// <summary>Queues the load; it happens at the start of the next frame (Awake/OnEnable then), and the operation is done from then on.</summary>
         public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode = LoadSceneMode.Single)
         {
@@ -100,17 +87,6 @@ namespace UnityEngine.SceneManagement
             s_Pending.Add(new KeyValuePair<AsyncOperation, Action>(op, () => Load(index, mode)));
             return op;
         }
-
-        public static AsyncOperation UnloadSceneAsync(string sceneName)
-        {
-            SceneData s = s_Loaded.Find(d => d.m_Name == sceneName);
-            if (s == null) return null;
-            var op = new AsyncOperation();
-            s_Pending.Add(new KeyValuePair<AsyncOperation, Action>(op, () => UnloadNow(s)));
-            return op;
-        }
-
-        public static AsyncOperation UnloadSceneAsync(Scene scene) { return UnloadSceneAsync(scene.name); }
 
         [Obsolete("Use SceneManager.UnloadSceneAsync.")]
         public static bool UnloadScene(string sceneName)
@@ -137,7 +113,7 @@ namespace UnityEngine.SceneManagement
         {
             if (mode == LoadSceneMode.Single) foreach (SceneData old in s_Loaded.ToArray()) UnloadNow(old);
             TableEntry entry = Tables.s_Scenes[index];
-            var data = new SceneData { m_Name = entry.Name, m_BuildIndex = index };
+            var data = new SceneData { m_Name = entry.Name };
             List<GameObject> roots = Tables.BuildScene(entry);
             foreach (GameObject root in roots)
             {
