@@ -80,11 +80,6 @@ namespace MsgPack
             return new MessagePackObject(value);
         }
 
-        public static implicit operator MessagePackObject(int value)
-        {
-            return new MessagePackObject(value);
-        }
-
         public static implicit operator MessagePackObject(string value)
         {
             return new MessagePackObject(value);
