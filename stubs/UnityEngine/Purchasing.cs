@@ -8,10 +8,10 @@ using Newtonsoft.Json.Linq;
 
 namespace UnityEngine.Purchasing
 {
-    public enum ProductType { Consumable, NonConsumable, Subscription }
+    public enum ProductType { Consumable }
     public enum PurchaseProcessingResult { Complete, Pending }
-    public enum PurchaseFailureReason { PurchasingUnavailable, ExistingPurchasePending, ProductUnavailable, SignatureInvalid, UserCancelled, PaymentDeclined, DuplicateTransaction, Unknown }
-    public enum InitializationFailureReason { PurchasingUnavailable, NoProductsAvailable, AppNotKnown }
+    public enum PurchaseFailureReason { ExistingPurchasePending, ProductUnavailable, PaymentDeclined }
+    public enum InitializationFailureReason { NoProductsAvailable }
 
     public interface IPurchasingModule { }
     public interface IStoreExtension { }
@@ -30,7 +30,6 @@ namespace UnityEngine.Purchasing
     {
         ProductCollection products { get; }
         void InitiatePurchase(Product product);
-        void InitiatePurchase(string productId);
         void ConfirmPendingPurchase(Product product);
     }
 
@@ -51,7 +50,6 @@ namespace UnityEngine.Purchasing
     {
         public ProductDefinition(string id, ProductType type) { this.id = id; this.type = type; }
         public string id { get; private set; }
-        public string storeSpecificId { get { return id; } }
         public ProductType type { get; private set; }
     }
 
@@ -84,7 +82,6 @@ namespace UnityEngine.Purchasing
         public bool availableToPurchase { get { return true; } }
         public string transactionID { get; internal set; }
         public string receipt { get; internal set; }
-        public bool hasReceipt { get { return !string.IsNullOrEmpty(receipt); } }
     }
 
     public sealed class ProductCollection
@@ -106,8 +103,6 @@ namespace UnityEngine.Purchasing
         internal readonly List<ProductDefinition> m_Products = new List<ProductDefinition>();
 
         public static ConfigurationBuilder Instance(IPurchasingModule first, params IPurchasingModule[] rest) { return new ConfigurationBuilder(); }
-
-        public HashSet<ProductDefinition> products { get { return new HashSet<ProductDefinition>(m_Products); } }
 
         public ConfigurationBuilder AddProduct(string id, ProductType type)
         {
@@ -179,8 +174,6 @@ namespace UnityEngine.Purchasing
         }
 
         public ProductCollection products { get { return m_Products; } }
-
-        public void InitiatePurchase(string productId) { InitiatePurchase(m_Products.WithID(productId)); }
 
         public void InitiatePurchase(Product product)
         {
