@@ -1,4 +1,4 @@
-// Stand-in for Unity's assets: Texture2D (keeps its bytes, reads PNG/JPEG sizes), Sprite, Material, Shader, RenderTexture, Graphics, AudioClip; no pixels are drawn.
+// Stand-in for Unity's assets: Texture2D (reads PNG/JPEG sizes), Sprite, Material, Shader, RenderTexture, Graphics, AudioClip; no pixels are drawn.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -19,7 +19,6 @@ namespace UnityEngine
     public class Texture2D : Texture
     {
         private static Texture2D s_White;
-        private byte[] m_Bytes;
 
         public Texture2D(int width, int height) { m_Width = width; m_Height = height; }
 
@@ -27,12 +26,11 @@ namespace UnityEngine
 
         public static Texture2D whiteTexture { get { return s_White ?? (s_White = new Texture2D(1, 1) { name = "UnityWhite" }); } }
 
-        /// <summary>Keeps the image bytes and takes the PNG or JPEG size from them; other data is refused, as Unity does.</summary>
+        /// <summary>Takes the PNG or JPEG size from the image bytes; other data is refused, as Unity does.</summary>
         public bool LoadImage(byte[] data)
         {
             int w, h;
             if (data == null || !ReadSize(data, out w, out h)) return false;
-            m_Bytes = data;
             m_Width = w;
             m_Height = h;
             return true;
@@ -137,13 +135,10 @@ namespace UnityEngine
     public sealed class AudioClip : Object
     {
         public float length { get; private set; }
-        public int samples { get; private set; }
-        public int channels { get; private set; }
-        public int frequency { get; private set; }
 
         public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream)
         {
-            return new AudioClip { name = name, samples = lengthSamples, channels = channels, frequency = frequency, length = frequency > 0 ? (float)lengthSamples / frequency : 0f };
+            return new AudioClip { name = name, length = frequency > 0 ? (float)lengthSamples / frequency : 0f };
         }
     }
 }

@@ -39,7 +39,6 @@ namespace UnityEngine
     {
         internal static readonly List<Coroutine> s_All = new List<Coroutine>();
         internal MonoBehaviour m_Owner;
-        internal IEnumerator m_Root;
         private readonly Stack<IEnumerator> m_Stack = new Stack<IEnumerator>();
         private object m_Wait;
         private int m_Frame;
@@ -56,7 +55,7 @@ namespace UnityEngine
                 Debug.LogError("Coroutine couldn't be started because the the game object '" + owner.name + "' is inactive!");
                 return null;
             }
-            var c = new Coroutine { m_Owner = owner, m_Root = routine };
+            var c = new Coroutine { m_Owner = owner };
             c.m_Stack.Push(routine);
             s_All.Add(c);
             c.Step();

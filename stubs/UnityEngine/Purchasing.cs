@@ -48,18 +48,13 @@ namespace UnityEngine.Purchasing
 
     public sealed class ProductDefinition
     {
-        public ProductDefinition(string id, ProductType type) { this.id = id; this.type = type; }
+        public ProductDefinition(string id) { this.id = id; }
         public string id { get; private set; }
-        public ProductType type { get; private set; }
     }
 
     public sealed class ProductMetadata
     {
         public string localizedPriceString { get; internal set; }
-        public string localizedTitle { get; internal set; }
-        public string localizedDescription { get; internal set; }
-        public string isoCurrencyCode { get; internal set; }
-        public decimal localizedPrice { get; internal set; }
     }
 
     public sealed class Product
@@ -70,10 +65,6 @@ namespace UnityEngine.Purchasing
             metadata = new ProductMetadata
             {
                 localizedPriceString = "$0.01",
-                localizedTitle = "Fake title for " + definition.id,
-                localizedDescription = "Fake description",
-                isoCurrencyCode = "USD",
-                localizedPrice = 0.01m,
             };
         }
 
@@ -106,7 +97,7 @@ namespace UnityEngine.Purchasing
 
         public ConfigurationBuilder AddProduct(string id, ProductType type)
         {
-            if (m_Products.Find(p => p.id == id) == null) m_Products.Add(new ProductDefinition(id, type));
+            if (m_Products.Find(p => p.id == id) == null) m_Products.Add(new ProductDefinition(id));
             return this;
         }
     }

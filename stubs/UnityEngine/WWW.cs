@@ -37,13 +37,10 @@ namespace UnityEngine
 
         public WWW(string url, byte[] postData, Dictionary<string, string> headers)
         {
-            this.url = url;
             var sent = new Dictionary<string, string>(headers ?? new Dictionary<string, string>());
             Host.Track(this);
             m_Task = Task.Run(() => Send(url, postData, sent));
         }
-
-        public string url { get; private set; }
 
         /// <summary>True once the request has ended and a frame boundary has passed (see Host.Frame); a loop that only polls waits for the end itself.</summary>
         public bool isDone
