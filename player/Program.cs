@@ -20,7 +20,7 @@ namespace Player
             while ((line = Console.ReadLine()) != null)
             {
                 line = line.Trim();
-                if (line.Length == 0 || line.StartsWith("#")) continue;
+                if (line.Length == 0) continue;
                 if (line == "quit") break;
                 Console.WriteLine(Run(line));
                 Host.RunUntilIdle();
