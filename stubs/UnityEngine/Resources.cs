@@ -10,25 +10,10 @@ namespace UnityEngine
 {
     public static class Resources
     {
-        /// <summary>"Prefabs/..." gives the prefab template from the table (null if absent); another path gives an image file of that name, else null.</summary>
-        public static Object Load(string path) { return Load(path, typeof(Object)); }
-
-        public static Object Load(string path, Type systemTypeInstance)
+        /// <summary>"Prefabs/..." gives the prefab template from the table (null if absent); the app loads nothing else.</summary>
+        public static Object Load(string path)
         {
-            if (path.StartsWith("Prefabs/")) return Tables.Template(path.Substring("Prefabs/".Length));
-            string dir = Path.Combine(Tables.s_Dir, Path.GetDirectoryName(path) ?? "");
-            if (!Directory.Exists(dir)) return null;
-            foreach (string file in Directory.GetFiles(dir, Path.GetFileName(path) + ".*"))
-            {
-                string ext = Path.GetExtension(file).ToLowerInvariant();
-                if (ext != ".png" && ext != ".jpg" && ext != ".jpeg") continue;
-                var tex = new Texture2D(1, 1);
-                tex.LoadImage(File.ReadAllBytes(file));
-                tex.name = Path.GetFileNameWithoutExtension(file);
-                if (systemTypeInstance == typeof(Sprite)) return Sprite.Create(tex, new Rect(0f, 0f, tex.width, tex.height), new Vector2(0.5f, 0.5f));
-                return tex;
-            }
-            return null;
+            return path.StartsWith("Prefabs/") ? Tables.Template(path.Substring("Prefabs/".Length)) : null;
         }
 
         public static AsyncOperation UnloadUnusedAssets() { return new AsyncOperation { m_Done = true }; }
@@ -51,7 +36,6 @@ namespace UnityEngine
     /// <summary>The prefab and scene tables, the prefab templates and the placeholder rules.</summary>
     internal static class Tables
     {
-        internal static string s_Dir = "";
         internal static readonly Dictionary<string, TableEntry> s_Prefabs = new Dictionary<string, TableEntry>();
         internal static readonly List<TableEntry> s_Scenes = new List<TableEntry>();
         private static readonly Dictionary<string, GameObject> s_Templates = new Dictionary<string, GameObject>();
@@ -60,7 +44,6 @@ namespace UnityEngine
 
         internal static void Load(string dir)
         {
-            s_Dir = dir;
             s_Prefabs.Clear();
             s_Scenes.Clear();
             s_Templates.Clear();
