@@ -1,13 +1,11 @@
-// Stand-in for Unity's assets: Texture2D (keeps its bytes, reads PNG/JPEG sizes), Sprite, Material, Shader, RenderTexture, Graphics, AudioClip; no pixels are drawn.
+// Stand-in for Unity's assets: Texture2D (reads PNG/JPEG sizes), Sprite, Material, Shader, RenderTexture, Graphics, AudioClip; no pixels are drawn.
 using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public enum TextureWrapMode { Repeat, Clamp, Mirror, MirrorOnce }
-    public enum FilterMode { Point, Bilinear, Trilinear }
-    public enum TextureFormat { Alpha8 = 1, RGB24 = 3, RGBA32 = 4, ARGB32 = 5 }
-    public enum RenderTextureFormat { ARGB32 = 0, Depth = 1, Default = 7 }
-    public enum RenderTextureReadWrite { Default, Linear, sRGB }
+    public enum TextureWrapMode { Clamp = 1 }
+    public enum RenderTextureFormat { Default = 7 }
+    public enum RenderTextureReadWrite { Linear = 1 }
     public enum SpriteMeshType { FullRect, Tight }
 
     public class Texture : Object
@@ -16,33 +14,28 @@ namespace UnityEngine
         public virtual int width { get { return m_Width; } set { m_Width = value; } }
         public virtual int height { get { return m_Height; } set { m_Height = value; } }
         public TextureWrapMode wrapMode { get; set; }
-        public FilterMode filterMode { get; set; } = FilterMode.Bilinear;
     }
 
     public class Texture2D : Texture
     {
         private static Texture2D s_White;
-        private byte[] m_Bytes;
 
         public Texture2D(int width, int height) { m_Width = width; m_Height = height; }
-        public Texture2D(int width, int height, TextureFormat format, bool mipChain) : this(width, height) { }
 
         internal static Texture2D Blank() { return new Texture2D(1, 1); }
 
         public static Texture2D whiteTexture { get { return s_White ?? (s_White = new Texture2D(1, 1) { name = "UnityWhite" }); } }
 
-        /// <summary>Keeps the image bytes and takes the PNG or JPEG size from them; other data is refused, as Unity does.</summary>
+        /// <summary>Takes the PNG or JPEG size from the image bytes; other data is refused, as Unity does.</summary>
         public bool LoadImage(byte[] data)
         {
             int w, h;
             if (data == null || !ReadSize(data, out w, out h)) return false;
-            m_Bytes = data;
             m_Width = w;
             m_Height = h;
             return true;
         }
 
-        public byte[] EncodeToPNG() { return m_Bytes; }
         public void Apply() { }
         public Color GetPixel(int x, int y) { return Color.white; }
         public void ReadPixels(Rect source, int destX, int destY) { }
@@ -83,9 +76,7 @@ namespace UnityEngine
 
     public static class Graphics
     {
-        public static void Blit(Texture source, RenderTexture dest) { }
         public static void Blit(Texture source, RenderTexture dest, Vector2 scale, Vector2 offset) { }
-        public static void Blit(Texture source, RenderTexture dest, Material mat) { }
     }
 
     public sealed class Sprite : Object
@@ -134,28 +125,20 @@ namespace UnityEngine
         public Shader shader { get; set; }
         public int renderQueue { get; set; } = 2000;
         public Color color { get { return GetColor("_Color"); } set { SetColor("_Color", value); } }
-        public Texture mainTexture { get { return GetTexture("_MainTex"); } set { SetTexture("_MainTex", value); } }
 
         public void SetColor(string name, Color value) { m_Props[name] = value; }
         public Color GetColor(string name) { object v; return m_Props.TryGetValue(name, out v) ? (Color)v : Color.white; }
         public void SetVector(string name, Vector4 value) { m_Props[name] = value; }
-        public Vector4 GetVector(string name) { object v; return m_Props.TryGetValue(name, out v) ? (Vector4)v : Vector4.zero; }
-        public void SetFloat(string name, float value) { m_Props[name] = value; }
-        public float GetFloat(string name) { object v; return m_Props.TryGetValue(name, out v) ? (float)v : 0f; }
         public void SetTexture(string name, Texture value) { m_Props[name] = value; }
-        public Texture GetTexture(string name) { object v; return m_Props.TryGetValue(name, out v) ? (Texture)v : null; }
     }
 
     public sealed class AudioClip : Object
     {
         public float length { get; private set; }
-        public int samples { get; private set; }
-        public int channels { get; private set; }
-        public int frequency { get; private set; }
 
         public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream)
         {
-            return new AudioClip { name = name, samples = lengthSamples, channels = channels, frequency = frequency, length = frequency > 0 ? (float)lengthSamples / frequency : 0f };
+            return new AudioClip { name = name, length = frequency > 0 ? (float)lengthSamples / frequency : 0f };
         }
     }
 }

@@ -8,10 +8,10 @@ using Newtonsoft.Json.Linq;
 
 namespace UnityEngine.Purchasing
 {
-    public enum ProductType { Consumable, NonConsumable, Subscription }
+    public enum ProductType { Consumable }
     public enum PurchaseProcessingResult { Complete, Pending }
-    public enum PurchaseFailureReason { PurchasingUnavailable, ExistingPurchasePending, ProductUnavailable, SignatureInvalid, UserCancelled, PaymentDeclined, DuplicateTransaction, Unknown }
-    public enum InitializationFailureReason { PurchasingUnavailable, NoProductsAvailable, AppNotKnown }
+    public enum PurchaseFailureReason { ExistingPurchasePending, ProductUnavailable, PaymentDeclined }
+    public enum InitializationFailureReason { NoProductsAvailable }
 
     public interface IPurchasingModule { }
     public interface IStoreExtension { }
@@ -30,7 +30,6 @@ namespace UnityEngine.Purchasing
     {
         ProductCollection products { get; }
         void InitiatePurchase(Product product);
-        void InitiatePurchase(string productId);
         void ConfirmPendingPurchase(Product product);
     }
 
@@ -49,19 +48,13 @@ namespace UnityEngine.Purchasing
 
     public sealed class ProductDefinition
     {
-        public ProductDefinition(string id, ProductType type) { this.id = id; this.type = type; }
+        public ProductDefinition(string id) { this.id = id; }
         public string id { get; private set; }
-        public string storeSpecificId { get { return id; } }
-        public ProductType type { get; private set; }
     }
 
     public sealed class ProductMetadata
     {
         public string localizedPriceString { get; internal set; }
-        public string localizedTitle { get; internal set; }
-        public string localizedDescription { get; internal set; }
-        public string isoCurrencyCode { get; internal set; }
-        public decimal localizedPrice { get; internal set; }
     }
 
     public sealed class Product
@@ -72,10 +65,6 @@ namespace UnityEngine.Purchasing
             metadata = new ProductMetadata
             {
                 localizedPriceString = "$0.01",
-                localizedTitle = "Fake title for " + definition.id,
-                localizedDescription = "Fake description",
-                isoCurrencyCode = "USD",
-                localizedPrice = 0.01m,
             };
         }
 
@@ -84,7 +73,6 @@ namespace UnityEngine.Purchasing
         public bool availableToPurchase { get { return true; } }
         public string transactionID { get; internal set; }
         public string receipt { get; internal set; }
-        public bool hasReceipt { get { return !string.IsNullOrEmpty(receipt); } }
     }
 
     public sealed class ProductCollection
@@ -107,11 +95,9 @@ namespace UnityEngine.Purchasing
 
         public static ConfigurationBuilder Instance(IPurchasingModule first, params IPurchasingModule[] rest) { return new ConfigurationBuilder(); }
 
-        public HashSet<ProductDefinition> products { get { return new HashSet<ProductDefinition>(m_Products); } }
-
         public ConfigurationBuilder AddProduct(string id, ProductType type)
         {
-            if (m_Products.Find(p => p.id == id) == null) m_Products.Add(new ProductDefinition(id, type));
+            if (m_Products.Find(p => p.id == id) == null) m_Products.Add(new ProductDefinition(id));
             return this;
         }
     }
@@ -182,8 +168,6 @@ namespace UnityEngine.Purchasing
         }
 
         public ProductCollection products { get { return m_Products; } }
-
-        public void InitiatePurchase(string productId) { InitiatePurchase(m_Products.WithID(productId)); }
 
         public void InitiatePurchase(Product product)
         {

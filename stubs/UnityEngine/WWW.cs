@@ -19,14 +19,7 @@ namespace UnityEngine
             m_Body.Append(Uri.EscapeDataString(fieldName)).Append('=').Append(Uri.EscapeDataString(value ?? ""));
         }
 
-        public void AddField(string fieldName, int i) { AddField(fieldName, i.ToString()); }
-
         public byte[] data { get { return Encoding.UTF8.GetBytes(m_Body.ToString()); } }
-
-        public Dictionary<string, string> headers
-        {
-            get { return new Dictionary<string, string> { { "Content-Type", "application/x-www-form-urlencoded" } }; }
-        }
     }
 
     public sealed class WWW : CustomYieldInstruction, IDisposable
@@ -41,18 +34,13 @@ namespace UnityEngine
         private int m_Polls;
 
         public WWW(string url) : this(url, (byte[])null, null) { }
-        public WWW(string url, WWWForm form) : this(url, form.data, form.headers) { }
-        public WWW(string url, byte[] postData) : this(url, postData, null) { }
 
         public WWW(string url, byte[] postData, Dictionary<string, string> headers)
         {
-            this.url = url;
             var sent = new Dictionary<string, string>(headers ?? new Dictionary<string, string>());
             Host.Track(this);
             m_Task = Task.Run(() => Send(url, postData, sent));
         }
-
-        public string url { get; private set; }
 
         /// <summary>True once the request has ended and a frame boundary has passed (see Host.Frame); a loop that only polls waits for the end itself.</summary>
         public bool isDone
@@ -77,16 +65,6 @@ namespace UnityEngine
                 byte[] b = bytes;
                 int skip = b.Length >= 3 && b[0] == 0xEF && b[1] == 0xBB && b[2] == 0xBF ? 3 : 0;
                 return Encoding.UTF8.GetString(b, skip, b.Length - skip);
-            }
-        }
-
-        public Texture2D texture
-        {
-            get
-            {
-                var t = new Texture2D(2, 2);
-                t.LoadImage(bytes);
-                return t;
             }
         }
 
