@@ -14,7 +14,7 @@ namespace GameServer
             return new
             {
                 point = u.Point, ticket = u.Ticket, ruby = u.Ruby, lang = u.Lang,
-                free_ticket_time_stamp = u.FreeTicketTimeStamp, email = u.Email, identifier = u.Identifier,
+                free_ticket_time_stamp = u.FreeTicketTimeStamp, email = "", identifier = u.Identifier,
             };
         }
 

@@ -58,9 +58,7 @@ namespace GameServer
 
         object LocalMap(LocalProduct p)
         {
-            int owned;
-            m_User.LocalProducts.TryGetValue(p.Id, out owned);
-            return new object[] { p.Id, p.Key, p.TypeId, p.DramaId, p.EpisodeId, p.ChapterId, p.Rubies, p.Tickets, owned };
+            return new object[] { p.Id, p.Key, p.TypeId, p.DramaId, p.EpisodeId, p.ChapterId, p.Rubies, p.Tickets, 0 };    // none owned: the app never buys one (080002 has no caller)
         }
 
         // 080001: the drama's local products, narrowed by any non-zero episode, type or chapter given

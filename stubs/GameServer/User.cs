@@ -25,12 +25,10 @@ namespace GameServer
         public string Identifier, Username, Password;
         public int Point, Ticket, Ruby, Lang;
         public long FreeTicketTimeStamp;    // next free ticket (Unix s), 0: none pending
-        public string Email = "";
         public string LastBonusDay = "";
         public List<Save> Saves = new List<Save>();
         public Dictionary<int, string> Nicknames = new Dictionary<int, string>();
         public HashSet<string> Completed = new HashSet<string>();   // "drama/episode/chapter" ever finished
-        public Dictionary<int, int> LocalProducts = new Dictionary<int, int>();
         public HashSet<string> Topics = new HashSet<string>();
 
         public User Clone()
