@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.IO;
 using Xunit;
 
@@ -52,26 +53,66 @@ namespace QuavoTo.Tests
         [Fact]
         public void ATouchPicksTheObjectUnderIt()
         {
-            using (var app = new App())
+            using (var app = WithOwnChapter(new App(), Objects))
             {
-                var from = Path.Combine(System.AppContext.BaseDirectory, "data");
-                var data = Path.Combine(app.Data, "server-data");
-                foreach (var file in Directory.GetFiles(from, "*", SearchOption.AllDirectories))
-                {
-                    Directory.CreateDirectory(Path.GetDirectoryName(Path.Combine(data, Path.GetRelativePath(from, file))));
-                    File.Copy(file, Path.Combine(data, Path.GetRelativePath(from, file)));
-                }
-                File.WriteAllText(Path.Combine(data, "assets/library_love/prologue/ch1.txt"), "@canvas_add(left, Ren, 180, 640, 0.5)\n@canvas_add(right, Ren, 540, 640, 0.5)\n"
-                    + ": Which one is Ren?\n@choice objects\n@option left\n: The one on the left.\n@option right\n: The one on the right.\n@end\n");
-                app.StopServer();
-                app.Server = new GameServer.Server(new System.Uri(app.Url).Port, data, Path.Combine(app.Data, "server-state.json"));
-                app.Server.Start();
                 app.NewUser(true).StartLoveInTheLibrary(1).Do("tap GameUIManager.Next");
                 app.Do("touch");
                 Assert.Contains(Text + "context: \"Which one is Ren?\"", app.Screen());
                 app.Do("touch 810 960");
                 Assert.Contains(Text + "context: \"The one on the right.\"", app.Screen());
             }
+        }
+
+        // on a phone whose language writes decimals with a comma, the script's dotted scales still place the objects
+        [Fact]
+        public void TheScriptsDecimalsReadTheSameUnderACommaLocale()
+        {
+            var culture = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+            try
+            {
+                using (var app = WithOwnChapter(new App(), Objects))
+                {
+                    app.NewUser(true).StartLoveInTheLibrary(1).Do("tap GameUIManager.Next");
+                    app.Do("touch 270 960");
+                    Assert.Contains(Text + "context: \"The one on the left.\"", app.Screen());
+                }
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = culture;
+            }
+        }
+
+        // a line with one rich-text tag inside another keeps both, each closed in its place
+        [Fact]
+        public void ALineShowsNestedRichTextAsWritten()
+        {
+            using (var app = WithOwnChapter(new App(), ": <b>Rain <i>taps</i> on</b> the windows.\n"))
+            {
+                app.NewUser(true).StartLoveInTheLibrary(1);
+                Assert.Contains(Text + "context: \"<b>Rain <i>taps</i> on</b> the windows.\"", app.Screen());
+            }
+        }
+
+        const string Objects = "@canvas_add(left, Ren, 180, 640, 0.5)\n@canvas_add(right, Ren, 540, 640, 0.5)\n"
+            + ": Which one is Ren?\n@choice objects\n@option left\n: The one on the left.\n@option right\n: The one on the right.\n@end\n";
+
+        // the test's own script in place of the prologue's first chapter, served by a server stand-in on a copy of its data
+        static App WithOwnChapter(App app, string script)
+        {
+            var from = Path.Combine(System.AppContext.BaseDirectory, "data");
+            var data = Path.Combine(app.Data, "server-data");
+            foreach (var file in Directory.GetFiles(from, "*", SearchOption.AllDirectories))
+            {
+                Directory.CreateDirectory(Path.GetDirectoryName(Path.Combine(data, Path.GetRelativePath(from, file))));
+                File.Copy(file, Path.Combine(data, Path.GetRelativePath(from, file)));
+            }
+            File.WriteAllText(Path.Combine(data, "assets/library_love/prologue/ch1.txt"), script);
+            app.StopServer();
+            app.Server = new GameServer.Server(new System.Uri(app.Url).Port, data, Path.Combine(app.Data, "server-state.json"));
+            app.Server.Start();
+            return app;
         }
 
         [Fact]

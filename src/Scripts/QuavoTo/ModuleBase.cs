@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using UnityEngine;
 using QuavoTo.V1;
 
@@ -289,7 +290,7 @@ namespace QuavoTo
 		protected static float ParseFloat(string s, float def)
 		{
 			float val;
-			if (float.TryParse(s, out val))
+			if (float.TryParse(s, NumberStyles.Float, CultureInfo.InvariantCulture, out val))
 				return val;
 			return def;
 		}

@@ -76,7 +76,14 @@ namespace QuavoTo
 				{
 					if (m_tags[i].from < length)
 					{
-						if (m_tags[i].to >= 0) output = output.Insert((m_tags[i].to > length) ? length : m_tags[i].to, m_tags[i].close);
+						if (m_tags[i].to >= 0)
+						{
+							int to = (m_tags[i].to > length) ? length : m_tags[i].to, at = to;
+							// the close goes after the markup of the tags inside this one, inserted already
+							for (int j = i + 1; j < m_tags.Count; j++)
+								if (m_tags[j].from < to) at += m_tags[j].open.Length + m_tags[j].close.Length;
+							output = output.Insert(at, m_tags[i].close);
+						}
 						output = output.Insert(m_tags[i].from, m_tags[i].open);
 					}
 				}
