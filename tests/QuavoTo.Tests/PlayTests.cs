@@ -49,6 +49,25 @@ namespace QuavoTo.Tests
             }
         }
 
+        // a debug build's jump, asked from the menu while the story waits for the nickname, restarts the story there once the name is given
+        [Fact]
+        public void AJumpAskedWhileTheNameIsAskedTakesEffectOnceItIsGiven()
+        {
+            using (var app = new App(debug: true).NewUser(true))
+            {
+                app.Do("tap UIManager/m_ScreenObj/TopScreen(Clone)/Content/DramaGroup(Clone)/Content/DramaGroupItem(Clone)");
+                app.Do("tap UIManager/m_windowObj/ProductPageWindow(Clone)/m_Content/EpisodeItem(Clone)");
+                app.Do("tap EpisodeDetailItem.OnBtnStartEpisode");
+                app.Do("tap GameUI.OnMenu");
+                app.Do("tap GameUIManager/ModalWrap/GameSettingUI(Clone)/m_Content/SettingItem(Clone)[3]");
+                app.Do("type GameUIManager/ModalWrap/ModalInput(Clone)[2]/m_inputField 9");
+                app.Do("tap GameUIManager/ModalWrap/ModalInput(Clone)[2]/m_okButton");
+                app.Do("type GameUIManager/ModalWrap/ModalInput(Clone)/m_inputField Mia");
+                app.Do("tap GameUIManager/ModalWrap/ModalInput(Clone)/m_okButton");
+                Assert.Contains(Text + "context: \"I was. It's the last copy, isn't it?\"", app.Screen());
+            }
+        }
+
         // @choice objects: the option is the canvas object under the touch (the test's own script in place of the prologue's first chapter)
         [Fact]
         public void ATouchPicksTheObjectUnderIt()

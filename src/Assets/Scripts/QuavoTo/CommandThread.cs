@@ -93,7 +93,8 @@ namespace QuavoTo
 			SingletonMonoBehaviour<GameManager>.Instance.LoadedSaveData.IsDirty = true;
 			SingletonMonoBehaviour<GameManager>.Instance.AutoSave();
 
-			STATUS = COMMAND_STATUS.WAITING;
+			if (STATUS != COMMAND_STATUS.TERMINATING)
+				STATUS = COMMAND_STATUS.WAITING;
 			float waited = 0f;
 			while (STATUS == COMMAND_STATUS.WAITING)
 			{

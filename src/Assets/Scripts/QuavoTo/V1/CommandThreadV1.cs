@@ -116,7 +116,7 @@ namespace QuavoTo.V1
 			if (STATUS == COMMAND_STATUS.INIT)
 				STATUS = COMMAND_STATUS.READY_TO_PLAY;
 
-			while (STATUS != COMMAND_STATUS.PLAYING)
+			while (STATUS != COMMAND_STATUS.PLAYING && STATUS != COMMAND_STATUS.TERMINATING)
 				yield return null;
 
 			if (string.IsNullOrEmpty (SingletonMonoBehaviour<GameManager>.Instance.PlayerName)) 
