@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using UnityEngine;
 
@@ -50,7 +51,7 @@ namespace QuavoTo
                                 continue;
                             if (kvPair.Key == "time")
                             {
-                                float.TryParse(kvPair.Value, out time);
+                                float.TryParse(kvPair.Value, NumberStyles.Float, CultureInfo.InvariantCulture, out time);
                             }
                             else if (kvPair.Key == "ease")
                             {

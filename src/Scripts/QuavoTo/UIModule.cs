@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using UnityEngine;
 
 namespace QuavoTo
@@ -76,9 +77,9 @@ namespace QuavoTo
 					var ev = new ImmediateState.QuakeEvent();
 					if (args.Count > 2)
 					{
-						ev.duration = Convert.ToSingle(args[0]);
+						ev.duration = Convert.ToSingle(args[0], CultureInfo.InvariantCulture);
 						ev.type = args[1].ToString().Contains("v") ? CameraManager.QUAKE_TYPE.VERTICAL : CameraManager.QUAKE_TYPE.HORIZONTAL;
-						ev.strength = Convert.ToSingle(args[2]);
+						ev.strength = Convert.ToSingle(args[2], CultureInfo.InvariantCulture);
 					}
 					state.Immediate<ImmediateState>().quake = ev;
 					break;

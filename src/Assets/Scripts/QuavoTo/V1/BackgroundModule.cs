@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using UnityEngine;
 
@@ -44,7 +45,7 @@ namespace QuavoTo
 
 			try 
 			{
-				type = (CameraManager.EFFECT_TYPE) Enum.Parse(typeof(CameraManager.EFFECT_TYPE), name.ToUpper());
+				Enum.TryParse(name.ToUpper(), out type); // an unknown name takes the normal effect
 
 				SingletonMonoBehaviour<CameraManager>.Instance.EffectOn(CameraManager.CAMERA_TYPE.BACKGROUND, type, true);
 			}
@@ -79,7 +80,7 @@ namespace QuavoTo
                 case "background_fade_time":
                     float fade = 0f;
                     if (args.Count > 0 && !String.IsNullOrEmpty(args[0]))
-                        float.TryParse(args[0], out fade);
+                        float.TryParse(args[0], NumberStyles.Float, CultureInfo.InvariantCulture, out fade);
                     state.Permanent<PermanentState>().fadeTime = fade;
                     break;
                 case "background_anim":
@@ -228,6 +229,7 @@ namespace QuavoTo
 					// Fade In
 					m_fadeState = FadeState.FADE_IN;
 					CanvasManager.AddObject ("background", i.fade.to);
+					m_fadeToBackground = i.fade.to;
 					CanvasManager.SetColor ("background", Color.black);
 					CanvasManager.Reorder ("background", null);
 				} else {
