@@ -193,6 +193,7 @@ namespace QuavoTo
 
 		void StartTypeAnimation(float speed)
 		{
+			iTween.StopByName("typeLetters");
 			typeWriting = true;
 			iTween.ValueTo(gameObject, iTween.Hash("from", 0, "to", m_richParser.Length, "time", m_richParser.Length * speed, "onupdate", "onTypeLetter", "oncomplete", "onTypeLetterEnd", "name", "typeLetters"));
 		}
@@ -210,6 +211,7 @@ namespace QuavoTo
 				else
 				{
 					iTween.StopByName("typeLetters");
+					typeWriting = false;
 					context.text = text;
 				}
 			}
