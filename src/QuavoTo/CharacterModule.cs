@@ -64,7 +64,7 @@ namespace QuavoTo
                 }
                 return true;
             }
-            if (name != "character")
+            if (name != "character" || args.Count < 2)
                 return false;
             PermanentState state = state_.Permanent<PermanentState>();
             ImmediateState imState = state_.Immediate<ImmediateState>();

@@ -92,6 +92,8 @@ namespace QuavoTo.V1
                         if (restart.choiceStart != null)
                             break;
                     }
+                    if (restart.choiceStart == null)
+                        return false;
                     Add(commands, restart);
                     return true;
 
