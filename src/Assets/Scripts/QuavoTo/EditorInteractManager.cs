@@ -280,6 +280,11 @@ namespace QuavoTo
 						{
 							break;
 						}
+						var old_provider = ResourcesProvider.provider as EditorZipResProvider;
+						if (old_provider != null)
+						{
+							old_provider.Dispose();
+						}
 						ResourcesProvider.provider = res_provider;
 						m_manifest = ResourcesProvider.LoadText("manifest.xml");
 						if (string.IsNullOrEmpty(m_manifest))
@@ -692,6 +697,11 @@ namespace QuavoTo
 			public bool IsValid()
 			{
 				return m_zip != null;
+			}
+
+			public void Dispose()
+			{
+				m_zip.Dispose();
 			}
 		}
 

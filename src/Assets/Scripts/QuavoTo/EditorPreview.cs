@@ -59,6 +59,10 @@ namespace QuavoTo
 			{
 				GameUIManager.CloseAllModals();
 			}
+			if (m_previewCommandThread != null)
+			{
+				UnityEngine.Object.Destroy(m_previewCommandThread.gameObject);
+			}
 			m_previewCommandThread = m_engine.transform.AddChildGameObjectComponent<V1.CommandThreadV1>("preview");
 			m_previewCommandThread.Init(m_engine, script, m_previewCommandIdx);
 			if (m_previewCommandThread.Commands.Count == 0)
