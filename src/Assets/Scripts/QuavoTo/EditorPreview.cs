@@ -65,7 +65,7 @@ namespace QuavoTo
 			}
 			m_previewCommandThread = m_engine.transform.AddChildGameObjectComponent<V1.CommandThreadV1>("preview");
 			m_previewCommandThread.Init(m_engine, script, m_previewCommandIdx);
-			if (m_previewCommandThread.Commands.Count == 0)
+			if (m_previewCommandThread.Commands == null || m_previewCommandThread.Commands.Count == 0)
 			{
 				return;
 			}
