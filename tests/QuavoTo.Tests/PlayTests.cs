@@ -68,13 +68,34 @@ namespace QuavoTo.Tests
             }
         }
 
-        // @choice objects: the option is the canvas object under the touch (the test's own script in place of the prologue's first chapter)
+        // The app against a server whose prologue's first chapter is the test's own script.
+        static App Chapter(string script)
+        {
+            var app = new App();
+            var from = Path.Combine(System.AppContext.BaseDirectory, "data");
+            var data = Path.Combine(app.Data, "server-data");
+            foreach (var file in Directory.GetFiles(from, "*", SearchOption.AllDirectories))
+            {
+                Directory.CreateDirectory(Path.GetDirectoryName(Path.Combine(data, Path.GetRelativePath(from, file))));
+                File.Copy(file, Path.Combine(data, Path.GetRelativePath(from, file)));
+            }
+            File.WriteAllText(Path.Combine(data, "assets/library_love/prologue/ch1.txt"), script);
+            app.StopServer();
+            app.Server = new GameServer.Server(new System.Uri(app.Url).Port, data, Path.Combine(app.Data, "server-state.json"));
+            app.Server.Start();
+            return app.NewUser(true).StartLoveInTheLibrary(1);
+        }
+
+        const string Objects = "@canvas_add(left, Ren, 180, 640, 0.5)\n@canvas_add(right, Ren, 540, 640, 0.5)\n"
+            + ": Which one is Ren?\n@choice objects\n@option left\n: The one on the left.\n@option right\n: The one on the right.\n@end\n";
+
+        // @choice objects: the option is the canvas object under the touch
         [Fact]
         public void ATouchPicksTheObjectUnderIt()
         {
-            using (var app = WithOwnChapter(new App(), Objects))
+            using (var app = Chapter(Objects))
             {
-                app.NewUser(true).StartLoveInTheLibrary(1).Do("tap GameUIManager.Next");
+                app.Do("tap GameUIManager.Next");
                 app.Do("touch");
                 Assert.Contains(Text + "context: \"Which one is Ren?\"", app.Screen());
                 app.Do("touch 810 960");
@@ -90,9 +111,9 @@ namespace QuavoTo.Tests
             CultureInfo.CurrentCulture = new CultureInfo("de-DE");
             try
             {
-                using (var app = WithOwnChapter(new App(), Objects))
+                using (var app = Chapter(Objects))
                 {
-                    app.NewUser(true).StartLoveInTheLibrary(1).Do("tap GameUIManager.Next");
+                    app.Do("tap GameUIManager.Next");
                     app.Do("touch 270 960");
                     Assert.Contains(Text + "context: \"The one on the left.\"", app.Screen());
                 }
@@ -107,31 +128,10 @@ namespace QuavoTo.Tests
         [Fact]
         public void ALineShowsNestedRichTextAsWritten()
         {
-            using (var app = WithOwnChapter(new App(), ": <b>Rain <i>taps</i> on</b> the windows.\n"))
+            using (var app = Chapter(": <b>Rain <i>taps</i> on</b> the windows.\n"))
             {
-                app.NewUser(true).StartLoveInTheLibrary(1);
                 Assert.Contains(Text + "context: \"<b>Rain <i>taps</i> on</b> the windows.\"", app.Screen());
             }
-        }
-
-        const string Objects = "@canvas_add(left, Ren, 180, 640, 0.5)\n@canvas_add(right, Ren, 540, 640, 0.5)\n"
-            + ": Which one is Ren?\n@choice objects\n@option left\n: The one on the left.\n@option right\n: The one on the right.\n@end\n";
-
-        // the test's own script in place of the prologue's first chapter, served by a server stand-in on a copy of its data
-        static App WithOwnChapter(App app, string script)
-        {
-            var from = Path.Combine(System.AppContext.BaseDirectory, "data");
-            var data = Path.Combine(app.Data, "server-data");
-            foreach (var file in Directory.GetFiles(from, "*", SearchOption.AllDirectories))
-            {
-                Directory.CreateDirectory(Path.GetDirectoryName(Path.Combine(data, Path.GetRelativePath(from, file))));
-                File.Copy(file, Path.Combine(data, Path.GetRelativePath(from, file)));
-            }
-            File.WriteAllText(Path.Combine(data, "assets/library_love/prologue/ch1.txt"), script);
-            app.StopServer();
-            app.Server = new GameServer.Server(new System.Uri(app.Url).Port, data, Path.Combine(app.Data, "server-state.json"));
-            app.Server.Start();
-            return app;
         }
 
         [Fact]
