@@ -169,16 +169,16 @@ namespace QuavoTo
                 {
                     // メインシーンにいたらすぐに実行する。
                     string[] cmds = { "drama", "episode" };
-                    if (System.Linq.Enumerable.Any(cmds, v => string.Equals(v, _command)))
+                    if (!System.Linq.Enumerable.Any(cmds, v => string.Equals(v, _command))
+                        || Execute(new AppCommand { command = _command, args = _args }))
                     {
-                        Execute(new AppCommand { command = _command, args = _args });
+                        return;
                     }
                 }
             }
-            else
-            {
-                commands.Add(_command, new AppCommand { command = _command, args = _args });
-            }
+
+            // すぐに実行しなかったコマンドは、メインシーンがロードされた時に実行する
+            commands.Add(_command, new AppCommand { command = _command, args = _args });
         }
 
         bool Execute(AppCommand cmd)
