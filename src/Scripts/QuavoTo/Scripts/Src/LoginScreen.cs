@@ -87,6 +87,7 @@ namespace QuavoTo {
                             {
                                 loading.Hide();
                             }
+                            this.RequestLogin();
                         });
                     }
                     else
