@@ -64,7 +64,7 @@ namespace QuavoTo
                     }
                 }
                 Dictionary<string, string> headers = new Dictionary<string, string>();
-                WWW www = new WWW(host, body, headers);
+                using WWW www = new WWW(host, body, headers);
                 // WWW終了待ち
                 yield return www;
                 if (!string.IsNullOrEmpty(www.error))
@@ -110,7 +110,7 @@ namespace QuavoTo
                 headers.Add("Accept", "application/json");
                 headers.Add("Authorization", "Bearer " + oauthResponse.access_token);
 
-                WWW www = new WWW(url, body, headers);
+                using WWW www = new WWW(url, body, headers);
                 // WWW終了待ち
                 yield return www;
                 if (!string.IsNullOrEmpty(www.error))
@@ -192,6 +192,11 @@ namespace QuavoTo
                                         });
                                     }
                                 }
+                            }
+                            else
+                            {
+                                // ステータスのない応答は読めない応答と同じく失敗
+                                throw new InvalidDataException("X-Status");
                             }
                         }
                         catch (Exception) {
