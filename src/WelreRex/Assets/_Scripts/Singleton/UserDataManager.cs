@@ -280,6 +280,8 @@ namespace QuavoTo
 			}
 			SaveUserStatusData();
 
+			// カウントダウンはこのマネージャの唯一のコルーチンなので、前のものを止めてから始める
+			StopAllCoroutines();
 			StartCoroutine(GiftTicketCountDownTimer());
 		}
 
