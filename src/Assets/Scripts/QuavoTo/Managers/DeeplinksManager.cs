@@ -21,9 +21,9 @@ public class DeeplinksManager : QuavoTo.SingletonMonoBehaviour<DeeplinksManager>
 		var queryDict = new Dictionary<string, string>();
 
 		if(rawQuery.Length > 0){
-			queryDict = rawQuery.Split('&') // keyvalue sets
+			rawQuery.Split('&') // keyvalue sets
 				.Select(p=>p.Split('=')) //raw key/value
-				.ToDictionary(p=>p[0], p=>p.Length>1?Uri.UnescapeDataString(p[1]):null); }
+				.ToList().ForEach(p=>queryDict[p[0]] = p.Length>1?Uri.UnescapeDataString(p[1]):null); } // a repeated key keeps its last value
 
 		if (!string.IsNullOrEmpty (host)) {
 			QuavoTo.AppManager.Instance.AddCommand (host, queryDict);
