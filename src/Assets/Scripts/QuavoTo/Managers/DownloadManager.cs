@@ -256,6 +256,10 @@ namespace QuavoTo
                 // エラー発生時
                 if (!string.IsNullOrEmpty(www.W3.error) || isBroken == true)
                 {
+                    // 読めなかったキャッシュは消して、次はダウンロードする
+                    if (www.IsLocalFile)
+                        File.Delete(GetCachePath(url));
+
                     // リトライ
                     if (retry > 0)
                     {
