@@ -82,6 +82,8 @@ namespace QuavoTo
         void InitializeFirebase()
         {
             InitializeMessaging();
+            InitializeDynamicLink();
+            InitializeInvite();
         }
 
         void InitializeDynamicLink()
