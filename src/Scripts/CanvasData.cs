@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Reflection;
 using UnityEngine;
@@ -45,7 +46,7 @@ namespace QuavoTo
             {
                 string v;
                 float iv;
-                return m_attributes.TryGetValue(a, out v) && v != null && float.TryParse(v, out iv) ? iv : def;                
+                return m_attributes.TryGetValue(a, out v) && v != null && float.TryParse(v, NumberStyles.Float, CultureInfo.InvariantCulture, out iv) ? iv : def;                
             }
         }
 
@@ -142,7 +143,7 @@ namespace QuavoTo
                 {
                     if (String.Compare(name, f.Name) != 0)
                         continue;
-                    f.SetValue(this, Convert.ChangeType(value, f.FieldType));
+                    f.SetValue(this, Convert.ChangeType(value, f.FieldType, CultureInfo.InvariantCulture));
                     return true;
                 }
                 return false;
@@ -302,7 +303,7 @@ namespace QuavoTo
                 attributes = new Dictionary<string, string>();
             string v;
             if (!attributes.TryGetValue("type", out v) || String.IsNullOrEmpty(v))
-                attributes.Add("type", kind);
+                attributes["type"] = kind;
 
             switch (kind)
             {
@@ -338,7 +339,7 @@ namespace QuavoTo
                 string v;
                 if (!attr.TryGetValue(f.Name, out v) || String.IsNullOrEmpty(v))
                     continue;
-                f.SetValue(o, Convert.ChangeType(v, f.FieldType));
+                f.SetValue(o, Convert.ChangeType(v, f.FieldType, CultureInfo.InvariantCulture));
             }
             return o;
         }        
@@ -373,7 +374,7 @@ namespace QuavoTo
                     continue;
                 if ((f.Name == "x" || f.Name == "y") && (float)vv == 0.0f)  //not convenient but we don't need them that often
                     continue;
-                var v = vv.ToString();
+                var v = Convert.ToString(vv, CultureInfo.InvariantCulture);
                 if (String.IsNullOrEmpty(v))
                     continue;
                 if (f.Name == "layer" && String.Compare(layer, v) == 0)   //don't need such redundancy
@@ -417,7 +418,7 @@ namespace QuavoTo
                         {
                             var lv = f.GetValue(l);
                             if (lv != null)
-                                w.WriteAttributeString(f.Name, lv.ToString());
+                                w.WriteAttributeString(f.Name, Convert.ToString(lv, CultureInfo.InvariantCulture));
                         }
                         w.WriteEndElement();
                     }
@@ -442,10 +443,14 @@ namespace QuavoTo
             Includes.Clear();
 
             var data = new List<XmlElement>();    //concat duplicates and process in reverse order      
+            var loading = new List<string>();     //files being loaded: an include of one of them (a loop) fails
 
             Func<string, bool> load = null;
             load = (name) =>
             {
+                if (loading.Contains(name))
+                    return false;
+                loading.Add(name);
                 var text = ResourcesProvider.LoadText(name);
                 if (text == null)
                     return false;
@@ -470,6 +475,7 @@ namespace QuavoTo
                         return false;
                     Includes.Add(o);
                 }
+                loading.Remove(name);
                 data.Add(root);
                 return true;
             };
@@ -497,12 +503,19 @@ namespace QuavoTo
                         var l = new Layer();
                         l.name = name;
                         l.camera = ReadXmlAttribute(ch, "camera");
-                        if (!float.TryParse(ReadXmlAttribute(ch, "influence"), out l.influence))
+                        if (!float.TryParse(ReadXmlAttribute(ch, "influence"), NumberStyles.Float, CultureInfo.InvariantCulture, out l.influence))
                             l.influence = 1.0f;
                         Layers.Add(l);
                         continue;
                     }
-                    m_nodes.Add(ParseNode(ch));
+                    try
+                    {
+                        m_nodes.Add(ParseNode(ch));
+                    }
+                    catch (Exception e) when (e is FormatException || e is OverflowException)
+                    {
+                        return false;
+                    }
                 }
             }
             return true;

@@ -1,3 +1,6 @@
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
 using QuavoTo;
 using QuavoTo.V1;
 using Xunit;
@@ -52,6 +55,40 @@ namespace QuavoTo.Tests
         public void RejectsMalformedScripts(string script)
         {
             Assert.Null(CommandParser.Parse(script));
+        }
+
+        // canvas and animation files hold dot decimals, read and written the same in a comma-decimal locale; an animation without "loop" does not loop
+        [Fact]
+        public void CanvasAndAnimationFilesKeepTheirNumbersInAnyLocale()
+        {
+            var culture = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+            try
+            {
+                var canvas = new CanvasData();
+                canvas.Nodes.Add(CanvasData.CreateNode("image", new Dictionary<string, string> { { "name", "lamp" }, { "x", "1.5" }, { "px", "0.25" } }));
+                Assert.Equal((1.5f, 0.25f), (canvas.Nodes[0].x, ((CanvasData.Image)canvas.Nodes[0]).px));
+                Assert.Contains("x=\"1.5\"", canvas.ToXml());
+                var fade = new Animation();
+                Assert.True(fade.LoadXML("<animation><curve name=\"alpha\" type=\"float\"><k t=\"0\" v=\"0\"/><k t=\"0.5\" v=\"1\"/></curve></animation>"));
+                Assert.Equal((500, false, 0.5f), (fade.Length, fade.Looped, fade.GetCurve<float>("alpha").Get(250)));
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = culture;
+            }
+        }
+
+        [Fact]
+        public void AssetPacksKeepNamesAndMetaOutsideAscii()
+        {
+            var packed = new MemoryStream();
+            Assert.True(AssetPack.Write(new BinaryWriter(packed), "bg/図書館.png", new byte[] { 1, 2, 3 }, new Dictionary<string, string> { { "title", "夜の図書館" } }));
+            var pack = new AssetPack();
+            Assert.True(pack.Open(packed.ToArray()));
+            var header = pack.ReadHeader();
+            Assert.Equal(("bg/図書館.png", "夜の図書館"), (header.name, header.meta["title"]));
+            Assert.Equal(new byte[] { 1, 2, 3 }, pack.ReadData());
         }
 
         [Fact]

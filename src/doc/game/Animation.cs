@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Xml;
 using System.Collections.Generic;
 using UnityEngine;
@@ -34,12 +35,12 @@ namespace QuavoTo{
 			}
 
 			// 再生中をなんやかする属性
-			Looped = Convert.ToBoolean( root.GetAttribute( "loop" ) );
+			Looped = root.HasAttribute( "loop" ) && Convert.ToBoolean( root.GetAttribute( "loop" ) );
 
 			// アニメーションパラメタ、複数
 			m_curves = new List<KeyValuePair<string, object>>();
 
-			foreach( XmlElement ch in root.ChildNodes ){
+			foreach( XmlElement ch in root.SelectNodes( "*" ) ){
 				// 子要素が curve なら
 				if( ch.Name == "curve" ){
 					var name = ch.GetAttribute("name");
@@ -55,7 +56,7 @@ namespace QuavoTo{
 						curveV2.m_interpolate = (k,a, b) => Vector2.Lerp(a,b,k);
 					
 						// アニメーションパラメタを取得
-						foreach ( XmlElement param in ch.ChildNodes )
+						foreach ( XmlElement param in ch.SelectNodes( "*" ) )
 						{
 							int time = (int)(XmlAttributeFloat( param, "t" ) * 1000);
 							Vector2 value = new Vector2();
@@ -81,7 +82,7 @@ namespace QuavoTo{
 						curveFloat.m_interpolate = (k,a, b) => a + (b - a) * k;
 
 						// アニメーションパラメタを取得
-						foreach ( XmlElement param in ch.ChildNodes )
+						foreach ( XmlElement param in ch.SelectNodes( "*" ) )
 						{
 							int time = (int)(XmlAttributeFloat( param, "t" ) * 1000);
 							var value = (float)XmlAttributeFloat( param, "v" );
@@ -133,7 +134,7 @@ namespace QuavoTo{
 		float XmlAttributeFloat(XmlElement e, string a)
 		{
 			var v = e.GetAttribute( a );
-			return string.IsNullOrEmpty(v) ? 0 : float.Parse(v);
+			return string.IsNullOrEmpty(v) ? 0 : float.Parse(v, CultureInfo.InvariantCulture);
 		}
 
 		// アニメーションカーブを取り出す

@@ -170,8 +170,8 @@ namespace QuavoTo
 			}
 			catch(IOException e)
 			{
-				error = e.Message;
 				Close();
+				error = e.Message;
 				return null;
 			}
 
@@ -208,8 +208,8 @@ namespace QuavoTo
 					{
 						if(data.Length < e.unpackedSize)
 						{
-							error = "invalid data size";
 							Close();
+							error = "invalid data size";
 							return null;
 						}
 						Buffer.BlockCopy(data, 0, joinedData, (int)e.unpackedOffset, (int)e.unpackedSize);
@@ -224,8 +224,8 @@ namespace QuavoTo
 			}
 			catch(IOException e)
 			{
-				error = e.Message;
 				Close();
+				error = e.Message;
 				return null;
 			}
 		}
@@ -461,8 +461,9 @@ namespace QuavoTo
 
 		private static void WriteString(BinaryWriter bw, string s)
 		{
-			bw.Write((ushort)s.Length);
-			bw.Write(Encoding.UTF8.GetBytes(s));
+			var bytes = Encoding.UTF8.GetBytes(s);
+			bw.Write((ushort)bytes.Length);
+			bw.Write(bytes);
 		}
 
 		private static string ReadString(BinaryReader br){
