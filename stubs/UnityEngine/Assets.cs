@@ -1,4 +1,4 @@
-// Stand-in for Unity's assets: Texture2D (reads PNG/JPEG sizes), Sprite, Material, Shader, RenderTexture, Graphics, AudioClip; no pixels are drawn.
+// Stand-in for Unity's assets: Texture2D (reads PNG/JPEG sizes), Sprite, Material, Shader, RenderTexture, Graphics, AudioClip (keeps its samples); no pixels are drawn.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -134,11 +134,21 @@ namespace UnityEngine
 
     public sealed class AudioClip : Object
     {
+        private float[] m_Samples;
+        private int m_Channels;
+
         public float length { get; private set; }
 
         public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream)
         {
-            return new AudioClip { name = name, length = frequency > 0 ? (float)lengthSamples / frequency : 0f };
+            return new AudioClip { name = name, length = frequency > 0 ? (float)lengthSamples / frequency : 0f, m_Samples = new float[lengthSamples * channels], m_Channels = channels };
+        }
+
+        /// <summary>Copies the samples (channels interleaved) into the clip from that sample on.</summary>
+        public bool SetData(float[] data, int offsetSamples)
+        {
+            System.Array.Copy(data, 0, m_Samples, offsetSamples * m_Channels, System.Math.Min(data.Length, m_Samples.Length - offsetSamples * m_Channels));
+            return true;
         }
     }
 }

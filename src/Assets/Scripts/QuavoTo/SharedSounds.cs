@@ -27,8 +27,13 @@ namespace QuavoTo
 				}
 				else if (chunk == "data" && channels > 0 && bits > 0)
 				{
-					int samples = BitConverter.ToInt32(data, pos + 4) / (channels * bits / 8);
-					return AudioClip.Create(name, samples, channels, frequency, false);
+					int bytes = bits / 8, samples = Math.Min(BitConverter.ToInt32(data, pos + 4), data.Length - pos - 8) / (channels * bits / 8);
+					float[] pcm = new float[samples * channels];
+					for (int i = 0; i < pcm.Length; i++)
+						pcm[i] = bytes == 1 ? (data[pos + 8 + i] - 128) / 128f : BitConverter.ToInt16(data, pos + 8 + i * bytes + bytes - 2) / 32768f;
+					AudioClip clip = AudioClip.Create(name, samples, channels, frequency, false);
+					clip.SetData(pcm, 0);
+					return clip;
 				}
 			}
 			return null;
