@@ -171,6 +171,13 @@ namespace QuavoTo
                     CanvasManager.SetObjectVar(name, kvPair.Key, kvPair.Value);
                     a.variants[kvPair.Key] = kvPair.Value;
                 }
+                foreach (var key in new List<string>(a.variants.Keys))
+                {
+                    if (o.variants.ContainsKey(key))
+                        continue;
+                    CanvasManager.SetObjectVar(name, key, null);
+                    a.variants.Remove(key);
+                }
             }, (string back, string front) =>
             {
                 CanvasManager.Reorder(back, front);

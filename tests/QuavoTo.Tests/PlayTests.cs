@@ -1,3 +1,5 @@
+using System;
+using System.Collections.Generic;
 using System.IO;
 using Xunit;
 
@@ -48,29 +50,90 @@ namespace QuavoTo.Tests
             }
         }
 
-        // @choice objects: the option is the canvas object under the touch (the test's own script in place of the prologue's first chapter)
+        // The app against a server whose prologue's first chapter is the test's own script, and whose canvas also holds the test's own nodes.
+        static App Chapter(string script, string nodes = "")
+        {
+            var app = new App();
+            var from = Path.Combine(System.AppContext.BaseDirectory, "data");
+            var data = Path.Combine(app.Data, "server-data");
+            foreach (var file in Directory.GetFiles(from, "*", SearchOption.AllDirectories))
+            {
+                Directory.CreateDirectory(Path.GetDirectoryName(Path.Combine(data, Path.GetRelativePath(from, file))));
+                File.Copy(file, Path.Combine(data, Path.GetRelativePath(from, file)));
+            }
+            File.WriteAllText(Path.Combine(data, "assets/library_love/prologue/ch1.txt"), script);
+            var canvas = Path.Combine(data, "assets/library_love/canvas.xml");
+            File.WriteAllText(canvas, File.ReadAllText(canvas).Replace("</canvas>", nodes + "</canvas>"));
+            app.StopServer();
+            app.Server = new GameServer.Server(new System.Uri(app.Url).Port, data, Path.Combine(app.Data, "server-state.json"));
+            app.Server.Start();
+            return app.NewUser(true).StartLoveInTheLibrary(1);
+        }
+
+        // The names of the canvas objects shown (nodes by kind, images by name), read from the running scene.
+        static List<string> Shown(App app)
+        {
+            var shown = new List<string>();
+            Action<dynamic> walk = null;
+            walk = t => { foreach (dynamic c in t) if (c.gameObject.activeInHierarchy) { shown.Add(c.name); walk(c); } };
+            walk(((dynamic)app.Call("QuavoTo.CanvasManager", "get_Instance")).transform);
+            return shown;
+        }
+
+        // @choice objects: the option is the canvas object under the touch
         [Fact]
         public void ATouchPicksTheObjectUnderIt()
         {
-            using (var app = new App())
+            using (var app = Chapter("@canvas_add(left, Ren, 180, 640, 0.5)\n@canvas_add(right, Ren, 540, 640, 0.5)\n"
+                + ": Which one is Ren?\n@choice objects\n@option left\n: The one on the left.\n@option right\n: The one on the right.\n@end\n"))
             {
-                var from = Path.Combine(System.AppContext.BaseDirectory, "data");
-                var data = Path.Combine(app.Data, "server-data");
-                foreach (var file in Directory.GetFiles(from, "*", SearchOption.AllDirectories))
-                {
-                    Directory.CreateDirectory(Path.GetDirectoryName(Path.Combine(data, Path.GetRelativePath(from, file))));
-                    File.Copy(file, Path.Combine(data, Path.GetRelativePath(from, file)));
-                }
-                File.WriteAllText(Path.Combine(data, "assets/library_love/prologue/ch1.txt"), "@canvas_add(left, Ren, 180, 640, 0.5)\n@canvas_add(right, Ren, 540, 640, 0.5)\n"
-                    + ": Which one is Ren?\n@choice objects\n@option left\n: The one on the left.\n@option right\n: The one on the right.\n@end\n");
-                app.StopServer();
-                app.Server = new GameServer.Server(new System.Uri(app.Url).Port, data, Path.Combine(app.Data, "server-state.json"));
-                app.Server.Start();
-                app.NewUser(true).StartLoveInTheLibrary(1).Do("tap GameUIManager.Next");
+                app.Do("tap GameUIManager.Next");
                 app.Do("touch");
                 Assert.Contains(Text + "context: \"Which one is Ren?\"", app.Screen());
                 app.Do("touch 810 960");
                 Assert.Contains(Text + "context: \"The one on the right.\"", app.Screen());
+            }
+        }
+
+        // an object added again with fewer variables shows the dropped ones' defaults
+        [Fact]
+        public void AnObjectAddedAgainShowsTheDefaultOfAVariableNoLongerGiven()
+        {
+            using (var app = Chapter("@canvas_add(a, Ren, 360, 640, 1, expression:sad)\n: One.\n@canvas_add(a, Ren, 360, 640, 1)\n: Two.\n"))
+            {
+                Assert.Contains("sad", Shown(app));
+                app.Do("tap GameUIManager.Next");
+                var shown = Shown(app);
+                Assert.Contains("smile", shown);
+                Assert.DoesNotContain("sad", shown);
+            }
+        }
+
+        // a part inside a scaled object takes the object's scale too, here as the camera's target
+        [Fact]
+        public void TheCameraOnAPartOfAScaledObjectTakesTheObjectsScale()
+        {
+            using (var app = Chapter("@canvas_add(a, Ren, 360, 640, 0.5)\n@camera_move(posID:a.Ren)\n: Look.\n"))
+            {
+                Assert.Equal(0.375, (float)app.Call("QuavoTo.CanvasManager", "get_CameraScale"), 3);     // (0.5 - 1) / the layer's influence 0.8 + 1
+            }
+        }
+
+        // a sequence shows each frame for its own time: with 0.99 s and 1 s frames, samples half a second apart see both
+        [Fact]
+        public void ASequenceShowsEachFrameForItsOwnTime()
+        {
+            using (var app = Chapter("@canvas_add(s, blink)\n: Look.\n", "<sequence name=\"blink\" times=\"0.99;1\" loop=\"true\" layer=\"front\">"
+                + "<image name=\"on\" path=\"bg/lamp.png\" w=\"64\" h=\"128\"/><image name=\"off\" path=\"bg/room.png\" w=\"64\" h=\"128\"/></sequence>"))
+            {
+                var seen = new List<string>();
+                for (int i = 0; i < 4; i++)
+                {
+                    app.Do("wait 0.5");
+                    seen.AddRange(Shown(app));
+                }
+                Assert.Contains("on", seen);
+                Assert.Contains("off", seen);
             }
         }
 

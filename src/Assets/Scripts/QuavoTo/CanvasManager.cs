@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using UnityEngine;
 
@@ -222,6 +223,7 @@ namespace QuavoTo
 					Layer layer = CanvasManager.GetLayer(layerName);
 					if (layer == null)
 					{
+						UnityEngine.Object.Destroy(gameObject);
 						return null;
 					}
 					layer.root.AddChild(gameObject);
@@ -231,6 +233,7 @@ namespace QuavoTo
 					GameObject orAdd = m_parent.GetOrAdd(layerName);
 					if (orAdd == null)
 					{
+						UnityEngine.Object.Destroy(gameObject);
 						return null;
 					}
 					orAdd.transform.AddChild(gameObject);
@@ -595,7 +598,7 @@ namespace QuavoTo
 					int[] array2 = new int[array.Length];
 					for (int i = 0; i < array2.Length; i++)
 					{
-						if (!float.TryParse(array[i], out var result))
+						if (!float.TryParse(array[i], NumberStyles.Float, CultureInfo.InvariantCulture, out var result))
 						{
 							result = 0f;
 						}
@@ -622,7 +625,7 @@ namespace QuavoTo
 						time += dt;
 						if (time >= array2[frame])
 						{
-							frame++;
+							time -= array2[frame++];
 							if (frame >= array2.Length)
 							{
 								if (loop)
@@ -639,7 +642,6 @@ namespace QuavoTo
 							{
 								children[k].Show(k == frame, null);
 							}
-							time %= array2[frame];
 						}
 					};
 					return true;
@@ -959,6 +961,7 @@ namespace QuavoTo
 							texture2D.ReadPixels(new Rect(0f, 0f, 1f, 1f), 0, 0);
 							texture2D.Apply();
 							Color pixel = texture2D.GetPixel(0, 0);
+							UnityEngine.Object.Destroy(texture2D);
 							RenderTexture.active = active;
 							RenderTexture.ReleaseTemporary(temporary);
 							if (pixel.a > 0f)
@@ -1188,7 +1191,7 @@ namespace QuavoTo
 						{
 							PosScale posScale = new PosScale();
 							posScale.Pos = child.GetPos() * ps.Scale + ps.Pos;
-							posScale.Scale = child.GetScale();
+							posScale.Scale = child.GetScale() * ps.Scale;
 							walk(child, posScale, layer);
 						}
 					}
@@ -1435,7 +1438,7 @@ namespace QuavoTo
 					if (text2.Length > 1 && text2[text2.Length - 1] == 'b')
 					{
 						char c = text2[text2.Length - 2];
-						if (int.TryParse(text2.Substring(0, text2.Length - 2), out var result))
+						if (long.TryParse(text2.Substring(0, text2.Length - 2), out var result))
 						{
 							if (c == 'm')
 							{
@@ -1449,7 +1452,7 @@ namespace QuavoTo
 							{
 								result *= 1073741824;
 							}
-							m_textures.MemLimitCount = result;
+							m_textures.MemLimitCount = (int)Math.Min(result, int.MaxValue);
 							m_textures.LimitCount = -1;
 						}
 					}
