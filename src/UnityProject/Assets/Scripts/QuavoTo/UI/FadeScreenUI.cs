@@ -18,6 +18,7 @@ public class FadeScreenUI : GNUIGameWindow
 		BLACK
 	}
 	public Image fimage;
+	private System.Action m_onFinish;
 
 
 	public override void Init()
@@ -41,13 +42,22 @@ public class FadeScreenUI : GNUIGameWindow
 
 	public void Fade(FADE_TYPE ftype, float ftime = 0.5f, System.Action onFinish = null, FADE_COLOR fcolor = FADE_COLOR.BLACK)
 	{
+		// the fade that this one stops ends here, with its finish callback
+		while (m_onFinish != null)
+		{
+			System.Action stopped = m_onFinish;
+			m_onFinish = null;
+			stopped();
+		}
 		fimage.gameObject.SetActive(true);
 
 		fimage.color = fcolor == FADE_COLOR.BLACK ? Color.black : Color.white;
 
 		iTween.StopByName("screenFade");
+		m_onFinish = onFinish;
 		System.Action closeAction = () =>
 		{
+			m_onFinish = null;
 			if (ftype == FADE_TYPE.IN) fimage.gameObject.SetActive(false);
 			if (onFinish != null) onFinish();
 		};
