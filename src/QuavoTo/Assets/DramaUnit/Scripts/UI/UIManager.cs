@@ -331,6 +331,7 @@ namespace QuavoTo
                     pair.Value.HideImmediately();
                 }
             }
+            SingletonMonoBehaviour<UIManager>.Instance.m_CanvasObj.GetComponent<CanvasGroup>().blocksRaycasts = true;
             SingletonMonoBehaviour<UIManager>.Instance.m_ModalObj.DestroyChildren();
             SingletonMonoBehaviour<UIManager>.Instance.m_modals.Clear();
         }
