@@ -111,6 +111,23 @@ namespace QuavoTo.Tests
             }
         }
 
+        // a search still pending (its error shown until OK) holds back the next text, which is searched when it ends
+        [Fact]
+        public void SearchTextChangedWhileASearchIsPendingIsSearchedAfterIt()
+        {
+            using (var app = new App().NewUser())
+            {
+                app.Do("tap TopPageHeader.OnSearch");
+                app.Server.Rules.Maintenance = true;
+                app.Do("type " + Search + " zzz");
+                Assert.Contains("ModalConfirm(Clone)/m_Message: \"メンテナンス中です。しばらくしてからお試しください。\"", app.Screen());
+                app.Server.Rules.Maintenance = false;
+                app.Do("type " + Search + " love");
+                app.Do("tap ModalConfirm.OnOK");
+                Assert.Contains("SearchProductItem(Clone)/m_Title: \"Love in the Library\"", app.Screen());
+            }
+        }
+
         [Fact]
         public void SearchResultNotOnTheTopPageIsFetchedWhenOpened()
         {

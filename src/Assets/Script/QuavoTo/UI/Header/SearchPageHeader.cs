@@ -30,10 +30,10 @@ namespace QuavoTo
 
         public void Update()
         {
-            if (requestMargin < 0f && Dirty) {
+            if (requestMargin < 0f && Dirty && !IsRequesting) {
                 requestMargin = 0f;
                 Dirty = false;
-                if (!string.IsNullOrEmpty(InputText.text) && !IsRequesting) {
+                if (!string.IsNullOrEmpty(InputText.text)) {
                     IsRequesting = true;
                     ApiManager.Instance.RequestDramaSearch(InputText.text, () => {
                         IsRequesting = false;
