@@ -76,6 +76,8 @@ namespace QuavoTo.Tests
                     app.Do("tap ModalConfirm.OnOK");
                 }
                 app.Do("tap " + DebugItems + "SettingItem(Clone)[5]");
+                // the empty number is not valid: OK takes no tap until one is typed
+                Assert.Contains("ModalInput(Clone)/m_okButton: image", app.Screen());
                 app.Do("type UIManager/m_ModalObj/ModalInput(Clone)/m_inputField 5");
                 app.Do("tap UIManager/m_ModalObj/ModalInput(Clone)/m_okButton");
                 var screen = app.Screen();

@@ -35,8 +35,6 @@ namespace QuavoTo
             string placeholder = string.Empty;
             string defaultValue = string.Empty;
 
-            ValidateInputField();
-
             if (Data != null)
             {
                 title = Data.ContainsKey("title") ? (string)Data["title"] : string.Empty;
@@ -55,6 +53,7 @@ namespace QuavoTo
             m_message.SetText(message);
             m_inputField.placeholder.GetComponent<Text>().text = placeholder;
             m_inputField.text = defaultValue;
+            ValidateInputField();
 
 
             m_inputField.onValueChanged.AddListener((str) =>
