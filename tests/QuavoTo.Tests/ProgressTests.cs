@@ -82,6 +82,20 @@ namespace QuavoTo.Tests
                 FinishChapter(app.Boot().StartLoveInTheLibrary());
                 app.Do("tap ModalChapterStart.OnStartEpisode");
                 Assert.Matches(Modal + "ModalNotEnoughTicket\\(Clone\\)/m_CoolDownObj/m_CoolDownTime: \"0[23]:", app.Screen());
+                // The countdown grows in once, and pulses once when the seconds left come to a multiple of five (a pulse moves x and y
+                // only, for a second). The seconds left follow the wall clock: the test sleeps to the start of such a second.
+                dynamic countdown = ((dynamic)app.Call("QuavoTo.UIManager", "get_Instance")).transform.Find("m_ModalObj/ModalNotEnoughTicket(Clone)/m_CoolDownObj");
+                Assert.Equal(1f, (float)countdown.localScale.z);
+                long next = ((dynamic)app.Call("QuavoTo.UserDataManager", "get_Instance")).UserStatus.NextTicketTimeStamp;
+                var second = DateTimeOffset.UtcNow.ToUnixTimeSeconds() + 1;
+                second += ((next - second) % 5 + 5) % 5;
+                System.Threading.Thread.Sleep(DateTimeOffset.FromUnixTimeSeconds(second) - DateTimeOffset.UtcNow + TimeSpan.FromMilliseconds(20));
+                app.Do("wait 1.5");
+                for (var i = 0; i < 10; i++)
+                {
+                    app.Call("UnityEngine.Host", "Frame");
+                    Assert.Equal(1f, (float)countdown.localScale.x);
+                }
                 app.Do("tap ModalNotEnoughTicket.OpenShop");
                 Assert.Contains("ModalShop(Clone)/Content/ShopTicketItem(Clone)[2]/m_Title: \"x12\"", app.Screen());
                 Assert.Equal(1, (int)Save(app)["ChapterId"]);

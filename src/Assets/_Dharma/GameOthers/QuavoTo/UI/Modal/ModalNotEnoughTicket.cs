@@ -18,6 +18,8 @@ namespace QuavoTo
         [SerializeField]
         private GameObject m_header;
 
+        private int m_shownTime = -1;
+
         void Awake()
         {
             m_CoolDownObj.SetActive(false);
@@ -38,6 +40,7 @@ namespace QuavoTo
 
             if (UserDataManager.Instance.IsRefillingTicket())
             {
+                bool appearing = !m_CoolDownObj.activeSelf;
                 m_CoolDownObj.SetActive(true);
 
                 int leftTime = (int)UserDataManager.Instance.GetTimeTillRefillTicekt();
@@ -47,17 +50,21 @@ namespace QuavoTo
                     {
 
                     };
-                    m_CoolDownObj.transform.localScale = Vector3.one;
-                    iTween.ScaleFrom(m_CoolDownObj, iTween.Hash("scale", Vector3.zero, "oncomplete", comp));
+                    if (appearing)
+                    {
+                        m_CoolDownObj.transform.localScale = Vector3.one;
+                        iTween.ScaleFrom(m_CoolDownObj, iTween.Hash("scale", Vector3.zero, "oncomplete", comp));
+                    }
 
                     TimeSpan time = TimeSpan.FromSeconds(leftTime);
                     m_CoolDownTime.text = string.Format("{0:D2}:{1:D2}:{2:D2}", time.Hours, time.Minutes, time.Seconds);
 
-                    if (time.Seconds % 5 == 0)
+                    if (time.Seconds % 5 == 0 && leftTime != m_shownTime)
                     {
-                        this.transform.localScale = Vector3.one;
+                        m_CoolDownObj.transform.localScale = Vector3.one;
                         iTween.PunchScale(m_CoolDownObj, new Vector3(0.2f, 0.3f), 1);
                     }
+                    m_shownTime = leftTime;
                 }
                 else
                 {
