@@ -32,6 +32,7 @@ public class TutorialRecommendPageWindow : GNUIWindow, GlobalSceneManager.IModal
 	public override void Resume()
 	{
 		base.Resume();
+		m_ThumbnailContent.DestroyChildren();
 		LoadItems();
 	}
 
