@@ -10,6 +10,11 @@ public class AndroidLocalNotification{
 	/// java側で実際に処理を実装しているクラスのパス
 	/// </summary>
 	private static string fullClassName = "com.genius.nativehelper.NotificationsController";
+
+	/// <summary>
+	/// IDを指定しない通知に付与するIDの乱数（呼び出しごとに作ると、同じ時刻のシードから同じIDが出る）
+	/// </summary>
+	private static System.Random rand = new System.Random();
 	
 	/// <summary>
 	/// Toast通知を行う。
@@ -17,7 +22,7 @@ public class AndroidLocalNotification{
 	/// <param name="_body">通知するメッセージテキスト</param>
 	/// <param name="milliseconds">通知タイムアウト秒数</param>
 	public static void ToastNotification(string _body, int milliseconds = 1500) {
-		AndroidJavaClass plugin = new AndroidJavaClass(fullClassName);
+		using AndroidJavaClass plugin = new AndroidJavaClass(fullClassName);
 
 		if(plugin != null) {
 #pragma warning disable 0618
@@ -43,7 +48,6 @@ public class AndroidLocalNotification{
 	/// <returns>通知の遅延処理に付与したID</returns>
 	public static int SendNotification(long delayMs ,string title, string message, Color32? bgColor = null, string sound = "", long[] vibratePatern = null, Color? _lightColor = null, int blinkOnDur = 1000, int blinkOffDur = 1000, string largeIconBase64 = "", string smallIconBase64 = "") {
 
-		System.Random rand = new System.Random();
 		int _id = rand.Next();
 		return SendNotification(_id, delayMs, title, message, bgColor, sound, vibratePatern, _lightColor, blinkOnDur, blinkOffDur, largeIconBase64, smallIconBase64);
 	}
@@ -66,11 +70,11 @@ public class AndroidLocalNotification{
 	/// <returns>通知の遅延処理に付与したID</returns>
 	public static int SendNotification(int id,long delayMs ,string title, string message, Color? bgColor = null, string sound = "", long[] vibratePatern = null, Color? _lightColor = null, int blinkOnDur = 1000, int blinkOffDur = 1000, string largeIconBase64 = "", string smallIconBase64 = "") {
 		
-		Color tmp = _lightColor.HasValue ? _lightColor.Value : new Color(255, 20, 147);
+		Color32 tmp = _lightColor.HasValue ? (Color32)_lightColor.Value : new Color32(255, 20, 147, 255);
 		int setColor =  Convert.ToInt32(tmp.r * 65536f + tmp.g * 256f + tmp.b);
 
 		string color = ColorToHex((bgColor.HasValue) ? bgColor.Value : Color.yellow);
-		AndroidJavaClass plugin = new AndroidJavaClass(fullClassName);
+		using AndroidJavaClass plugin = new AndroidJavaClass(fullClassName);
 		if(plugin != null) {
 			
 			if(vibratePatern == null)
@@ -89,7 +93,7 @@ public class AndroidLocalNotification{
 	/// </summary>
 	/// <param name="id">取り消したいローカル通知に付与したID</param>
 	public static void CancelNotification(int id){
-		AndroidJavaClass plugin = new AndroidJavaClass(fullClassName);
+		using AndroidJavaClass plugin = new AndroidJavaClass(fullClassName);
 		if(plugin != null) {
 #pragma warning disable 0618
 			plugin.CallStatic("ClearNotification", id);
