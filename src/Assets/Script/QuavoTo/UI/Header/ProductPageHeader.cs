@@ -29,7 +29,7 @@ namespace QuavoTo
                 GameObject Image = transform.Find("Image").gameObject;
                 if (Image != null) {
                     UnityEngine.UI.Image img = Image.GetComponent<UnityEngine.UI.Image>();
-                    img.color = new Color32((byte)144, (byte)175, (byte)196, (byte)255);
+                    img.color = new Color32(144, 175, 196, 255);
                 }
             }
         }

@@ -95,12 +95,12 @@ namespace QuavoTo {
                 iTween.ScaleTo(Mirror.gameObject, iTween.Hash("scale", Vector3.zero, "time", 0.5f,
                   "oncomplete", (System.Action)(() => {
                       string path = ("http://localhost:8000" + ("/newscont/" + mess[1]) + "/content.html");
-                      OnLoadEvents[path] = (System.Action)(() => {
+                      OnLoadEvents[path] = () => {
                           iTween.ScaleTo(Mirror.gameObject, iTween.Hash("scale", Vector3.one, "time", 0.5f,
                             "oncomplete", (System.Action)(() => {
                                 WebView.SetVisibility(true);
                             })));
-                      });
+                      };
                       WebView.LoadURL(path);
                   })));
             }
