@@ -204,8 +204,6 @@ namespace QuavoTo
                     {
                         string key = entry.Key.AsString();
 
-                        MessagePackObject value = entry.Value;
-
                         switch (key)
                         {
                             case "050011":
