@@ -46,7 +46,7 @@ namespace QuavoTo
                     itemData["UserClickBehavior"] = new UserClickBehavior(){ did = dramaId, eid = episodeId, thtype = thumbnailType, group = title, order = order};
                     itemData["thumbnail_type_id"]  = thumbnailType;
                     string iname = "Items/DramaGroupItem";
-                    if (thumbnailType != 4) {
+                    if (thumbnailType != DramaMasterData.ImageType.DramaBanner) {
                         iname = "Items/DramaHorizontalGroupItem";
                     }
                     if (Data.ContainsKey("ItemName")) {
