@@ -35,11 +35,11 @@ namespace QuavoTo
             }
         }
 
-        public void SetEpisodeMasterData(EpisodeMasterData semd)
+        public void SetEpisodeMasterData(EpisodeMasterData emd)
         {
-            m_Title.SetText(semd.title);
-            m_Description.SetText(semd.description);
-            ThumbnailImage.LoadImage(semd.GetUrl(2), null);
+            m_Title.SetText(emd.title);
+            m_Description.SetText(emd.description);
+            ThumbnailImage.LoadImage(emd.GetUrl(2), null);
         }
 
     }

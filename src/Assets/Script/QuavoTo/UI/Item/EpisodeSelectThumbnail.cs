@@ -16,10 +16,10 @@ namespace QuavoTo
         public override void ExecuteAfterOneFrame()
         {
             base.ExecuteAfterOneFrame();
-            int th = 6; // thumbnail_type_id
+            int thumbnailTypeId = 6;
             if (Data != null && Data.ContainsKey("EpisodeMasterData")) {
                 var emd = (EpisodeMasterData)Data["EpisodeMasterData"];
-                MaskImage.LoadImage(emd.GetUrl(th), null);
+                MaskImage.LoadImage(emd.GetUrl(thumbnailTypeId), null);
             }
         }
 

@@ -15,8 +15,8 @@ namespace QuavoTo
         public void OnClick()
         {
             if (Data != null && Data.ContainsKey("ExchangeProductMasterData")) {
-                var emd = (ExchangeProductMasterData)Data["ExchangeProductMasterData"];
-                RequestExchange(emd);
+                var epmd = (ExchangeProductMasterData)Data["ExchangeProductMasterData"];
+                RequestExchange(epmd);
             }
         }
 
