@@ -46,10 +46,10 @@ namespace QuavoTo
                 if (seconds >= 0) {
                     if (!isOpen) {
                         isOpen = true;
-                        Action nf = () => {
+                        Action onComplete = () => {
                         };
                         m_CoolDownObj.transform.localScale = Vector3.one;
-                        iTween.ScaleFrom(m_CoolDownObj, iTween.Hash("scale", Vector3.zero, "oncomplete", nf));
+                        iTween.ScaleFrom(m_CoolDownObj, iTween.Hash("scale", Vector3.zero, "oncomplete", onComplete));
                     }
 
                     TimeSpan t = TimeSpan.FromSeconds(seconds);
@@ -76,11 +76,11 @@ namespace QuavoTo
             else {
                 if (isOpen) {
                     isOpen = false;
-                    Action nf = () => {
+                    Action onComplete = () => {
                         m_CoolDownObj.SetActive(false);
                         m_CoolDownObj.transform.localScale = Vector3.one;
                     };
-                    iTween.ScaleTo(m_CoolDownObj, iTween.Hash("scale", Vector3.zero, "oncomplete", nf));
+                    iTween.ScaleTo(m_CoolDownObj, iTween.Hash("scale", Vector3.zero, "oncomplete", onComplete));
                 }
                 else {
                     m_CoolDownObj.SetActive(false);
