@@ -18,9 +18,9 @@ namespace QuavoTo
 		private IDictionary<int, int> localProducts { get; set; }
 		public IDictionary<int, int> LocalProducts {
 			get {
-				IDictionary<int, int> properKeys = localProducts ?? new Dictionary<int, int>();
-				localProducts = properKeys;
-				return properKeys;
+				IDictionary<int, int> properLocalProducts = localProducts ?? new Dictionary<int, int>();
+				localProducts = properLocalProducts;
+				return properLocalProducts;
 			}
 			set { localProducts = value; }
 		}
@@ -135,11 +135,11 @@ namespace QuavoTo
 			MasterDataManager.Instance.LoadI18nMaster(UserStatus.LanguageId);
 
 			NotificationManager.Instance.ClearNotification(10002);
-			string title1 = MasterDataManager.Instance.I18N("REMIND_USER_IN_A_WEEK_TITLE");
-			string message1 = MasterDataManager.Instance.I18N("REMIND_USER_IN_A_WEEK");
+			string title = MasterDataManager.Instance.I18N("REMIND_USER_IN_A_WEEK_TITLE");
+			string message = MasterDataManager.Instance.I18N("REMIND_USER_IN_A_WEEK");
 			NotificationManager.Instance.Notify(
-				message1,
-				title1, 
+				message,
+				title, 
 				604800L,
 				10002
 			);

@@ -146,8 +146,8 @@ namespace QuavoTo
                                         // ok
                                         using (MemoryStream responseStream = new MemoryStream(www.bytes))
                                         {
-                                            MessagePackSerializer<MessagePackObject> serializer2 = MessagePackSerializer.Get<MessagePackObject>(SerializationContext.Default);
-                                            MessagePackObject responseData = serializer2.Unpack(responseStream);
+                                            MessagePackSerializer<MessagePackObject> responseSerializer = MessagePackSerializer.Get<MessagePackObject>(SerializationContext.Default);
+                                            MessagePackObject responseData = responseSerializer.Unpack(responseStream);
                                             cbSuccess(responseData);
                                         }
                                         yield break;
