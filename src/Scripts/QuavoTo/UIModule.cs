@@ -78,7 +78,7 @@ namespace QuavoTo
 					if (args.Count > 2)
 					{
 						ev.duration = Convert.ToSingle(args[0], CultureInfo.InvariantCulture);
-						ev.type = args[1].ToString().Contains("v") ? CameraManager.QUAKE_TYPE.VERTICAL : CameraManager.QUAKE_TYPE.HORIZONTAL;
+						ev.type = args[1].Contains("v") ? CameraManager.QUAKE_TYPE.VERTICAL : CameraManager.QUAKE_TYPE.HORIZONTAL;
 						ev.strength = Convert.ToSingle(args[2], CultureInfo.InvariantCulture);
 					}
 					state.Immediate<ImmediateState>().quake = ev;

@@ -28,9 +28,9 @@ namespace QuavoTo
                 } else if (string.Equals("banner_list", key)) {
 					foreach (MessagePackObject data in attr_val.AsList()) {
 						var _d = new Dictionary<string, int>();
-						_d["drama_id"] = data.AsDictionary()[(MessagePackObject)"dr"].AsInt32();
-						_d["episode_id"] = data.AsDictionary()[(MessagePackObject)"ep"].AsInt32();
-						_d["thumbnail_type_id"] = data.AsDictionary()[(MessagePackObject)"thumb"].AsInt32();
+						_d["drama_id"] = data.AsDictionary()["dr"].AsInt32();
+						_d["episode_id"] = data.AsDictionary()["ep"].AsInt32();
+						_d["thumbnail_type_id"] = data.AsDictionary()["thumb"].AsInt32();
 						dramaGroup.BannerList.Add(_d);
 					}
 				}

@@ -404,8 +404,7 @@ namespace QuavoTo
 			NotificationManager.Instance.Notify(message, title, GetTimeTillRefillTicekt(), 10001);
 
 			while (GetTimeTillRefillTicekt() > 0) {
-				float t = 0.5f;
-				yield return new WaitForSecondsRealtime(t);
+				yield return new WaitForSecondsRealtime(0.5f);
 			}
 
 			ApiManager.Instance.RequestTicketRefill(null, null);
