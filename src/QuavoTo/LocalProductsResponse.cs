@@ -14,7 +14,7 @@ namespace QuavoTo
 		public static void Unpack (MessagePackObject obj)
 		{
 			KeyValuePair<MessagePackObject, MessagePackObject> kvp = obj.AsDictionary ()
-				.FirstOrDefault (D => D.Key == (MessagePackObject)"080001");
+				.FirstOrDefault (D => D.Key == "080001");
 
 			IList<MessagePackObject> list = kvp.Value.AsList ();
 

@@ -85,7 +85,7 @@ namespace QuavoTo{
 						foreach ( XmlElement param in ch.SelectNodes( "*" ) )
 						{
 							int time = (int)(XmlAttributeFloat( param, "t" ) * 1000);
-							var value = (float)XmlAttributeFloat( param, "v" );
+							var value = XmlAttributeFloat( param, "v" );
 
 							curveFloat.m_frames.Add( new KeyValuePair<int,float>( time, value ) );
 						}

@@ -25,7 +25,7 @@ namespace QuavoTo
 
         public static GNUIBase LoadUIBase(GameObject obj, Transform _parent, IDictionary<string, object> param = null, bool initialize = true)
         {
-            var instance = Instantiate(obj) as GameObject;
+            var instance = Instantiate(obj);
             instance.transform.SetParent(_parent, false);
             var ui = instance.GetComponent<GNUIBase>();
             if (initialize)

@@ -24,7 +24,7 @@ namespace QuavoTo
             }
             if (src != null)
             {
-                obj = Instantiate(src) as GameObject;
+                obj = Instantiate(src);
                 obj.transform.SetParent(_parent, false);
 
                 if (onInstantiate != null)
