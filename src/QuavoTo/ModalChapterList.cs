@@ -43,7 +43,6 @@ public class ModalChapterList : GNUIModal {
         var episodeId = saveData.EpisodeId;
         var storyId = saveData.StoryId;
 
-        var myManifest = GameManager.Instance.Engine.Manifest;
         foreach(var episode in GameManager.Instance.Engine.Manifest.Episodes){
             if(episode.EpisodeId == storyId){
                 foreach(var chap in episode.Chapters){

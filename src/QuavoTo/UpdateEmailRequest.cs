@@ -21,7 +21,7 @@ namespace QuavoTo
 				dict.Add (new MessagePackObject ("email"), email);
 				list.Add (new MessagePackObject (dict));
 
-				dict = new MessagePackObjectDictionary (new MessagePackObjectDictionary ());
+				dict = new MessagePackObjectDictionary ();
 				dict.Add (new MessagePackObject ("id"), "050001");
 				list.Add (new MessagePackObject (dict));
 

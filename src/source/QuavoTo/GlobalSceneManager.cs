@@ -146,9 +146,7 @@ namespace QuavoTo
 
         private static IEnumerator LoadSceneRoutine(string name, System.Action executeOnLoad)
         {
-            var async = new AsyncOperation();
-
-            async = SceneManager.LoadSceneAsync(name, LoadSceneMode.Additive);
+            var async = SceneManager.LoadSceneAsync(name, LoadSceneMode.Additive);
             while (!async.isDone)
             {
                 yield return null;
