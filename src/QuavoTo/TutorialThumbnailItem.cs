@@ -16,10 +16,9 @@ public class TutorialThumbnailItem : GNUIComponent{
     
     public override void ExecuteAfterOneFrame() {
         base.ExecuteAfterOneFrame();
-        var thumbnailIndex = 4;
         if (Data != null && base.Data.ContainsKey("DramaMasterData")) {
             var dramaMasterData = (DramaMasterData)base.Data["DramaMasterData"];
-            var url = dramaMasterData.GetUrl(thumbnailIndex);
+            var url = dramaMasterData.GetUrl(DramaMasterData.ImageType.DramaBanner);
             MaskImage.LoadImage(url);
         }
         if (Data != null && base.Data.ContainsKey("title")) {

@@ -265,7 +265,7 @@ namespace QuavoTo
                         var banner = new Dictionary<string, int>();
                         banner["drama_id"] = dramaId;
                         banner["episode_id"] = 0;
-                        banner["thumbnail_type_id"] = 4;
+                        banner["thumbnail_type_id"] = DramaMasterData.ImageType.DramaBanner;
                         dgd.BannerList.Insert(0, banner);
 
                     }
