@@ -23,9 +23,9 @@ public class ShopProductItem : GNUIComponent{
 
         var spmd = (ShopProductMasterData)base.Data["ShopProductMasterData"];
 
-        var manager = GlobalSceneManager.ShowLoading();
+        var loading = GlobalSceneManager.ShowLoading();
         PurchaseManager.Instance.BuyConsumable(spmd.Sku, () => {
-            if (manager != null) { manager.Hide(); }
+            if (loading != null) { loading.Hide(); }
 
             GlobalSceneManager.ShowConfirmModal(MasterDataManager.Instance.I18N("PURCHASE_COMPLETE"), 
                 () => {
@@ -33,7 +33,7 @@ public class ShopProductItem : GNUIComponent{
             );
 
         }, () => {
-            if (manager != null) { manager.Hide(); }
+            if (loading != null) { loading.Hide(); }
             GlobalSceneManager.ShowConfirmModal(MasterDataManager.Instance.I18N("PURCHASE_FAILED"), 
                 () => {
                 }
@@ -43,16 +43,16 @@ public class ShopProductItem : GNUIComponent{
     }
 
     void RequestPurchase(ShopProductMasterData spmd){
-        var manager = GlobalSceneManager.ShowLoading();
+        var loading = GlobalSceneManager.ShowLoading();
         ApiManager.Instance.RequestDummyPurchase(spmd, () => {
-            if (manager != null) { manager.Hide(); }
+            if (loading != null) { loading.Hide(); }
 
             GlobalSceneManager.ShowConfirmModal(MasterDataManager.Instance.I18N("PURCHASE_COMPLETE"), 
                 () => {
                 }
             );
         }, () => {
-            if (manager != null) { manager.Hide(); }
+            if (loading != null) { loading.Hide(); }
 
             GlobalSceneManager.ShowConfirmModal(MasterDataManager.Instance.I18N("PURCHASE_FAILED"), 
                 () => {
