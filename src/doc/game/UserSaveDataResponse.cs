@@ -19,38 +19,38 @@ namespace QuavoTo
             {
                 var response = UserSaveData.Unpack(save);
                 {
-                    var saveData2 = SingletonMonoBehaviour<GameManager>.Instance.LoadSaveDataCreateIfMissing(response.DramaId, response.EpisodeId, response.SaveSlot);
-                    if (saveData2.DramaId == response.DramaId && saveData2.EpisodeId == response.EpisodeId && saveData2.ChapterId != response.ChapterId)
+                    var localSaveData = SingletonMonoBehaviour<GameManager>.Instance.LoadSaveDataCreateIfMissing(response.DramaId, response.EpisodeId, response.SaveSlot);
+                    if (localSaveData.DramaId == response.DramaId && localSaveData.EpisodeId == response.EpisodeId && localSaveData.ChapterId != response.ChapterId)
                     {
                         // ローカルにあるセーブデータとサーバ側のチャプターIDが異なる場合はサーバ側をコピー
-                        saveData2.DramaId = response.DramaId;
-                        saveData2.EpisodeId = response.EpisodeId;
-                        saveData2.StoryId = response.StoryId;
-                        saveData2.ChapterId = response.ChapterId;
-                        saveData2.LanguageId = response.LanguageId;
-                        saveData2.CommandId = response.CommandId;
-                        saveData2.SaveSlot = response.SaveSlot;
-                        saveData2.LastPlayedAt = response.LastPlayedAt;
-                        saveData2.Serial = response.Serial;
-                        saveData2.Version = response.Version;
-                        saveData2.Point = response.ChapterId - 1;
-                        SingletonMonoBehaviour<GameManager>.Instance.WriteData(saveData2);
+                        localSaveData.DramaId = response.DramaId;
+                        localSaveData.EpisodeId = response.EpisodeId;
+                        localSaveData.StoryId = response.StoryId;
+                        localSaveData.ChapterId = response.ChapterId;
+                        localSaveData.LanguageId = response.LanguageId;
+                        localSaveData.CommandId = response.CommandId;
+                        localSaveData.SaveSlot = response.SaveSlot;
+                        localSaveData.LastPlayedAt = response.LastPlayedAt;
+                        localSaveData.Serial = response.Serial;
+                        localSaveData.Version = response.Version;
+                        localSaveData.Point = response.ChapterId - 1;
+                        SingletonMonoBehaviour<GameManager>.Instance.WriteData(localSaveData);
                         // コピーしたものがオートセーブだったらバックアップもコピーする
-                        if (saveData2.CommandId == 1)
+                        if (localSaveData.CommandId == 1)
                         {
-                            SingletonMonoBehaviour<GameManager>.Instance.WriteBackupData(saveData2);
+                            SingletonMonoBehaviour<GameManager>.Instance.WriteBackupData(localSaveData);
                         }
                     }
-                    else if (saveData2.DramaId == response.DramaId && saveData2.EpisodeId == response.EpisodeId && saveData2.ChapterId == response.ChapterId && response.CommandId == 0)
+                    else if (localSaveData.DramaId == response.DramaId && localSaveData.EpisodeId == response.EpisodeId && localSaveData.ChapterId == response.ChapterId && response.CommandId == 0)
                     { 
                         // 要求と一緒だけどコマンドが違う場合（ローカルファイルにオートセーブの可能性があるため、バックアップを戻す）
                         SingletonMonoBehaviour<GameManager>.Instance.CopyBackupToSaveIfExists(response.DramaId, response.EpisodeId, response.ChapterId, response.SaveSlot);
-                        saveData2 = SingletonMonoBehaviour<GameManager>.Instance.LoadSaveDataCreateIfMissing(response.DramaId, response.EpisodeId, response.SaveSlot);
-                        saveData2.CommandId = 1;
-                        saveData2.Serial = response.Serial;
-                        saveData2.LastPlayedAt = response.LastPlayedAt;
-                        saveData2.Point = response.ChapterId - 1;
-                        SingletonMonoBehaviour<GameManager>.Instance.WriteData(saveData2);
+                        localSaveData = SingletonMonoBehaviour<GameManager>.Instance.LoadSaveDataCreateIfMissing(response.DramaId, response.EpisodeId, response.SaveSlot);
+                        localSaveData.CommandId = 1;
+                        localSaveData.Serial = response.Serial;
+                        localSaveData.LastPlayedAt = response.LastPlayedAt;
+                        localSaveData.Point = response.ChapterId - 1;
+                        SingletonMonoBehaviour<GameManager>.Instance.WriteData(localSaveData);
                     }
                 }
             });
