@@ -237,9 +237,9 @@ namespace QuavoTo
                     {
                         foreach (var mpo in objvalue.AsList())
                         {
-                            var episodeData = RecommendDramaData.Unpack(mpo);
+                            var recommendDrama = RecommendDramaData.Unpack(mpo);
 
-                            Instance.RecommendDramaList.Add(episodeData);
+                            Instance.RecommendDramaList.Add(recommendDrama);
                         }
                     }
                 }
