@@ -258,10 +258,10 @@ namespace QuavoTo
                 if (c.parts.Count != a.parts.Count)
                 {
                     var keys = a.parts.Keys.Except(c.parts.Keys).ToList();
-                    foreach (var kvPair in keys)
+                    foreach (var key in keys)
                     {
-                        CanvasManager.SetObjectVar(name, kvPair, null);
-                        a.parts.Remove(kvPair);
+                        CanvasManager.SetObjectVar(name, key, null);
+                        a.parts.Remove(key);
                     }
                 }
             },
