@@ -8,9 +8,5 @@ namespace MsgPack
         public MessagePackObjectDictionary()
         {
         }
-
-        public MessagePackObjectDictionary(MessagePackObjectDictionary dictionary) : base(dictionary)
-        {
-        }
     }
 }
