@@ -444,7 +444,7 @@ namespace QuavoTo
 					{
 						return true;
 					}
-					CanvasData.Scroll scroll = (CanvasData.Scroll)(object)m_desc;
+					CanvasData.Scroll scroll = (CanvasData.Scroll)m_desc;
 					foreach (Group child2 in children)
 					{
 						child2.SetScrollAnim(scroll.speedx, scroll.speedy, scroll.perspx, scroll.perspy, scroll.scalex, scroll.scaley);
@@ -469,7 +469,7 @@ namespace QuavoTo
 					}
 					foreach (Group child3 in children)
 					{
-						child3.SetAnim(((CanvasData.Animation)(object)m_desc).path);
+						child3.SetAnim(((CanvasData.Animation)m_desc).path);
 					}
 					return true;
 				}
@@ -480,7 +480,7 @@ namespace QuavoTo
 					{
 						break;
 					}
-					CanvasData.Image image = (CanvasData.Image)(object)m_desc;
+					CanvasData.Image image = (CanvasData.Image)m_desc;
 					Texture2D texture2D = (string.IsNullOrEmpty(image.path) ? Texture2D.whiteTexture : m_textures.Load(image.path));
 					if (texture2D == null)
 					{
@@ -494,13 +494,13 @@ namespace QuavoTo
 					spriteRenderer.sprite = Sprite.Create(texture2D, new Rect(0f, 0f, texture2D.width, texture2D.height), image.GetPivot(), 1f, 1u, SpriteMeshType.FullRect);
 					spriteRenderer.color = image.GetColor();
 					orAdd.transform.AddChild(gameObject);
-					gameObject.transform.localScale = new Vector2((float)image.w / spriteRenderer.size.x, (float)image.h / spriteRenderer.size.y);
+					gameObject.transform.localScale = new Vector2(image.w / spriteRenderer.size.x, image.h / spriteRenderer.size.y);
 					m_updateOrder = true;
 					break;
 				}
 				case "text":
 				{
-					CanvasData.Text text = (CanvasData.Text)(object)m_desc;
+					CanvasData.Text text = (CanvasData.Text)m_desc;
 					string text2 = ((m_value == null) ? text.text : m_value);
 					if (text.size <= 0)
 					{
@@ -556,7 +556,7 @@ namespace QuavoTo
 					m_loaded = true;
 					if (m_value == null)
 					{
-						m_value = ((CanvasData.Variants)(object)m_desc).@default;
+						m_value = ((CanvasData.Variants)m_desc).@default;
 					}
 					if (string.IsNullOrEmpty(m_value))
 					{
@@ -585,7 +585,7 @@ namespace QuavoTo
 				}
 				case "sequence":
 				{
-					CanvasData.Sequence sequence = (CanvasData.Sequence)(object)m_desc;
+					CanvasData.Sequence sequence = (CanvasData.Sequence)m_desc;
 					if (string.IsNullOrEmpty(sequence.times))
 					{
 						return true;
@@ -680,7 +680,7 @@ namespace QuavoTo
 
 			private void ApplyBreathAnim()
 			{
-				CanvasData.Breath b = (CanvasData.Breath)(object)m_desc;
+				CanvasData.Breath b = (CanvasData.Breath)m_desc;
 				int animTime = 0;
 				int animOffsetR = m_random.Next() % 10000;
 				int animOffsetG = m_random.Next() % 10000;
@@ -695,7 +695,7 @@ namespace QuavoTo
 				{
 					if (n.kind == "image")
 					{
-						CanvasData.Image image = (CanvasData.Image)(object)n;
+						CanvasData.Image image = (CanvasData.Image)n;
 						Vector2 vector = new Vector2(image.w, image.h) * s;
 						float num = 0.01f;
 						Vector2 vector2 = image.GetPivot();
@@ -723,8 +723,8 @@ namespace QuavoTo
 								component2.material = SingletonMonoBehaviour<CanvasManager>.Instance.DisplaceMaterial;
 								component2.material.renderQueue = renderQueue;
 								Texture2D texture = component2.sprite.texture;
-								Vector4 item2 = new Vector4(b.weightRX / (float)texture.width, b.weightRY / (float)texture.height, b.weightGX / (float)texture.width, b.weightGY / (float)texture.height);
-								Vector4 item3 = new Vector4(b.weightBX / (float)texture.width, b.weightBY / (float)texture.height, b.weightAX / (float)texture.width, b.weightAY / (float)texture.height);
+								Vector4 item2 = new Vector4(b.weightRX / texture.width, b.weightRY / texture.height, b.weightGX / texture.width, b.weightGY / texture.height);
+								Vector4 item3 = new Vector4(b.weightBX / texture.width, b.weightBY / texture.height, b.weightAX / texture.width, b.weightAY / texture.height);
 								animTargets.Add(Tuple.Create(component2.material, Tuple.Create(item2, item3)));
 								component2.material.SetTexture("_HeightTex", heightmap);
 								if (transforms.TryGetValue(ch.m_desc, out var value2))
@@ -743,10 +743,10 @@ namespace QuavoTo
 					m_animation = delegate (int dt)
 					{
 						animTime += dt;
-						float num = Mathf.Sin((float)(animTime + animOffsetR) * 0.002f * b.speedR);
-						float num2 = Mathf.Sin((float)(animTime + animOffsetG) * 0.002f * b.speedG);
-						float num3 = Mathf.Sin((float)(animTime + animOffsetB) * 0.002f * b.speedB);
-						float num4 = Mathf.Sin((float)(animTime + animOffsetA) * 0.002f * b.speedA);
+						float num = Mathf.Sin((animTime + animOffsetR) * 0.002f * b.speedR);
+						float num2 = Mathf.Sin((animTime + animOffsetG) * 0.002f * b.speedG);
+						float num3 = Mathf.Sin((animTime + animOffsetB) * 0.002f * b.speedB);
+						float num4 = Mathf.Sin((animTime + animOffsetA) * 0.002f * b.speedA);
 						foreach (Tuple<Material, Tuple<Vector4, Vector4>> animTarget in animTargets)
 						{
 							animTarget.Item1.SetVector("_OffsetRG", new Vector4(animTarget.Item2.Item1.x * num, animTarget.Item2.Item1.y * num, animTarget.Item2.Item1.z * num2, animTarget.Item2.Item1.w * num2));
@@ -787,8 +787,8 @@ namespace QuavoTo
 				m_animation = delegate (int dt)
 				{
 					animTime += dt;
-					offset.x += (float)dt * speedx;
-					offset.y += (float)dt * speedy;
+					offset.x += dt * speedx;
+					offset.y += dt * speedy;
 					offset.x -= (int)offset.x;
 					offset.y -= (int)offset.y;
 					mat.SetVector("_Offset", offset);
@@ -953,8 +953,8 @@ namespace QuavoTo
 							}
 							Texture2D texture = component.sprite.texture;
 							RenderTexture temporary = RenderTexture.GetTemporary(1, 1, 0, RenderTextureFormat.Default, RenderTextureReadWrite.Linear);
-							Vector2 offset = new Vector2((vector.x - component.sprite.bounds.min.x) / (float)texture.width, (vector.y - component.sprite.bounds.min.y) / (float)texture.height);
-							Graphics.Blit(texture, temporary, new Vector2(1f / (float)texture.width, 1f / (float)texture.height), offset);
+							Vector2 offset = new Vector2((vector.x - component.sprite.bounds.min.x) / texture.width, (vector.y - component.sprite.bounds.min.y) / texture.height);
+							Graphics.Blit(texture, temporary, new Vector2(1f / texture.width, 1f / texture.height), offset);
 							RenderTexture active = RenderTexture.active;
 							RenderTexture.active = temporary;
 							Texture2D texture2D = new Texture2D(1, 1);
@@ -1310,7 +1310,7 @@ namespace QuavoTo
 				if (!(camera == null) && m_height != 0)
 				{
 					float orthographicSize = camera.orthographicSize * 2f;
-					float num = orthographicSize / (float)m_height;
+					float num = orthographicSize / m_height;
 					root.localScale = new Vector2(num, num);
 					root.localPosition = new Vector2(m_width, m_height) * (-0.5f * num);
 				}
@@ -1753,7 +1753,7 @@ namespace QuavoTo
 				if (!(layer.camera == null))
 				{
 					float orthographicSize = layer.camera.orthographicSize * 2f;
-					float num = orthographicSize / (float)m_height;
+					float num = orthographicSize / m_height;
 					layer.root.localScale = new Vector2(num, num);
 					layer.root.localPosition = new Vector2(m_width, m_height) * (-0.5f * num);
 				}
@@ -1800,7 +1800,7 @@ namespace QuavoTo
 				{
 					Vector2 vector = layer.camera.ScreenToWorldPoint(pos);
 					float num = layer.camera.orthographicSize * 2f;
-					float num2 = num / (float)Height;
+					float num2 = num / Height;
 					return (vector - new Vector2(Width, Height) * (-0.5f * num2)) / num2;
 				}
 			}
