@@ -91,9 +91,9 @@ namespace QuavoTo
 				set
 				{
 					name = value;
-					foreach (GameObject value2 in layers.Values)
+					foreach (GameObject layerObject in layers.Values)
 					{
-						value2.name = name;
+						layerObject.name = name;
 					}
 				}
 			}
@@ -146,9 +146,9 @@ namespace QuavoTo
 				set
 				{
 					m_rot.z = value;
-					foreach (GameObject value2 in layers.Values)
+					foreach (GameObject layerObject in layers.Values)
 					{
-						value2.transform.localEulerAngles = m_rot;
+						layerObject.transform.localEulerAngles = m_rot;
 					}
 				}
 			}
@@ -177,9 +177,9 @@ namespace QuavoTo
 					if (m_visible != value)
 					{
 						m_visible = value;
-						foreach (GameObject value2 in layers.Values)
+						foreach (GameObject layerObject in layers.Values)
 						{
-							value2.gameObject.SetActive(value);
+							layerObject.gameObject.SetActive(value);
 						}
 					}
 				}
@@ -230,13 +230,13 @@ namespace QuavoTo
 				}
 				else
 				{
-					GameObject orAdd = m_parent.GetOrAdd(layerName);
-					if (orAdd == null)
+					GameObject parentObject = m_parent.GetOrAdd(layerName);
+					if (parentObject == null)
 					{
 						UnityEngine.Object.Destroy(gameObject);
 						return null;
 					}
-					orAdd.transform.AddChild(gameObject);
+					parentObject.transform.AddChild(gameObject);
 				}
 				gameObject.SetActive(m_visible);
 				gameObject.transform.localPosition = m_pos;
@@ -291,16 +291,16 @@ namespace QuavoTo
 				{
 					m_influences[layer] = f;
 					m_children.Clear();
-					foreach (KeyValuePair<string, GameObject> layer2 in layers)
+					foreach (KeyValuePair<string, GameObject> pair in layers)
 					{
 						float value;
-						if (!m_influences.TryGetValue(layer2.Key, out value))
+						if (!m_influences.TryGetValue(pair.Key, out value))
 						{
 							value = 1f;
 						}
 						m_children.Add(new Child
 						{
-							t = layer2.Value.transform,
+							t = pair.Value.transform,
 							k = value
 						});
 					}
@@ -319,17 +319,17 @@ namespace QuavoTo
 
 			protected override void UpdatePos()
 			{
-				foreach (Child m_child in m_children)
+				foreach (Child child in m_children)
 				{
-					m_child.t.localPosition = m_pos * m_child.k;
+					child.t.localPosition = m_pos * child.k;
 				}
 			}
 
 			protected override void UpdateScale()
 			{
-				foreach (Child m_child in m_children)
+				foreach (Child child in m_children)
 				{
-					m_child.t.localScale = Vector3.Lerp(Scale1, m_scale, m_child.k);
+					child.t.localScale = Vector3.Lerp(Scale1, m_scale, child.k);
 				}
 			}
 
@@ -445,9 +445,9 @@ namespace QuavoTo
 						return true;
 					}
 					CanvasData.Scroll scroll = (CanvasData.Scroll)m_desc;
-					foreach (Group child2 in children)
+					foreach (Group child in children)
 					{
-						child2.SetScrollAnim(scroll.speedx, scroll.speedy, scroll.perspx, scroll.perspy, scroll.scalex, scroll.scaley);
+						child.SetScrollAnim(scroll.speedx, scroll.speedy, scroll.perspx, scroll.perspy, scroll.scalex, scroll.scaley);
 					}
 					return true;
 				}
@@ -467,16 +467,16 @@ namespace QuavoTo
 					{
 						return true;
 					}
-					foreach (Group child3 in children)
+					foreach (Group child in children)
 					{
-						child3.SetAnim(((CanvasData.Animation)m_desc).path);
+						child.SetAnim(((CanvasData.Animation)m_desc).path);
 					}
 					return true;
 				}
 				case "image":
 				{
-					GameObject orAdd = m_root.GetOrAdd(layerName);
-					if (orAdd == null)
+					GameObject layerObject = m_root.GetOrAdd(layerName);
+					if (layerObject == null)
 					{
 						break;
 					}
@@ -493,7 +493,7 @@ namespace QuavoTo
 					texture2D.wrapMode = TextureWrapMode.Clamp;
 					spriteRenderer.sprite = Sprite.Create(texture2D, new Rect(0f, 0f, texture2D.width, texture2D.height), image.GetPivot(), 1f, 1u, SpriteMeshType.FullRect);
 					spriteRenderer.color = image.GetColor();
-					orAdd.transform.AddChild(gameObject);
+					layerObject.transform.AddChild(gameObject);
 					gameObject.transform.localScale = new Vector2(image.w / spriteRenderer.size.x, image.h / spriteRenderer.size.y);
 					m_updateOrder = true;
 					break;
@@ -501,12 +501,12 @@ namespace QuavoTo
 				case "text":
 				{
 					CanvasData.Text text = (CanvasData.Text)m_desc;
-					string text2 = ((m_value == null) ? text.text : m_value);
+					string shownText = ((m_value == null) ? text.text : m_value);
 					if (text.size <= 0)
 					{
 						break;
 					}
-					bool flag = false;
+					bool updated = false;
 					foreach (GameObject value in m_root.layers.Values)
 					{
 						foreach (Transform item in value.transform)
@@ -514,34 +514,34 @@ namespace QuavoTo
 							TextMesh component = item.gameObject.GetComponent<TextMesh>();
 							if (!(component == null))
 							{
-								component.text = text2;
-								flag = true;
+								component.text = shownText;
+								updated = true;
 							}
 						}
 					}
-					if (flag)
+					if (updated)
 					{
 						break;
 					}
-					if (string.IsNullOrEmpty(text2))
+					if (string.IsNullOrEmpty(shownText))
 					{
 						break;
 					}
-					GameObject orAdd2 = m_root.GetOrAdd(layerName);
-					if (orAdd2 == null)
+					GameObject layerObject = m_root.GetOrAdd(layerName);
+					if (layerObject == null)
 					{
 						break;
 					}
-					GameObject gameObject2 = new GameObject("Text");
-					TextMesh textMesh = gameObject2.AddComponent<TextMesh>();
-					gameObject2.SetActive(visible);
-					textMesh.text = text2;
+					GameObject textObject = new GameObject("Text");
+					TextMesh textMesh = textObject.AddComponent<TextMesh>();
+					textObject.SetActive(visible);
+					textMesh.text = shownText;
 					textMesh.fontSize = text.size;
 					textMesh.color = text.GetColor();
-					orAdd2.transform.AddChild(gameObject2);
+					layerObject.transform.AddChild(textObject);
 					Vector3 localScale = GetLayer(layerName).root.localScale;
-					gameObject2.transform.localScale = new Vector2(0.5f / localScale.x, 0.5f / localScale.y);
-					gameObject2.transform.localPosition = new Vector2(0f, gameObject2.GetComponent<Renderer>().bounds.size.y / (localScale.y * CameraScale));
+					textObject.transform.localScale = new Vector2(0.5f / localScale.x, 0.5f / localScale.y);
+					textObject.transform.localPosition = new Vector2(0f, textObject.GetComponent<Renderer>().bounds.size.y / (localScale.y * CameraScale));
 					textMesh.name = m_desc.id;
 					m_updateOrder = true;
 					break;
@@ -564,13 +564,13 @@ namespace QuavoTo
 					}
 					if (m_desc.children != null)
 					{
-						foreach (CanvasData.Node item2 in m_desc.children)
+						foreach (CanvasData.Node node in m_desc.children)
 						{
-							if (string.Compare(item2.name, m_value) != 0)
+							if (string.Compare(node.name, m_value) != 0)
 							{
 								continue;
 							}
-							Group group = new Group(item2, m_root);
+							Group group = new Group(node, m_root);
 							if (group.Load(owner, visible, layerName))
 							{
 								if (children == null)
@@ -590,26 +590,26 @@ namespace QuavoTo
 					{
 						return true;
 					}
-					string[] array = sequence.times.Split(';');
-					if (array.Length == 0)
+					string[] times = sequence.times.Split(';');
+					if (times.Length == 0)
 					{
 						return true;
 					}
-					int[] array2 = new int[array.Length];
-					for (int i = 0; i < array2.Length; i++)
+					int[] durations = new int[times.Length];
+					for (int i = 0; i < durations.Length; i++)
 					{
-						if (!float.TryParse(array[i], NumberStyles.Float, CultureInfo.InvariantCulture, out var result))
+						if (!float.TryParse(times[i], NumberStyles.Float, CultureInfo.InvariantCulture, out var result))
 						{
 							result = 0f;
 						}
-						array2[i] = (int)(result * 1000f);
-						if (array2[i] == 0)
+						durations[i] = (int)(result * 1000f);
+						if (durations[i] == 0)
 						{
-							array2[i] = 1;
+							durations[i] = 1;
 						}
 					}
 					LoadChildren(owner, visible, layerName);
-					if (children == null || children.Count == 0 || array2.Length <= 1)
+					if (children == null || children.Count == 0 || durations.Length <= 1)
 					{
 						return true;
 					}
@@ -623,14 +623,14 @@ namespace QuavoTo
 					m_animation = delegate (int dt)
 					{
 						time += dt;
-						if (time >= array2[frame])
+						if (time >= durations[frame])
 						{
-							time -= array2[frame++];
-							if (frame >= array2.Length)
+							time -= durations[frame++];
+							if (frame >= durations.Length)
 							{
 								if (loop)
 								{
-									frame %= array2.Length;
+									frame %= durations.Length;
 								}
 								else
 								{
@@ -672,9 +672,9 @@ namespace QuavoTo
 						return;
 					}
 				}
-				foreach (Group child2 in children)
+				foreach (Group child in children)
 				{
-					child2.Load(owner, visible, layerName);
+					child.Load(owner, visible, layerName);
 				}
 			}
 
@@ -697,13 +697,13 @@ namespace QuavoTo
 					{
 						CanvasData.Image image = (CanvasData.Image)n;
 						Vector2 vector = new Vector2(image.w, image.h) * s;
-						float num = 0.01f;
+						float tolerance = 0.01f;
 						Vector2 vector2 = image.GetPivot();
 						vector2.x *= vector.x;
 						vector2.y *= vector.y;
 						Vector2 value = p + image.GetPos() * s - vector2;
 						transforms[n] = new Tuple<Vector2, Vector2>(value, vector);
-						if (vector.x > baseSize.x - num && vector.y > baseSize.y - num && (vector.x > baseSize.x + num || vector.y > baseSize.y + num))
+						if (vector.x > baseSize.x - tolerance && vector.y > baseSize.y - tolerance && (vector.x > baseSize.x + tolerance || vector.y > baseSize.y + tolerance))
 						{
 							baseSize = vector;
 							basePos = value;
@@ -712,27 +712,27 @@ namespace QuavoTo
 				}, default(Vector2), 1f);
 				ForEach(delegate (Group ch)
 				{
-					foreach (GameObject value3 in ch.m_root.layers.Values)
+					foreach (GameObject layerObject in ch.m_root.layers.Values)
 					{
-						foreach (Transform item in value3.transform)
+						foreach (Transform item in layerObject.transform)
 						{
-							SpriteRenderer component2 = item.gameObject.GetComponent<SpriteRenderer>();
-							if (!(component2 == null) && !(component2.sprite == null) && !(component2.material == null) && !(component2.sprite.texture == null))
+							SpriteRenderer spriteRenderer = item.gameObject.GetComponent<SpriteRenderer>();
+							if (!(spriteRenderer == null) && !(spriteRenderer.sprite == null) && !(spriteRenderer.material == null) && !(spriteRenderer.sprite.texture == null))
 							{
-								int renderQueue = component2.material.renderQueue;
-								component2.material = SingletonMonoBehaviour<CanvasManager>.Instance.DisplaceMaterial;
-								component2.material.renderQueue = renderQueue;
-								Texture2D texture = component2.sprite.texture;
-								Vector4 item2 = new Vector4(b.weightRX / texture.width, b.weightRY / texture.height, b.weightGX / texture.width, b.weightGY / texture.height);
-								Vector4 item3 = new Vector4(b.weightBX / texture.width, b.weightBY / texture.height, b.weightAX / texture.width, b.weightAY / texture.height);
-								animTargets.Add(Tuple.Create(component2.material, Tuple.Create(item2, item3)));
-								component2.material.SetTexture("_HeightTex", heightmap);
-								if (transforms.TryGetValue(ch.m_desc, out var value2))
+								int renderQueue = spriteRenderer.material.renderQueue;
+								spriteRenderer.material = SingletonMonoBehaviour<CanvasManager>.Instance.DisplaceMaterial;
+								spriteRenderer.material.renderQueue = renderQueue;
+								Texture2D texture = spriteRenderer.sprite.texture;
+								Vector4 weightsRG = new Vector4(b.weightRX / texture.width, b.weightRY / texture.height, b.weightGX / texture.width, b.weightGY / texture.height);
+								Vector4 weightsBA = new Vector4(b.weightBX / texture.width, b.weightBY / texture.height, b.weightAX / texture.width, b.weightAY / texture.height);
+								animTargets.Add(Tuple.Create(spriteRenderer.material, Tuple.Create(weightsRG, weightsBA)));
+								spriteRenderer.material.SetTexture("_HeightTex", heightmap);
+								if (transforms.TryGetValue(ch.m_desc, out var rect))
 								{
-									Vector2 item4 = value2.Item1 - basePos;
-									item4.x /= baseSize.x;
-									item4.y /= baseSize.y;
-									component2.material.SetVector("_HTCTransform", new Vector4(item4.x, item4.y, value2.Item2.x / baseSize.x, value2.Item2.y / baseSize.y));
+									Vector2 offset = rect.Item1 - basePos;
+									offset.x /= baseSize.x;
+									offset.y /= baseSize.y;
+									spriteRenderer.material.SetVector("_HTCTransform", new Vector4(offset.x, offset.y, rect.Item2.x / baseSize.x, rect.Item2.y / baseSize.y));
 								}
 							}
 						}
@@ -743,14 +743,14 @@ namespace QuavoTo
 					m_animation = delegate (int dt)
 					{
 						animTime += dt;
-						float num = Mathf.Sin((animTime + animOffsetR) * 0.002f * b.speedR);
-						float num2 = Mathf.Sin((animTime + animOffsetG) * 0.002f * b.speedG);
-						float num3 = Mathf.Sin((animTime + animOffsetB) * 0.002f * b.speedB);
-						float num4 = Mathf.Sin((animTime + animOffsetA) * 0.002f * b.speedA);
+						float waveR = Mathf.Sin((animTime + animOffsetR) * 0.002f * b.speedR);
+						float waveG = Mathf.Sin((animTime + animOffsetG) * 0.002f * b.speedG);
+						float waveB = Mathf.Sin((animTime + animOffsetB) * 0.002f * b.speedB);
+						float waveA = Mathf.Sin((animTime + animOffsetA) * 0.002f * b.speedA);
 						foreach (Tuple<Material, Tuple<Vector4, Vector4>> animTarget in animTargets)
 						{
-							animTarget.Item1.SetVector("_OffsetRG", new Vector4(animTarget.Item2.Item1.x * num, animTarget.Item2.Item1.y * num, animTarget.Item2.Item1.z * num2, animTarget.Item2.Item1.w * num2));
-							animTarget.Item1.SetVector("_OffsetBA", new Vector4(animTarget.Item2.Item2.x * num3, animTarget.Item2.Item2.y * num3, animTarget.Item2.Item2.z * num4, animTarget.Item2.Item2.w * num4));
+							animTarget.Item1.SetVector("_OffsetRG", new Vector4(animTarget.Item2.Item1.x * waveR, animTarget.Item2.Item1.y * waveR, animTarget.Item2.Item1.z * waveG, animTarget.Item2.Item1.w * waveG));
+							animTarget.Item1.SetVector("_OffsetBA", new Vector4(animTarget.Item2.Item2.x * waveB, animTarget.Item2.Item2.y * waveB, animTarget.Item2.Item2.z * waveA, animTarget.Item2.Item2.w * waveA));
 						}
 					};
 				}
@@ -781,8 +781,8 @@ namespace QuavoTo
 				speedy /= 1000f;
 				int animTime = 0;
 				Vector2 offset = default(Vector2);
-				Vector4 value2 = new Vector4((perspy < 0f) ? (1f + perspy) : 1f, (perspx < 0f) ? (1f + perspx) : 1f, (perspy > 0f) ? (1f - perspy) : 1f, (perspx > 0f) ? (1f - perspx) : 1f);
-				mat.SetVector("_Perspective", value2);
+				Vector4 perspective = new Vector4((perspy < 0f) ? (1f + perspy) : 1f, (perspx < 0f) ? (1f + perspx) : 1f, (perspy > 0f) ? (1f - perspy) : 1f, (perspx > 0f) ? (1f - perspx) : 1f);
+				mat.SetVector("_Perspective", perspective);
 				mat.SetVector("_Scale", new Vector2(1f / scalex, 1f / scaley));
 				m_animation = delegate (int dt)
 				{
@@ -1142,7 +1142,7 @@ namespace QuavoTo
 					{
 						m_vars = new Dictionary<string, string>();
 					}
-					if (!(m_vars.TryGetValue(name, out var value2) && value2 == value))
+					if (!(m_vars.TryGetValue(name, out var current) && current == value))
 					{
 						m_vars[name] = value;
 						m_needLoad = true;
@@ -1310,9 +1310,9 @@ namespace QuavoTo
 				if (!(camera == null) && m_height != 0)
 				{
 					float orthographicSize = camera.orthographicSize * 2f;
-					float num = orthographicSize / m_height;
-					root.localScale = new Vector2(num, num);
-					root.localPosition = new Vector2(m_width, m_height) * (-0.5f * num);
+					float scale = orthographicSize / m_height;
+					root.localScale = new Vector2(scale, scale);
+					root.localPosition = new Vector2(m_width, m_height) * (-0.5f * scale);
 				}
 			}
 
@@ -1431,24 +1431,24 @@ namespace QuavoTo
 			if (m_canvas.HasAttribute("tex_cache_count") || m_canvas.HasAttribute("tex_cache_memory"))
 			{
 				m_textures.LimitCount = m_canvas.AttributeInt("tex_cache_count");
-				string text2 = m_canvas.Attribute("tex_cache_memory");
-				if (!string.IsNullOrEmpty(text2))
+				string memory = m_canvas.Attribute("tex_cache_memory");
+				if (!string.IsNullOrEmpty(memory))
 				{
-					text2 = text2.ToLower();
-					if (text2.Length > 1 && text2[text2.Length - 1] == 'b')
+					memory = memory.ToLower();
+					if (memory.Length > 1 && memory[memory.Length - 1] == 'b')
 					{
-						char c = text2[text2.Length - 2];
-						if (long.TryParse(text2.Substring(0, text2.Length - 2), out var result))
+						char unit = memory[memory.Length - 2];
+						if (long.TryParse(memory.Substring(0, memory.Length - 2), out var result))
 						{
-							if (c == 'm')
+							if (unit == 'm')
 							{
 								result *= 1048576;
 							}
-							else if (c == 'k')
+							else if (unit == 'k')
 							{
 								result *= 1024;
 							}
-							else if (c == 'g')
+							else if (unit == 'g')
 							{
 								result *= 1073741824;
 							}
@@ -1511,35 +1511,35 @@ namespace QuavoTo
 
 		public static void Reorder(string back, string front)
 		{
-			int idx = GetIdx(back);
-			int idx2 = GetIdx(front);
-			if (idx < 0)
+			int backIdx = GetIdx(back);
+			int frontIdx = GetIdx(front);
+			if (backIdx < 0)
 			{
-				if (idx2 >= 0 && idx2 != m_objects.Count - 1)
+				if (frontIdx >= 0 && frontIdx != m_objects.Count - 1)
 				{
-					Object item = m_objects[idx2];
-					m_objects.RemoveAt(idx2);
-					m_objects.Add(item);
+					Object obj = m_objects[frontIdx];
+					m_objects.RemoveAt(frontIdx);
+					m_objects.Add(obj);
 					m_updateOrder = true;
 					UpdateDrawOrder();
 				}
 			}
-			else if (idx2 < 0)
+			else if (frontIdx < 0)
 			{
-				if (idx > 0)
+				if (backIdx > 0)
 				{
-					Object item2 = m_objects[idx];
-					m_objects.RemoveAt(idx);
-					m_objects.Insert(0, item2);
+					Object obj = m_objects[backIdx];
+					m_objects.RemoveAt(backIdx);
+					m_objects.Insert(0, obj);
 					m_updateOrder = true;
 					UpdateDrawOrder();
 				}
 			}
-			else if (idx2 < idx)
+			else if (frontIdx < backIdx)
 			{
-				Object item3 = m_objects[idx2];
-				m_objects.RemoveAt(idx2);
-				m_objects.Insert(idx, item3);
+				Object obj = m_objects[frontIdx];
+				m_objects.RemoveAt(frontIdx);
+				m_objects.Insert(backIdx, obj);
 				m_updateOrder = true;
 				UpdateDrawOrder();
 			}
@@ -1548,11 +1548,11 @@ namespace QuavoTo
 		public static PosScale GetObjectPosScale(string objectName)
 		{
 			string childId = null;
-			int num = objectName.IndexOf('.');
-			if (num > 0)
+			int dot = objectName.IndexOf('.');
+			if (dot > 0)
 			{
-				childId = objectName.Substring(num + 1);
-				objectName = objectName.Substring(0, num);
+				childId = objectName.Substring(dot + 1);
+				objectName = objectName.Substring(0, dot);
 			}
 			Object @object = GetObject(objectName);
 			if (@object != null)
@@ -1723,16 +1723,16 @@ namespace QuavoTo
 
 		private void Update()
 		{
-			int num = ScreenUtil.width;
-			int num2 = ScreenUtil.height;
-			if (m_prevScreenW != num || m_prevScreenH != num2)
+			int width = ScreenUtil.width;
+			int height = ScreenUtil.height;
+			if (m_prevScreenW != width || m_prevScreenH != height)
 			{
 				foreach (Layer layer in m_layers)
 				{
 					layer.UpdateTransform();
 				}
-				m_prevScreenW = num;
-				m_prevScreenH = num2;
+				m_prevScreenW = width;
+				m_prevScreenH = height;
 			}
 			ApplyLoad();
 			int dt = (int)(Time.deltaTime * 1000f);
@@ -1753,9 +1753,9 @@ namespace QuavoTo
 				if (!(layer.camera == null))
 				{
 					float orthographicSize = layer.camera.orthographicSize * 2f;
-					float num = orthographicSize / m_height;
-					layer.root.localScale = new Vector2(num, num);
-					layer.root.localPosition = new Vector2(m_width, m_height) * (-0.5f * num);
+					float scale = orthographicSize / m_height;
+					layer.root.localScale = new Vector2(scale, scale);
+					layer.root.localPosition = new Vector2(m_width, m_height) * (-0.5f * scale);
 				}
 			}
 		}
@@ -1799,9 +1799,9 @@ namespace QuavoTo
 				if (!(layer.camera == null))
 				{
 					Vector2 vector = layer.camera.ScreenToWorldPoint(pos);
-					float num = layer.camera.orthographicSize * 2f;
-					float num2 = num / Height;
-					return (vector - new Vector2(Width, Height) * (-0.5f * num2)) / num2;
+					float size = layer.camera.orthographicSize * 2f;
+					float scale = size / Height;
+					return (vector - new Vector2(Width, Height) * (-0.5f * scale)) / scale;
 				}
 			}
 			return pos;
@@ -1811,16 +1811,16 @@ namespace QuavoTo
 		{
 			if (new Rect(0f, 0f, Screen.width, Screen.height).Contains(Input.mousePosition))
 			{
-				for (int num = m_layers.Count - 1; num >= 0; num--)
+				for (int i = m_layers.Count - 1; i >= 0; i--)
 				{
-					if (!(m_layers[num].camera == null))
+					if (!(m_layers[i].camera == null))
 					{
-						Vector3 worldPos = m_layers[num].camera.ScreenToWorldPoint(Input.mousePosition);
-						for (int num2 = m_objects.Count - 1; num2 >= 0; num2--)
+						Vector3 worldPos = m_layers[i].camera.ScreenToWorldPoint(Input.mousePosition);
+						for (int j = m_objects.Count - 1; j >= 0; j--)
 						{
-							if (m_objects[num2].HitTest(m_layers[num].Name, worldPos))
+							if (m_objects[j].HitTest(m_layers[i].Name, worldPos))
 							{
-								return m_objects[num2].Name;
+								return m_objects[j].Name;
 							}
 						}
 					}
