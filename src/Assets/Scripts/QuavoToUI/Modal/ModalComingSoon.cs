@@ -30,9 +30,9 @@ namespace QuavoTo {
 					}
 
 					this.m_restart_chapter.SetText(string.Format(MasterDataManager.Instance.I18N("RESTART_CURRENT_CHAPTER"), chapterId.ToString()));
-					if(emd.EpisodeTypeId == 6) {
+					if(emd.EpisodeTypeId == (int)EpisodeTypeEnum.DAILY_DRAMA) {
 						this.m_schedule.SetText(MasterDataManager.Instance.I18N("DAILY_TEXT"));
-					} else if(emd.EpisodeTypeId == 4) {
+					} else if(emd.EpisodeTypeId == (int)EpisodeTypeEnum.WEEKLY_DRAMA) {
 						this.m_schedule.SetText(MasterDataManager.Instance.I18N("WEEKLY_TEXT"));
 					} else {
 						this.m_schedule.SetText(string.Empty);
