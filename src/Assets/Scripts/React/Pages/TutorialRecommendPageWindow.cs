@@ -55,7 +55,7 @@ public class TutorialRecommendPageWindow : GNUIWindow, GlobalSceneManager.IModal
 				{ "UserClickBehavior", new UserClickBehavior() {
 					did = data.DramaId,
 					eid = 0,	// ウソだけど、チュートリアルおすすめはドラマIDだけ必要なので eid は 0 で送る
-					thtype = 4,
+					thtype = DramaMasterData.ImageType.DramaBanner,
 					group = "TUTORIAL_RECOMMEND",
 					order = order
 					} }
