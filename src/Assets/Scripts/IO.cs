@@ -44,12 +44,12 @@ namespace QuavoTo
                 FileUtil.CreateDirectoryIfNotExist(path);
                 using (FileStream fileStream = new FileStream(path, FileMode.Create, FileAccess.Write))
                 {
-                    int num = 0;
+                    int offset = 0;
                     while (true)
                     {
-                        int num2 = Math.Min(262144, bytes.Length - num);
-                        fileStream.Write(bytes, num, num2);
-                        if ((num += num2) >= bytes.Length)
+                        int count = Math.Min(262144, bytes.Length - offset);
+                        fileStream.Write(bytes, offset, count);
+                        if ((offset += count) >= bytes.Length)
                         {
                             break;
                         }
@@ -116,9 +116,9 @@ namespace QuavoTo
                 FileUtil.CreateDirectoryIfNotExist(path);
                 using (MemoryStream memoryStream = new MemoryStream())
                 {
-                    using (BinaryWriter obj = new BinaryWriter(memoryStream))
+                    using (BinaryWriter writer = new BinaryWriter(memoryStream))
                     {
-                        callbackWrite(obj);
+                        callbackWrite(writer);
                     }
                     FileWriteAllBytes(path, memoryStream.ToArray());
                 }
