@@ -47,7 +47,7 @@ namespace QuavoTo
                     int offset = 0;
                     while (true)
                     {
-                        int count = Math.Min(262144, bytes.Length - offset);
+                        int count = Math.Min(maxWorkBufferSize, bytes.Length - offset);
                         fileStream.Write(bytes, offset, count);
                         if ((offset += count) >= bytes.Length)
                         {
