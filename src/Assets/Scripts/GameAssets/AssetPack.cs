@@ -468,7 +468,7 @@ namespace QuavoTo
 
 		private static string ReadString(BinaryReader br){
 			ushort len = br.ReadUInt16();
-			byte[] bytes = br.ReadBytes((int)len);
+			byte[] bytes = br.ReadBytes(len);
 			return Encoding.UTF8.GetString(bytes);
 		}
 

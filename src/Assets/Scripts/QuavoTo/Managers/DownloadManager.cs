@@ -356,7 +356,7 @@ namespace QuavoTo
 						byte[] data = www.W3.bytes;
 						if (!string.IsNullOrEmpty(encryption_key))
 						{
-							data = Crypt.EncryptAES(data, Crypt.MasterKey, (string)encryption_key, Crypt.CRYPT_TYPE.AES_256);
+							data = Crypt.EncryptAES(data, Crypt.MasterKey, encryption_key, Crypt.CRYPT_TYPE.AES_256);
 						}
 						if (SingletonMonoBehaviour<FileIOManager>.Instance.Write(path, data)) {
 							isSuccess = true;
