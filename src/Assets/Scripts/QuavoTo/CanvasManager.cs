@@ -1468,9 +1468,9 @@ namespace QuavoTo
 
 		public static void ClearObjects()
 		{
-			foreach (Object @object in m_objects)
+			foreach (Object obj in m_objects)
 			{
-				@object.Clear();
+				obj.Clear();
 			}
 			m_objects.Clear();
 		}
@@ -1481,15 +1481,15 @@ namespace QuavoTo
 			{
 				return false;
 			}
-			Object @object = GetObject(name);
-			if (@object != null)
+			Object obj = GetObject(name);
+			if (obj != null)
 			{
-				if (@object.Type == type)
+				if (obj.Type == type)
 				{
 					return true;
 				}
-				@object.Clear();
-				m_objects.Remove(@object);
+				obj.Clear();
+				m_objects.Remove(obj);
 			}
 			if (m_canvas == null)
 			{
@@ -1554,10 +1554,10 @@ namespace QuavoTo
 				childId = objectName.Substring(dot + 1);
 				objectName = objectName.Substring(0, dot);
 			}
-			Object @object = GetObject(objectName);
-			if (@object != null)
+			Object obj = GetObject(objectName);
+			if (obj != null)
 			{
-				return @object.GetPosScale(childId);
+				return obj.GetPosScale(childId);
 			}
 			if (m_canvas != null)
 			{
@@ -1577,81 +1577,81 @@ namespace QuavoTo
 
 		public static bool SetObjectVar(string objectName, string name, string value)
 		{
-			Object @object = GetObject(objectName);
-			if (@object == null)
+			Object obj = GetObject(objectName);
+			if (obj == null)
 			{
 				return false;
 			}
-			@object.SetVar(name, value);
+			obj.SetVar(name, value);
 			return true;
 		}
 
 		public static bool ShowObject(string name, bool show, string part = null)
 		{
-			Object @object = GetObject(name);
-			if (@object == null)
+			Object obj = GetObject(name);
+			if (obj == null)
 			{
 				return false;
 			}
-			@object.Show(show, part);
+			obj.Show(show, part);
 			return true;
 		}
 
 		public static bool SetAnim(string name, string anim, string part = null)
 		{
-			Object @object = GetObject(name);
-			if (@object == null)
+			Object obj = GetObject(name);
+			if (obj == null)
 			{
 				return false;
 			}
-			@object.SetAnim(anim, part);
+			obj.SetAnim(anim, part);
 			return true;
 		}
 
 		public static bool SetPos(string name, Vector2 pos)
 		{
-			Object @object = GetObject(name);
-			if (@object == null)
+			Object obj = GetObject(name);
+			if (obj == null)
 			{
 				return false;
 			}
-			@object.SetPos(pos);
+			obj.SetPos(pos);
 			return true;
 		}
 
 		public static bool SetPos(string name, Vector2 pos, float scale = 1f)
 		{
-			Object @object = GetObject(name);
-			if (@object == null)
+			Object obj = GetObject(name);
+			if (obj == null)
 			{
 				return false;
 			}
-			@object.SetPos(pos, scale);
+			obj.SetPos(pos, scale);
 			return true;
 		}
 
 		public static bool SetColor(string name, Color color)
 		{
-			Object @object = GetObject(name);
-			if (@object == null)
+			Object obj = GetObject(name);
+			if (obj == null)
 			{
 				return false;
 			}
-			@object.SetColor(color);
+			obj.SetColor(color);
 			return true;
 		}
 
 		public static bool SetPos(string name, string pos)
 		{
-			Object @object = GetObject(name);
-			if (@object == null)
+			Object obj = GetObject(name);
+			if (obj == null)
 			{
 				return false;
 			}
 			CanvasData.Node node = m_canvas.GetNode(pos);
 			if (node != null)
 			{
-				@object.SetPos(node.GetPos(), node.scale);
+				obj.SetPos(node.GetPos(), node.scale);
 				return true;
 			}
 			return false;
@@ -1659,24 +1659,24 @@ namespace QuavoTo
 
 		public static bool SetEffect(string name, string effect)
 		{
-			Object @object = GetObject(name);
-			if (@object == null)
+			Object obj = GetObject(name);
+			if (obj == null)
 			{
 				return false;
 			}
-			@object.SetEffect(effect);
+			obj.SetEffect(effect);
 			return true;
 		}
 
 		public static bool RemoveObject(string name)
 		{
-			Object @object = GetObject(name);
-			if (@object == null)
+			Object obj = GetObject(name);
+			if (obj == null)
 			{
 				return false;
 			}
-			@object.Clear();
-			m_objects.Remove(@object);
+			obj.Clear();
+			m_objects.Remove(obj);
 			return true;
 		}
 
@@ -1697,9 +1697,9 @@ namespace QuavoTo
 				return;
 			}
 			m_applyLoad = false;
-			foreach (Object @object in m_objects)
+			foreach (Object obj in m_objects)
 			{
-				@object.ApplyLoad();
+				obj.ApplyLoad();
 			}
 			UpdateDrawOrder();
 		}
@@ -1714,9 +1714,9 @@ namespace QuavoTo
 			int baseIdx = 1;
 			foreach (Layer layer in m_layers)
 			{
-				foreach (Object @object in m_objects)
+				foreach (Object obj in m_objects)
 				{
-					@object.UpdateDrawOrder(ref baseIdx, layer.Name);
+					obj.UpdateDrawOrder(ref baseIdx, layer.Name);
 				}
 			}
 		}
@@ -1736,9 +1736,9 @@ namespace QuavoTo
 			}
 			ApplyLoad();
 			int dt = (int)(Time.deltaTime * 1000f);
-			foreach (Object @object in m_objects)
+			foreach (Object obj in m_objects)
 			{
-				@object.Update(dt);
+				obj.Update(dt);
 			}
 		}
 
@@ -1766,11 +1766,11 @@ namespace QuavoTo
 			{
 				return null;
 			}
-			foreach (Object @object in m_objects)
+			foreach (Object obj in m_objects)
 			{
-				if (@object.Name == name)
+				if (obj.Name == name)
 				{
-					return @object;
+					return obj;
 				}
 			}
 			return null;
