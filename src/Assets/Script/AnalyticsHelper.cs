@@ -23,7 +23,7 @@ namespace QuavoTo
 		/// <summary>
 		/// サーバーから止められた（X-analytics: 0）
 		/// </summary>
-		public static void Diactivate()
+		public static void Deactivate()
 		{
 			m_active = false;
 		}

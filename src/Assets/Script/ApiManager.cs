@@ -681,7 +681,7 @@ namespace QuavoTo
 		public void RequestI18nMaster(int languageId, Action cbSuccess = null, Action cbFailed = null)
 		{
 			I18nMasterRequest request = new I18nMasterRequest();
-			request.LangugeId = languageId;
+			request.LanguageId = languageId;
 			SendRequest(request.packed,
 				response => {
 					var responseData = response.AsDictionary();

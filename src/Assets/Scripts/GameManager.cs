@@ -768,7 +768,7 @@ namespace QuavoTo
             // ダウンロード完了
             if (isSuccess)
             {
-                bool isDesrialize = true;
+                bool isDeserialize = true;
                 try
                 {
                     // ダウンロードしたマニフェストファイルをデシリアライズする
@@ -803,11 +803,11 @@ namespace QuavoTo
                 catch (Exception)
                 {
                     // エラーの場合はマニフェストを消しておく
-                    isDesrialize = false;
+                    isDeserialize = false;
                     FileIOManager.Instance.Delete(manifestPath);
                 }
 
-                if (isDesrialize)
+                if (isDeserialize)
                 {
                     yield return null;
                 }

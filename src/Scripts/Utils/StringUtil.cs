@@ -10,7 +10,7 @@ namespace QuavoTo
         /// <summary>
         /// ニックネームとして使えるか（空白だけでない、長すぎない、制御文字やテキストのタグ記号を含まない）
         /// </summary>
-        public static bool NickNameValidae(string name)
+        public static bool NickNameValidate(string name)
         {
             if (string.IsNullOrEmpty(name) || name.Trim().Length == 0 || name.Length > NICKNAME_MAX_LENGTH)
             {

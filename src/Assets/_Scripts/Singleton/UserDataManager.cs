@@ -401,9 +401,9 @@ namespace QuavoTo
 
 			string title = MasterDataManager.Instance.I18N("TICKET_REFILL_TITLE");
 			string message = MasterDataManager.Instance.I18N("TICKET_REFILL_MESSAGE");
-			NotificationManager.Instance.Notify(message, title, GetTimeTillRefillTicekt(), 10001);
+			NotificationManager.Instance.Notify(message, title, GetTimeTillRefillTicket(), 10001);
 
-			while (GetTimeTillRefillTicekt() > 0) {
+			while (GetTimeTillRefillTicket() > 0) {
 				yield return new WaitForSecondsRealtime(0.5f);
 			}
 
@@ -413,7 +413,7 @@ namespace QuavoTo
 		public bool IsRefillingTicket() {
 			return UserStatus.NextTicketTimeStamp > 0;
 		}
-		public long GetTimeTillRefillTicekt() {
+		public long GetTimeTillRefillTicket() {
 			double seconds = TimeUtil.SecondsSinceEpoch;
 			return UserStatus.NextTicketTimeStamp - (long)seconds;
 		}

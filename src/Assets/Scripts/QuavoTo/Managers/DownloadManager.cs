@@ -133,10 +133,10 @@ namespace QuavoTo
         public static bool IsCached(string url)
         {
             string path = GetCachePath(url);
-            bool IsExsists = false;
+            bool exists = false;
 
-            IsExsists = File.Exists(path);
-            if (IsExsists)
+            exists = File.Exists(path);
+            if (exists)
             {
                 DateTime lastWriteTimeUtc = File.GetLastWriteTimeUtc(path);
                 DateTime utcNow = DateTime.UtcNow;
@@ -144,10 +144,10 @@ namespace QuavoTo
                 if (elapsedHours > CACHED_HOUR)
                 {
                     // expires
-                    IsExsists = false;
+                    exists = false;
                 }
             }
-            return IsExsists;
+            return exists;
         }
 
         public static WWW2 getCachedWWW(string url, byte[] postData = null, Dictionary<string, string> headers = null)

@@ -23,7 +23,7 @@ public class TutorialRecommendPageWindow : GNUIWindow, GlobalSceneManager.IModal
 		
 		GlobalSceneManager.RegisterModalInterface(this);
 		
-		GNUIManager.InitBaseCourutine (this);
+		GNUIManager.InitBaseCoroutine (this);
 	}
 
 	/// <summary>

@@ -217,13 +217,13 @@ namespace QuavoTo
 
     public class I18nMasterRequest : ApiRequest
     {
-        public int LangugeId {get; set;}
+        public int LanguageId {get; set;}
         public override IList<MessagePack.MessagePackObject> packed {
             get {
                 IList<MessagePack.MessagePackObject> subRequests = new List<MessagePack.MessagePackObject>();
                 MessagePack.MessagePackObjectDictionary request = new MessagePack.MessagePackObjectDictionary();
                 request.Add(new MessagePack.MessagePackObject("id"), new MessagePack.MessagePackObject("070002"));
-                request.Add(new MessagePack.MessagePackObject("language_id"), new MessagePack.MessagePackObject(LangugeId.ToString()));
+                request.Add(new MessagePack.MessagePackObject("language_id"), new MessagePack.MessagePackObject(LanguageId.ToString()));
                 subRequests.Add(new MessagePack.MessagePackObject(request));
                 return subRequests;
             }

@@ -141,7 +141,7 @@ namespace QuavoTo
                                         // x-analytics
                                         if (www.responseHeaders.ContainsKey("X-analytics") && string.Equals(www.responseHeaders["X-analytics"], "0"))
                                         {
-                                            AnalyticsHelper.Diactivate();
+                                            AnalyticsHelper.Deactivate();
                                         }
                                         // ok
                                         using (MemoryStream responseStream = new MemoryStream(www.bytes))

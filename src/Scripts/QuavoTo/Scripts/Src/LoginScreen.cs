@@ -16,7 +16,7 @@ namespace QuavoTo {
         {
             Init();
             GlobalSceneManager.RegisterModalInterface(this);
-            GNUIManager.InitBaseCourutine(this);
+            GNUIManager.InitBaseCoroutine(this);
             DeviceUtil.ApplySafeArea(m_modalObj);
             DeviceUtil.ApplySafeArea(m_WindowWrapObj);
 

@@ -406,7 +406,7 @@ namespace QuavoTo
             param.Add("defaultValue", defaultName);
 
             Func<string, bool> validate = ( name ) => {                
-                return StringUtil.NickNameValidae( name );
+                return StringUtil.NickNameValidate( name );
                 
             };
 

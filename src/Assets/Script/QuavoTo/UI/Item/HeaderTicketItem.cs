@@ -42,7 +42,7 @@ namespace QuavoTo
         {
             if (UserDataManager.Instance.IsRefillingTicket()) {
                 m_CoolDownObj.SetActive(true);
-                var seconds = (int)UserDataManager.Instance.GetTimeTillRefillTicekt();
+                var seconds = (int)UserDataManager.Instance.GetTimeTillRefillTicket();
                 if (seconds >= 0) {
                     if (!isOpen) {
                         isOpen = true;

@@ -43,7 +43,7 @@ namespace QuavoTo
                 bool appearing = !m_CoolDownObj.activeSelf;
                 m_CoolDownObj.SetActive(true);
 
-                int leftTime = (int)UserDataManager.Instance.GetTimeTillRefillTicekt();
+                int leftTime = (int)UserDataManager.Instance.GetTimeTillRefillTicket();
                 if (leftTime >= 0)
                 {
                     System.Action comp = () =>

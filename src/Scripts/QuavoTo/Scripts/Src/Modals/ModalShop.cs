@@ -36,7 +36,7 @@ namespace QuavoTo {
             InitTab();
 		}
 
-		void LoadItmes() {
+		void LoadItems() {
 			if(this.Data != null && Data.ContainsKey("tab")) {
 				string tabStr = (string)Data["tab"];
 				if(string.Equals(tabStr, "ruby")) {
@@ -120,11 +120,11 @@ namespace QuavoTo {
 		void RequestShopProduct() {
 			if(!SingletonMonoBehaviour<PurchaseManager>.Instance.IsInitialized()) {
 				SingletonMonoBehaviour<ApiManager>.Instance.RequestShopProduct(() => {
-					LoadItmes ();
+					LoadItems ();
 				}, () => {
 				});
 			} else {
-				LoadItmes();
+				LoadItems();
 			}
 		}
 
