@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Globalization;
 using System.Linq;
 using UnityEngine;
 
@@ -51,7 +50,7 @@ namespace QuavoTo
                                 continue;
                             if (kvPair.Key == "time")
                             {
-                                float.TryParse(kvPair.Value, NumberStyles.Float, CultureInfo.InvariantCulture, out time);
+                                time = ParseFloat(kvPair.Value, 0f);
                             }
                             else if (kvPair.Key == "ease")
                             {

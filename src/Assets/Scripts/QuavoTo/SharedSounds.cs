@@ -27,7 +27,7 @@ namespace QuavoTo
 				}
 				else if (chunk == "data" && channels > 0 && bits > 0)
 				{
-					int bytes = bits / 8, samples = Math.Min(BitConverter.ToInt32(data, pos + 4), data.Length - pos - 8) / (channels * bits / 8);
+					int bytes = bits / 8, samples = Math.Min(BitConverter.ToInt32(data, pos + 4), data.Length - pos - 8) / (channels * bytes);
 					float[] pcm = new float[samples * channels];
 					for (int i = 0; i < pcm.Length; i++)
 						pcm[i] = bytes == 1 ? (data[pos + 8 + i] - 128) / 128f : BitConverter.ToInt16(data, pos + 8 + i * bytes + bytes - 2) / 32768f;

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Globalization;
 using System.Linq;
 using UnityEngine;
 
@@ -80,7 +79,7 @@ namespace QuavoTo
                 case "background_fade_time":
                     float fade = 0f;
                     if (args.Count > 0 && !String.IsNullOrEmpty(args[0]))
-                        float.TryParse(args[0], NumberStyles.Float, CultureInfo.InvariantCulture, out fade);
+                        fade = ParseFloat(args[0], 0f);
                     state.Permanent<PermanentState>().fadeTime = fade;
                     break;
                 case "background_anim":
